@@ -1,0 +1,5 @@
+namespace Agilent.CyvaVik.SharedServices {
+    internal class EntityStateMachine : StateMachine<EntityState> {
+        
+    }
+}

@@ -1,0 +1,8 @@
+namespace Agilent.CyvaVik.SharedServices
+{
+    public enum InstallationType
+    {
+        Workstation,
+        Server
+    }
+}

@@ -1,0 +1,7 @@
+namespace Agilent.CyvaVik.SharedServices.Notification
+{
+	public enum NotificationTargetType
+	{
+		Email
+	}
+}

@@ -1,0 +1,8 @@
+namespace Agilent.CyvaVik.SharedServices.Security
+{
+	public interface IPrincipal
+	{
+		int PrincipalId { get; }
+		string Name { get; }
+	}
+}

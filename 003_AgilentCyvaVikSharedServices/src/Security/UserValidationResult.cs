@@ -1,0 +1,10 @@
+namespace Agilent.CyvaVik.SharedServices.Security
+{
+	public enum UserValidationResult
+	{
+		Success,
+		IncorrectLoginOrPassword,
+		UserIsDisabled,
+		TemporarilyBlocked
+	}
+}

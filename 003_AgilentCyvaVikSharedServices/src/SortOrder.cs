@@ -1,0 +1,11 @@
+namespace Agilent.CyvaVik.SharedServices
+{
+	/// <summary>
+	/// Describes row sort order.
+	/// </summary>
+	public enum SortOrder
+	{
+		Descending,
+		Ascending
+	}
+}

@@ -1,0 +1,8 @@
+using Agilent.CyvaVik.UI.Infrastructure.Events;
+
+namespace Agilent.CyvaVik.UI.Configuration.Events
+{
+	public class SecurityPolicyUpdatedEvent : Event<object>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using Agilent.CyvaVik.SharedServices.Security;
+using Agilent.CyvaVik.UI.Infrastructure.Events;
+
+namespace Agilent.CyvaVik.UI.Configuration.Events
+{
+	public class UserDeletedEvent : Event<User>
+	{
+	}
+}

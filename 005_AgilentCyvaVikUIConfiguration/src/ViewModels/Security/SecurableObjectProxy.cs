@@ -1,0 +1,162 @@
+namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
+{
+    using System;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+
+    using Agilent.CyvaVik.SharedServices;
+    using Agilent.CyvaVik.SharedServices.Security;
+    using Agilent.CyvaVik.UI.Infrastructure;
+    using Agilent.CyvaVik.UI.Infrastructure.Events;
+    using Agilent.CyvaVik.UI.Infrastructure.Security;
+
+    internal class SecurableObjectProxy
+    {
+        public SecurableObjectProxy(ISecureEntity realObject, Subsystem[] subsystems)
+        {
+            this._subsystems = subsystems;
+            this._realObject = realObject;
+            ((ISecurableObject)this._realObject).RoleAssignments.Refresh();
+            this._hasUniqueRoleAssignments = ((ISecurableObject)realObject).HasUniqueRoleAssignments;
+            this._roleAssignments = new ItemsWatchCollection<RoleAssignment>(((ISecurableObject)this._realObject).RoleAssignments.FilterBySubsystems(subsystems));
+            this._roleAssignments.ResetWatching();
+        }
+
+        public bool HasUniqueRoleAssignments
+        {
+            get
+            {
+                return this._hasUniqueRoleAssignments;
+            }
+        }
+
+        public bool IsRootLocation
+        {
+            get
+            {
+                return this._realObject is RootLocation;
+            }
+        }
+
+        public bool IsRootProjectGroup
+        {
+            get
+            {
+                return this._realObject is RootProjectGroup;
+            }
+        }
+
+        public ObservableCollection<RoleAssignment> RoleAssignments
+        {
+            get
+            {
+                return this._roleAssignments;
+            }
+        }
+
+        public void ResetRoleInheritance()
+        {
+            this._hasUniqueRoleAssignments = false;
+            this._roleAssignments.Clear();
+            if (this.HasParent)
+            {
+                this._roleAssignments.AddRange(((ISecurableObject)this._realObject).FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this.Subsystems));
+            }
+
+            this._roleAssignments.ResetWatching();
+        }
+
+        public void BreakRoleInheritance(bool isInherit)
+        {
+            this._hasUniqueRoleAssignments = true;
+            this._roleAssignments.Clear();
+            if (isInherit && this.HasParent)
+            {
+                this._roleAssignments.AddRange(((ISecurableObject)this._realObject).FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this._subsystems));
+            }
+
+            this._roleAssignments.ResetWatching();
+        }
+
+        public ValidationWarningType Validate()
+        {
+            if (this._hasUniqueRoleAssignments)
+            {
+                if (this.HasParent)
+                {
+                    ((ISecurableObject)this._realObject).BreakRoleInheritance();
+                }
+
+                ((ISecurableObject)this._realObject).RoleAssignments.ClearFiltered(this.Subsystems);
+
+                ((ISecurableObject)this._realObject).RoleAssignments.AddRange(this._roleAssignments);
+
+                var validationResult =
+                    ((ISecurableObject)this._realObject).RoleAssignments.Validate();
+                return validationResult.Type;
+            }
+
+            return ValidationWarningType.None;
+        }
+
+        public void Update()
+        {
+            if (this._hasUniqueRoleAssignments)
+            {
+                ((ISecurableObject)this._realObject).RoleAssignments.Save();
+            }
+            else
+            {
+                ((ISecurableObject)this._realObject).ResetRoleInheritance();
+            }
+        }
+
+        public Subsystem[] Subsystems
+        {
+            get
+            {
+                return this._subsystems;
+            }
+        }
+
+        protected void PublishAccessChangedEvent()
+        {
+            var securableObjectAccessChangedEvent = ServiceFactory.Events.GetEvent<SecurableObjectAccessChangedEvent>();
+            securableObjectAccessChangedEvent.Publish(this._realObject);
+        }
+
+        public bool HasParent
+        {
+            get
+            {
+                return ((ISecurableObject)this._realObject).FirstUniqueAncestor != null;
+            }
+        }
+
+        public Permission GetAccessControlPermissioin()
+        {
+            var subsystem = this.Subsystems.Where(s => s != 0).Single();
+            var subsystems = subsystem;
+            switch (subsystems)
+            {
+                case Subsystem.Administration:
+                    return WellKnownPermissions.Administration.ManageSecurity;
+                case Subsystem.Instruments:
+                    return WellKnownPermissions.Instrument.AccessControl;
+                case Subsystem.Projects:
+                    return WellKnownPermissions.Project.AccessControl;
+            }
+
+            throw new NotSupportedException();
+        }
+
+        #region Fields
+
+        private bool _hasUniqueRoleAssignments;
+        private readonly ISecureEntity _realObject;
+        private readonly ItemsWatchCollection<RoleAssignment> _roleAssignments;
+        private readonly Subsystem[] _subsystems;
+
+        #endregion
+    }
+}
