@@ -3,7 +3,7 @@ using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.EntityServices;
 using Agilent.CyvaVik.EntityServices.Instruments;
 using Agilent.CyvaVik.SharedServices.Security;
-using Agilent.CyvaVik.SharedServices.UserSession;
+using static Agilent.CyvaVik.SharedServices.UserSession;
 using Agilent.CyvaVik.Storage;
 using System;
 using System.Collections.Generic;

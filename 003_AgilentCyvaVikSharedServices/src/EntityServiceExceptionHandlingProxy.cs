@@ -158,7 +158,7 @@ namespace Agilent.CyvaVik.SharedServices
             }
             catch (EntityServices.Projects.ProjectGroupNullNotAllowedException e)
             {
-                throw new SharedServices.ProjectGroupHasChildrenException(e);
+                throw new SharedServices.ProjectGroupNullNotAllowedException(e);
             }
             catch (EntityServices.Projects.ProjectGroupNotFoundException e)
             {

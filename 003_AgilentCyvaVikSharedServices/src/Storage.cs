@@ -1,7 +1,7 @@
 using System;
 using Ag = Agilent.CyvaVik.Storage;
 
-namespace Agilent.CyvaVik.SharedServices
+namespace Agilent.CyvaVik.Storage
 {
 	/// <summary>
 	/// This class gives access to a storage and its repository.

@@ -100,7 +100,7 @@ namespace Agilent.CyvaVik.UI.Shell.Services
             }
             // The notifier name joins the Windows account name and the connection's user name,
             // e.g. winuser and labuser give "winuser_labuser".
-            string idleEventName = String.Format("{0}_{1}", Environment.UserName, connection.CurrentUser.UserName);
+            string idleEventName = String.Format("{0}_{1}", System.Environment.UserName, connection.CurrentUser.UserName);
             _idleEventNotifier = new IdleEventNotifier(idleEventName, TimeSpan.FromMinutes(lockUITimeMinutes));
             _idleEventNotifier.Idle += OnIdle;
             _idleEventNotifier.Wakeup += OnWakeUp;

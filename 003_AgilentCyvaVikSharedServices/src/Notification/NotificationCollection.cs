@@ -6,13 +6,13 @@ using Agilent.CyvaVik.Notification.Data;
 
 
 namespace Agilent.CyvaVik.SharedServices.Notification {
-    public sealed class NotificationCollection {
+    public sealed class EntityNotifications {
         private readonly INotifyingEntity _entity;
         private readonly List<NotificationRegistration> _eventRegistrations;
         private readonly Connection _connection;
         private readonly NotificationManager _manager;
 
-        public NotificationCollection(Connection connection, INotifyingEntity entity) {
+        public EntityNotifications(Connection connection, INotifyingEntity entity) {
             _connection = connection;
             _entity = entity;
             _manager = new NotificationManager(connection);

@@ -2,6 +2,10 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Agilent.CyvaVik.Storage.Properties;
+#if WIN32_SIGNIN_STANDIN
+using static Win32.SignIn.Advapi32;
+using static Win32.SignIn.Kernel32;
+#endif
 
 namespace Agilent.CyvaVik.Storage.AFS
 {
@@ -21,13 +25,16 @@ namespace Agilent.CyvaVik.Storage.AFS
         const int SecurityImpersonation = 2;
 
 
+#if !WIN32_SIGNIN_STANDIN
         [DllImport("advapi32.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         static extern int LogonUser(String lpszUsername, String lpszDomain, String lpszPassword,
                                             int dwLogonType, int dwLogonProvider, ref IntPtr phToken);
+#endif
 
         const int FORMAT_MESSAGE_ALLOCATE_BUFFER = 0x100;
         const int FORMAT_MESSAGE_IGNORE_INSERTS = 0x200;
         const int FORMAT_MESSAGE_FROM_SYSTEM = 0x1000;
+#if !WIN32_SIGNIN_STANDIN
         [DllImport("kernel32.dll")]
         static extern int FormatMessage(int dwFlags, ref IntPtr lpSource, int dwMessageId, int dwLanguageId,
                                     ref String lpBuffer, int nSize, ref IntPtr Arguments);
@@ -37,6 +44,7 @@ namespace Agilent.CyvaVik.Storage.AFS
 
         [DllImport("advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         static extern int DuplicateToken(IntPtr ExistingTokenHandle, int SECURITY_IMPERSONATION_LEVEL, ref IntPtr DuplicateTokenHandle);
+#endif
         #endregion
 
         private WindowsImpersonationContext _impersonatedUser;

@@ -100,7 +100,7 @@ namespace Agilent.CyvaVik.Storage.AFS
 
         private static FolderInfo[] ConvertFolders(UnifiedPath parentPath, System.Collections.Generic.IEnumerable<string> directoryNames)
         {
-            return directoryNames.Select(d => new Folder(new DirectoryInfo(PathHelper.Append(parentPath, d).AbsolutePath))).ToArray();
+            return directoryNames.Select(d => new Folder(new DirectoryInfo(PathHelper.Append(parentPath, Path.GetFileName(d)).AbsolutePath))).ToArray();
         }
 
         private UnifiedPath RootPath

@@ -1,0 +1,6 @@
+namespace Agilent.CyvaVik.SharedServices.Security
+{
+    internal class PrincipalStateMachine : StateMachine<PrincipalState>
+    {
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.DataObjects
+{
+    /// <summary>The record (or its parent) does not exist.</summary>
+    [Serializable]
+    public class DataObjectNotFoundException : Exception
+    {
+        public DataObjectNotFoundException()
+        {
+        }
+
+        public DataObjectNotFoundException(string message) : base(message)
+        {
+        }
+
+        public DataObjectNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected DataObjectNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A record with the same name already exists under the same parent.</summary>
+    [Serializable]
+    public class DataObjectAlreadyExistsException : Exception
+    {
+        public DataObjectAlreadyExistsException()
+        {
+        }
+
+        public DataObjectAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public DataObjectAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected DataObjectAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The record cannot be deleted while it has children.</summary>
+    [Serializable]
+    public class DataObjectHasChildrenException : Exception
+    {
+        public DataObjectHasChildrenException()
+        {
+        }
+
+        public DataObjectHasChildrenException(string message) : base(message)
+        {
+        }
+
+        public DataObjectHasChildrenException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected DataObjectHasChildrenException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The record cannot be moved there, e.g. under itself or one of its children.</summary>
+    [Serializable]
+    public class InvalidDataObjectMovementException : Exception
+    {
+        public InvalidDataObjectMovementException()
+        {
+        }
+
+        public InvalidDataObjectMovementException(string message) : base(message)
+        {
+        }
+
+        public InvalidDataObjectMovementException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InvalidDataObjectMovementException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The record was changed by someone else since it was read.</summary>
+    [Serializable]
+    public class OptimisticLockException : Exception
+    {
+        public OptimisticLockException()
+        {
+        }
+
+        public OptimisticLockException(string message) : base(message)
+        {
+        }
+
+        public OptimisticLockException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected OptimisticLockException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The record has no attachment of that name.</summary>
+    [Serializable]
+    public class AttachmentNotFoundException : Exception
+    {
+        public AttachmentNotFoundException()
+        {
+        }
+
+        public AttachmentNotFoundException(string message) : base(message)
+        {
+        }
+
+        public AttachmentNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected AttachmentNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.Attachments
+{
+    /// <summary>The entity has no attachment of that name.</summary>
+    [Serializable]
+    public class AttachmentNotFoundException : EntityServicesException
+    {
+        public AttachmentNotFoundException()
+        {
+        }
+
+        public AttachmentNotFoundException(string message) : base(message)
+        {
+        }
+
+        public AttachmentNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public AttachmentNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected AttachmentNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

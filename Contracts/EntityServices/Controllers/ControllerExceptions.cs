@@ -1,0 +1,105 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.Controllers
+{
+    /// <summary>The instrument controller does not exist.</summary>
+    [Serializable]
+    public class InstrumentControllerNotFoundException : EntityNotFoundException
+    {
+        public InstrumentControllerNotFoundException()
+        {
+        }
+
+        public InstrumentControllerNotFoundException(string message) : base(message)
+        {
+        }
+
+        public InstrumentControllerNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentControllerNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentControllerNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>An instrument controller with the same name or key exists already.</summary>
+    [Serializable]
+    public class InstrumentControllerAlreadyExistsException : EntityServicesException
+    {
+        public InstrumentControllerAlreadyExistsException()
+        {
+        }
+
+        public InstrumentControllerAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public InstrumentControllerAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentControllerAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentControllerAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the instrument controller is empty.</summary>
+    [Serializable]
+    public class InstrumentControllerNullNotAllowedException : EntityServicesException
+    {
+        public InstrumentControllerNullNotAllowedException()
+        {
+        }
+
+        public InstrumentControllerNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public InstrumentControllerNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentControllerNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentControllerNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The controller still has instruments.</summary>
+    [Serializable]
+    public class InstrumentControllerCannotBeDeleted : EntityServicesException
+    {
+        public InstrumentControllerCannotBeDeleted()
+        {
+        }
+
+        public InstrumentControllerCannotBeDeleted(string message) : base(message)
+        {
+        }
+
+        public InstrumentControllerCannotBeDeleted(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentControllerCannotBeDeleted(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentControllerCannotBeDeleted(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.Instruments
+{
+    /// <summary>The instrument does not exist.</summary>
+    [Serializable]
+    public class InstrumentNotFoundException : EntityNotFoundException
+    {
+        public InstrumentNotFoundException()
+        {
+        }
+
+        public InstrumentNotFoundException(string message) : base(message)
+        {
+        }
+
+        public InstrumentNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>An instrument with the same name or key exists already.</summary>
+    [Serializable]
+    public class InstrumentAlreadyExistsException : EntityServicesException
+    {
+        public InstrumentAlreadyExistsException()
+        {
+        }
+
+        public InstrumentAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public InstrumentAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the instrument is empty.</summary>
+    [Serializable]
+    public class InstrumentNullNotAllowedException : EntityServicesException
+    {
+        public InstrumentNullNotAllowedException()
+        {
+        }
+
+        public InstrumentNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public InstrumentNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InstrumentNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InstrumentNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The location does not exist.</summary>
+    [Serializable]
+    public class LocationNotFoundException : EntityNotFoundException
+    {
+        public LocationNotFoundException()
+        {
+        }
+
+        public LocationNotFoundException(string message) : base(message)
+        {
+        }
+
+        public LocationNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public LocationNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected LocationNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A location with the same name or key exists already.</summary>
+    [Serializable]
+    public class LocationAlreadyExistsException : EntityServicesException
+    {
+        public LocationAlreadyExistsException()
+        {
+        }
+
+        public LocationAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public LocationAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public LocationAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected LocationAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the location is empty.</summary>
+    [Serializable]
+    public class LocationNullNotAllowedException : EntityServicesException
+    {
+        public LocationNullNotAllowedException()
+        {
+        }
+
+        public LocationNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public LocationNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public LocationNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected LocationNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The location cannot be deleted while it has children.</summary>
+    [Serializable]
+    public class LocationHasChildrenException : EntityServicesException
+    {
+        public LocationHasChildrenException()
+        {
+        }
+
+        public LocationHasChildrenException(string message) : base(message)
+        {
+        }
+
+        public LocationHasChildrenException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public LocationHasChildrenException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected LocationHasChildrenException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The location cannot be moved there.</summary>
+    [Serializable]
+    public class InvalidLocationMovementException : EntityServicesException
+    {
+        public InvalidLocationMovementException()
+        {
+        }
+
+        public InvalidLocationMovementException(string message) : base(message)
+        {
+        }
+
+        public InvalidLocationMovementException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InvalidLocationMovementException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InvalidLocationMovementException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.Printers
+{
+    /// <summary>The printer does not exist.</summary>
+    [Serializable]
+    public class PrinterNotFoundException : EntityNotFoundException
+    {
+        public PrinterNotFoundException()
+        {
+        }
+
+        public PrinterNotFoundException(string message) : base(message)
+        {
+        }
+
+        public PrinterNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrinterNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrinterNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A printer with the same name or key exists already.</summary>
+    [Serializable]
+    public class PrinterAlreadyExistsException : EntityServicesException
+    {
+        public PrinterAlreadyExistsException()
+        {
+        }
+
+        public PrinterAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public PrinterAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrinterAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrinterAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the printer is empty.</summary>
+    [Serializable]
+    public class PrinterNullNotAllowedException : EntityServicesException
+    {
+        public PrinterNullNotAllowedException()
+        {
+        }
+
+        public PrinterNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public PrinterNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrinterNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrinterNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The print server does not exist.</summary>
+    [Serializable]
+    public class PrintServerNotFoundException : EntityNotFoundException
+    {
+        public PrintServerNotFoundException()
+        {
+        }
+
+        public PrintServerNotFoundException(string message) : base(message)
+        {
+        }
+
+        public PrintServerNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrintServerNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrintServerNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A print server with the same name or key exists already.</summary>
+    [Serializable]
+    public class PrintServerAlreadyExistsException : EntityServicesException
+    {
+        public PrintServerAlreadyExistsException()
+        {
+        }
+
+        public PrintServerAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public PrintServerAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrintServerAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrintServerAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the print server is empty.</summary>
+    [Serializable]
+    public class PrintServerNullNotAllowedException : EntityServicesException
+    {
+        public PrintServerNullNotAllowedException()
+        {
+        }
+
+        public PrintServerNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public PrintServerNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public PrintServerNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected PrintServerNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.Projects
+{
+    /// <summary>The project does not exist.</summary>
+    [Serializable]
+    public class ProjectNotFoundException : EntityNotFoundException
+    {
+        public ProjectNotFoundException()
+        {
+        }
+
+        public ProjectNotFoundException(string message) : base(message)
+        {
+        }
+
+        public ProjectNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A project with the same name or key exists already.</summary>
+    [Serializable]
+    public class ProjectAlreadyExistsException : EntityServicesException
+    {
+        public ProjectAlreadyExistsException()
+        {
+        }
+
+        public ProjectAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public ProjectAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the project is empty.</summary>
+    [Serializable]
+    public class ProjectNullNotAllowedException : EntityServicesException
+    {
+        public ProjectNullNotAllowedException()
+        {
+        }
+
+        public ProjectNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public ProjectNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The project path is not valid or is in use.</summary>
+    [Serializable]
+    public class InvalidProjectPathException : EntityServicesException
+    {
+        public InvalidProjectPathException()
+        {
+        }
+
+        public InvalidProjectPathException(string message) : base(message)
+        {
+        }
+
+        public InvalidProjectPathException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InvalidProjectPathException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InvalidProjectPathException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The project group does not exist.</summary>
+    [Serializable]
+    public class ProjectGroupNotFoundException : EntityNotFoundException
+    {
+        public ProjectGroupNotFoundException()
+        {
+        }
+
+        public ProjectGroupNotFoundException(string message) : base(message)
+        {
+        }
+
+        public ProjectGroupNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectGroupNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectGroupNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A project group with the same name or key exists already.</summary>
+    [Serializable]
+    public class ProjectGroupAlreadyExistsException : EntityServicesException
+    {
+        public ProjectGroupAlreadyExistsException()
+        {
+        }
+
+        public ProjectGroupAlreadyExistsException(string message) : base(message)
+        {
+        }
+
+        public ProjectGroupAlreadyExistsException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectGroupAlreadyExistsException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectGroupAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>A required field of the project group is empty.</summary>
+    [Serializable]
+    public class ProjectGroupNullNotAllowedException : EntityServicesException
+    {
+        public ProjectGroupNullNotAllowedException()
+        {
+        }
+
+        public ProjectGroupNullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public ProjectGroupNullNotAllowedException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectGroupNullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectGroupNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The project group cannot be deleted while it has children.</summary>
+    [Serializable]
+    public class ProjectGroupHasChildrenException : EntityServicesException
+    {
+        public ProjectGroupHasChildrenException()
+        {
+        }
+
+        public ProjectGroupHasChildrenException(string message) : base(message)
+        {
+        }
+
+        public ProjectGroupHasChildrenException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ProjectGroupHasChildrenException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ProjectGroupHasChildrenException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>The project group cannot be moved there.</summary>
+    [Serializable]
+    public class InvalidProjectGroupMovementException : EntityServicesException
+    {
+        public InvalidProjectGroupMovementException()
+        {
+        }
+
+        public InvalidProjectGroupMovementException(string message) : base(message)
+        {
+        }
+
+        public InvalidProjectGroupMovementException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public InvalidProjectGroupMovementException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected InvalidProjectGroupMovementException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

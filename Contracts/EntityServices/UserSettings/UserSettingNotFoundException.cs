@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.CyvaVik.EntityServices.UserSettings
+{
+    /// <summary>The user has no setting of that name on the entity.</summary>
+    [Serializable]
+    public class UserSettingNotFoundException : EntityServicesException
+    {
+        public UserSettingNotFoundException()
+        {
+        }
+
+        public UserSettingNotFoundException(string message) : base(message)
+        {
+        }
+
+        public UserSettingNotFoundException(Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public UserSettingNotFoundException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected UserSettingNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}
