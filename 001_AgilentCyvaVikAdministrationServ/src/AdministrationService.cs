@@ -9,7 +9,6 @@ using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Security;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Security.Service;
-using Agilent.CyvaVik.Storage;
 
 namespace Agilent.CyvaVik.Administration.Service
 {

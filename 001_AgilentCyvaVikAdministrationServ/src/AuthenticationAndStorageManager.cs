@@ -1,24 +1,13 @@
 using System;
 using Agilent.CyvaVik.Administration.Data;
-using Agilent.CyvaVik.Application;
-using Agilent.CyvaVik.ApplicationRegistration;
 using Agilent.CyvaVik.Configuration;
-using Agilent.CyvaVik.Data.BusinessObjects;
-using Agilent.CyvaVik.Data.BusinessObjects.Configuration;
 using Agilent.CyvaVik.EntityServices;
 using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Security;
-using Agilent.CyvaVik.Security.Binary.WindowsIdentfiers;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Security.Service;
-using Agilent.CyvaVik.Security.Transport;
-using Agilent.CyvaVik.Security.Transport.Messages;
 using Agilent.CyvaVik.SharedServices;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.Storage;
-using Agilent.CyvaVik.Storage.DataStorage;
-using Agilent.CyvaVik.Storage.Ecm;
-using Agilent.CyvaVik.Storage.File;
 using EcmMembershipManager = Agilent.CyvaVik.Security.EcmMembershipManager;
 using WindowsMembershipManager = Agilent.CyvaVik.Security.WindowsMembershipManager;
 
@@ -41,10 +30,10 @@ namespace Agilent.CyvaVik.Administration.Service
 
 		#region IAuthenticationAndStorageManager Members
 
-		public UnifiedPath GetStoragePath()
+		public EntityServices.UnifiedPath GetStoragePath()
 		{
             StorageParams sp = _implementation.GetStorageParameters();
-            UnifiedPath path = sp.UnifiedStoragePath;
+            Storage.UnifiedPath path = sp.UnifiedStoragePath;
             return path.ToInternalPath();
         }
 
@@ -53,7 +42,7 @@ namespace Agilent.CyvaVik.Administration.Service
             return _implementation.GetCurrentAuthProviderType();
         }
 
-		public void ChangeStoragePath(UnifiedPath storagePath)
+		public void ChangeStoragePath(EntityServices.UnifiedPath storagePath)
 		{
 		    // Check permissions
 		    _implementation.CheckPermissions();
@@ -79,7 +68,7 @@ namespace Agilent.CyvaVik.Administration.Service
 		    _implementation.CheckPermissions();
 
             // Ensure the new provider really gets to use new storage also.
-            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.NoSecurityProvider,
+            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.NoSecurity,
                 doNotChangeStorage, storageParamsString);
 
 		    // Change authentication.
@@ -95,7 +84,7 @@ namespace Agilent.CyvaVik.Administration.Service
             _implementation.CheckPermissions();
 
             // Ensure the new provider really gets to use new storage also.
-            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.DbMembershipProvider,
+            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.Internal,
                 doNotChangeStorage, storageParamsString);
 
             // Change authentication.
@@ -112,7 +101,7 @@ namespace Agilent.CyvaVik.Administration.Service
             _implementation.CheckPermissions();
 
             // Ensure the new provider really gets to use new storage also.
-            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.EcmMembershipProvider,
+            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.ECM,
                 doNotChangeStorage, storageParamsString);
 
             // Change authentication.
@@ -136,7 +125,7 @@ namespace Agilent.CyvaVik.Administration.Service
                     authParams.EcmServerUrl, authParams.Account))
                 {
                     UserValidationResult valid = mm.ValidateUser(authParams.UserName, authParams.Domain, authParams.Password);
-                    return valid == UserValidationResult.ValidButDifferent;
+                    return valid == UserValidationResult.Valid;
                 }
 		    }
             catch
@@ -172,7 +161,7 @@ namespace Agilent.CyvaVik.Administration.Service
             _implementation.CheckPermissions();
 
             // Ensure the new provider really gets to use new storage also.
-            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.WindowsDomainProvider,
+            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.WindowsDomain,
                 doNotChangeStorage, storageParamsString);
 
             // Change authentication.
@@ -246,7 +235,7 @@ namespace Agilent.CyvaVik.Administration.Service
             _implementation.CheckPermissions();
 
             // Ensure the new provider really gets to use new storage also.
-            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.WindowsLocalProvider,
+            StorageParams sp = _implementation.LoadStorageParameters(AuthenticationProviderType.WindowsLocal,
                 doNotChangeStorage, storageParamsString);
 
             // Change authentication.

@@ -13,10 +13,10 @@ namespace Agilent.CyvaVik.SharedServices
 			User = innerEntry.UserLogin;
 			Description = innerEntry.Description;
 			Details = innerEntry.Details;
-			Level = innerEntry.Category;
+			Level = (EventLevel)innerEntry.Category;
 			ComputerName = innerEntry.ComputerName;
 			Application = innerEntry.Application;
-			Subsystem = innerEntry.Subsystem;
+			Subsystem = (ActivityLogSubsystem)innerEntry.Subsystem;
 			UniversalTime = innerEntry.UniversalTime;
 		}
 

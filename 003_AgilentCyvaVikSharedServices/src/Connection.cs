@@ -16,8 +16,6 @@ using Agilent.CyvaVik.EntityServices;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.SharedServices.ClientServices;
 using Agilent.CyvaVik.SharedServices.Security;
-using Agilent.CyvaVik.Security.Providers.External;
-using Agilent.CyvaVik.Security.Providers.Internal;
 using Storage = Agilent.CyvaVik.Storage;
 
 namespace Agilent.CyvaVik.SharedServices

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Agilent.CyvaVik.Collections;
 using Agilent.CyvaVik.Data;
-using Agilent.CyvaVik.Data.Common;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.EntityServices;
 using Agilent.CyvaVik.EntityServices.Instruments;
-using Agilent.CyvaVik.EntityServices.Locations;
 using Agilent.CyvaVik.EntityServices.Controllers;
 using Agilent.CyvaVik.SharedServices.Notification;
 using Agilent.CyvaVik.SharedServices.Security;

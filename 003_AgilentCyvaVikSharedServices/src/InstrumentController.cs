@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using Agilent.CyvaVik.DataObjects.Data;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.EntityServices.Controllers;
 using Agilent.CyvaVik.Diagnostics;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Agilent.CyvaVik.Collections;
 using Agilent.CyvaVik.Data;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.EntityServices.Controllers;

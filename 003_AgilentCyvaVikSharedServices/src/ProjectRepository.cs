@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Agilent.CyvaVik.DataObjects.Data;
-using Agilent.CyvaVik.EntityServices.Infrastructure;
 using Agilent.CyvaVik.EntityServices.Projects;
-using Agilent.CyvaVik.SharedServices.Extensions;
 using Agilent.CyvaVik.SharedServices.Security;
 using Agilent.CyvaVik.Storage;
 

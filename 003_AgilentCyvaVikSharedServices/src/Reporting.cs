@@ -1,4 +1,3 @@
-using Agilent.CyvaVik.Diagnostics.Data;
 
 namespace Agilent.CyvaVik.SharedServices {
     public sealed class Reporting {

@@ -83,7 +83,7 @@ namespace Agilent.CyvaVik.SharedServices
             MajorVersion = info.Version.MajorVersion;
             MinorVersion = info.Version.MinorVersion;
             BuildVersion = info.Version.BuildVersion;
-            InstallationType = info.InstallationType;
+            InstallationType = (InstallationType)info.InstallationType;
             StorageParams = new StorageParams(info.StorageParams);
             StorageRootPath = StorageParams.UnifiedStoragePath;
         }

@@ -15,12 +15,12 @@ namespace Agilent.CyvaVik.SharedServices
         }
         public int InstrumentId
         {
-            get { return ((ObjectRef)_internalStatus.InstrumentRef).Id; }
+            get { return (_internalStatus.InstrumentRef).Id; }
         }
 
         public InstrumentState State
         {
-            get { return _internalStatus.State; }
+            get { return (InstrumentState)_internalStatus.State; }
         }
 
         public string Title

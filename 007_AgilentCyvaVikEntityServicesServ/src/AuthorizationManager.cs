@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using Agilent.CyvaVik.Communication.ClientConfiguration;
 using Agilent.CyvaVik.DataObjects;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.EntityServices.Instruments;

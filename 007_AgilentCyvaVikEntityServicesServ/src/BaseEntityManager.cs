@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.DataObjects;
-using Agilent.CyvaVik.Infrastructure;
 using Agilent.CyvaVik.Domain;
 using Agilent.CyvaVik.Security;
 using Agilent.CyvaVik.Domain.Adaptation;
@@ -164,6 +162,37 @@ namespace Agilent.CyvaVik.EntityServices.Service
 			return result;
 		}
 
+		protected DataObjectRef GenericCreate<TObj, TParent1, TParent2>(TObj prototype, ExceptionsHandler parentHandler, ExceptionsHandler createHandler)
+			where TObj : BaseObject, new()
+			where TParent1 : BaseObject, new()
+			where TParent2 : BaseObject, new()
+		{
+			DataObjectInfo parentDo = null;
+			parentHandler(() => { parentDo = Services.DataObjectService.GetDataObjectInfoByRef(prototype.ParentRef); });
+
+			DoConverter.AssertDOType<TParent1, TParent2>(parentDo);
+
+			Permission editPermission = DoConverter.TypeLookup.GetEditPermission(parentDo.TypeAlternateId);
+			AuthManager.CheckPermissions(parentDo, editPermission);
+
+			DataObjectRef objRef = null;
+			var newDO = DoConverter.ConvertToDataObject(prototype);
+			createHandler(() => { objRef = Services.DataObjectService.CreateDataObject(newDO); });
+
+			IEntityLogMessages messages = DoConverter.TypeLookup.GetActivityLogMessages<TObj>();
+			string message = string.Format(messages.CreateMsg, prototype.Name);
+			LogWriter.LogEvent(objRef, messages.LogSubsystem, message, message);
+			return objRef;
+		}
+
+		protected DataObjectRef GenericCreateUnderRoot<TObj, TRoot>(TObj prototype, ExceptionsHandler handler)
+			where TObj : BaseObject, new()
+			where TRoot : BaseObject, new()
+		{
+			prototype.ParentRef = ReadRootRef<TRoot>();
+			return GenericCreate<TObj, TRoot, TRoot>(prototype, handler, handler);
+		}
+
 		protected TObj GenericRead<TObj>(DataObjectRef objRef, ExceptionsHandler readHandler)
 			where TObj : BaseObject, new()
 		{
@@ -200,7 +229,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 			where TObj : BaseObject, new()
 		{
 			DataObjectInfo doObj = null;
-			handler(() => { doObj = Services.DataObjectService.GetDataObjectInfoByRef(prototype.DataObjectRef); });
+			handler(() => { doObj = Services.DataObjectService.GetDataObjectInfoByRef(prototype.Reference); });
 
 			DoConverter.AssertDOType<TObj>(doObj);
 

@@ -1,4 +1,3 @@
-using Agilent.CyvaVik.Common;
 using Agilent.CyvaVik.DataObjects;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.DataObjects.Filters;

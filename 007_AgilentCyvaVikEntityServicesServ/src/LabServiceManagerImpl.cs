@@ -1,9 +1,6 @@
 using Agilent.CyvaVik.Communication;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.EntityServices.Data;
-using Agilent.CyvaVik.Infrastructure;
-using Agilent.CyvaVik.Security.Service.Data;
-using Agilent.CyvaVik.Service.Common;
 using Agilent.CyvaVik.ActivityLog.Service;
 
 namespace Agilent.CyvaVik.EntityServices.Service

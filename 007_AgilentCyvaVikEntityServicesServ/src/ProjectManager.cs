@@ -13,7 +13,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 	using Agilent.CyvaVik.EntityServices.Projects;
 	using Agilent.CyvaVik.EntityServices.Service.Properties;
 	using Agilent.CyvaVik.SharedServices;
-	using Agilent.CyvaVik.SharedServices.Common.Server;
+	using UnifiedPath = EntityServices.UnifiedPath;
 	using Agilent.CyvaVik.Storage;
 	using Agilent.CyvaVik.Configuration;
 

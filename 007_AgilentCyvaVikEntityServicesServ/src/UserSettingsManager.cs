@@ -85,7 +85,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
                 return null;
             }
 
-            catch (AttachmentNotFoundException e)
+            catch (DataObjects.AttachmentNotFoundException e)
             {
                 if (throwIfNotFound)
                     throw new UserSettingNotFoundException(e);
@@ -160,7 +160,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
             IEntityLogMessages msgs = DoConverter.TypeLookup.GetActivityLogMessages(doEntity.TypeAlternateId);
             string msg1 = string.Format(msgs.UpdateMsg, doEntity.Name);
             string msg2 = string.Format(messageFormat, name, owner);
-            string subsystem = msgs.LogSubsystem;
+            var subsystem = msgs.LogSubsystem;
             LogWriter.LogEvent(doEntity.Reference, msgs.LogSubsystem, msg1, msg2);
         }
 

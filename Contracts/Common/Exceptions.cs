@@ -4,7 +4,31 @@ using System.Runtime.Serialization;
 namespace Agilent.CyvaVik.Exceptions
 {
     /// <summary>
-    /// The server refuses calls while it is under maintenance.
+    /// A value that must be given is missing.
+    /// </summary>
+    [Serializable]
+    public class NullNotAllowedException : Exception
+    {
+        public NullNotAllowedException()
+        {
+        }
+
+        public NullNotAllowedException(string message) : base(message)
+        {
+        }
+
+        public NullNotAllowedException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected NullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The server is under maintenance and takes no calls; the client libraries catch it under this name or as
+    /// the derived Agilent.CyvaVik.SharedServices.Exceptions type.
     /// </summary>
     [Serializable]
     public class ServerIsUnderMaintenanceException : Exception
@@ -27,7 +51,7 @@ namespace Agilent.CyvaVik.Exceptions
     }
 
     /// <summary>
-    /// The server has no free licence for the call.
+    /// The server has no free licence for the call (see the derived Agilent.CyvaVik.SharedServices.Exceptions type).
     /// </summary>
     [Serializable]
     public class NotEnoughLicensesException : Exception
@@ -45,29 +69,6 @@ namespace Agilent.CyvaVik.Exceptions
         }
 
         protected NotEnoughLicensesException(SerializationInfo info, StreamingContext context) : base(info, context)
-        {
-        }
-    }
-
-    /// <summary>
-    /// A value that must be given is missing.
-    /// </summary>
-    [Serializable]
-    public class NullNotAllowedException : Exception
-    {
-        public NullNotAllowedException()
-        {
-        }
-
-        public NullNotAllowedException(string message) : base(message)
-        {
-        }
-
-        public NullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
-        protected NullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
     }

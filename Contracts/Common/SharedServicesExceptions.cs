@@ -48,4 +48,50 @@ namespace Agilent.CyvaVik.SharedServices.Exceptions
         {
         }
     }
+
+    /// <summary>
+    /// The server refuses calls while it is under maintenance.
+    /// </summary>
+    [Serializable]
+    public class ServerIsUnderMaintenanceException : Agilent.CyvaVik.Exceptions.ServerIsUnderMaintenanceException
+    {
+        public ServerIsUnderMaintenanceException()
+        {
+        }
+
+        public ServerIsUnderMaintenanceException(string message) : base(message)
+        {
+        }
+
+        public ServerIsUnderMaintenanceException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected ServerIsUnderMaintenanceException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The server has no free licence for the call.
+    /// </summary>
+    [Serializable]
+    public class NotEnoughLicensesException : Agilent.CyvaVik.Exceptions.NotEnoughLicensesException
+    {
+        public NotEnoughLicensesException()
+        {
+        }
+
+        public NotEnoughLicensesException(string message) : base(message)
+        {
+        }
+
+        public NotEnoughLicensesException(string message, Exception inner) : base(message, inner)
+        {
+        }
+
+        protected NotEnoughLicensesException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
 }

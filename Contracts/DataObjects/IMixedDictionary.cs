@@ -1,4 +1,4 @@
-namespace Agilent.CyvaVik.DataObjects.Data
+namespace Agilent.CyvaVik
 {
     /// <summary>
     /// Named values of any serializable type, such as the attributes or attachments of a record.

@@ -69,10 +69,6 @@ namespace Agilent.CyvaVik.EntityServices
         {
         }
 
-        public EntityIsOutOfDateException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected EntityIsOutOfDateException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -119,10 +115,6 @@ namespace Agilent.CyvaVik.EntityServices
         {
         }
 
-        public WrongMetadataFormatException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected WrongMetadataFormatException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -141,10 +133,6 @@ namespace Agilent.CyvaVik.EntityServices
         }
 
         public WrongDataObjectTypeException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public WrongDataObjectTypeException(string message, Exception inner) : base(message, inner)
         {
         }
 

@@ -134,20 +134,4 @@ namespace Agilent.CyvaVik.Configuration
     {
         public string LicenseServerString { get; set; }
     }
-
-    /// <summary>
-    /// Keeps a password that a section must hold out of plain sight (Base64 of its UTF-8 bytes in reverse order).
-    /// </summary>
-    public static class PasswordObfuscator
-    {
-        public static string Obfuscate(string password)
-        {
-            if (password == null)
-                return null;
-            var bytes = System.Text.Encoding.UTF8.GetBytes(password);
-            Array.Reverse(bytes);
-            return Convert.ToBase64String(bytes);
-        }
-
-    }
 }

@@ -3,9 +3,9 @@
  * user's, a data object's for a technical session) and one client for each service the library
  * calls (Entity, Security, Notification, ActivityLog). Logins go to the security service with the
  * anonymous ticket. Each client stays the same object for the whole session; in per-call mode
- * every call opens its own channel and closes it again, in single-channel mode the client keeps
- * one channel for all calls. A call that fails for the channel's sake (ConnectionFailureException)
- * drops the kept channel and raises Faulted.
+ * every call gets a channel proxy (with its channel factory) of its own that is closed after the
+ * call, in single-channel mode the client keeps one channel proxy for all calls. A call that fails
+ * for the channel's sake (ConnectionFailureException) drops the kept proxy and raises Faulted.
  */
 using System;
 using System.Reflection;

@@ -15,7 +15,7 @@ namespace Agilent.CyvaVik.SharedServices.Security {
             return GetSecurityInstance(connectionUri).GetCurrentProviderInfo().UserManagementStyle!=UserManagementStyle.None;
         }
         public static bool IsSingleSignOnEnabled(Uri connectionUri) { 
-            SecurityPolicy userSecurityPolicy = GetSecurityInstance(connectionUri).GetUserSecurityPolicy();
+            UserSecurityPolicy userSecurityPolicy = GetSecurityInstance(connectionUri).GetUserSecurityPolicy();
             return userSecurityPolicy.IsSingleSignOnEnabled;
         }
         public static bool IsSingleSignOnPossible(Uri connectionUri) {

@@ -72,7 +72,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
         /// </summary>
         public override bool IsReadOnly
         {
-            get { return Connection != null && _innerGroup.ProviderType != AuthenticationProviderType.Custom; }
+            get { return Connection != null && _innerGroup.ProviderType != AuthenticationProviderType.Internal; }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using Agilent.CyvaVik.Data;
 using Agilent.CyvaVik.Security.Data;
-using Agilent.CyvaVik.SharedServices.Common;
 using Client = Agilent.CyvaVik.Security.Data;
 using static Agilent.CyvaVik.SharedServices.Security.SecurityEntity;
 

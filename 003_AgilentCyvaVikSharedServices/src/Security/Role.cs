@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Agilent.CyvaVik.Data;
 using Agilent.CyvaVik.Security.Data;
-using Agilent.CyvaVik.SharedServices.Common;
 using static Agilent.CyvaVik.SharedServices.Security.SecurityEntity;
 using Client = Agilent.CyvaVik.Security.Data;
 

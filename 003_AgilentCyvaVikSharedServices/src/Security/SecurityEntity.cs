@@ -2,7 +2,6 @@ using System;
 using System.ServiceModel;
 using Agilent.CyvaVik.DataObjects.Data;
 using Agilent.CyvaVik.Security;
-using Agilent.CyvaVik.SharedServices.Entities;
 
 namespace Agilent.CyvaVik.SharedServices.Security
 {

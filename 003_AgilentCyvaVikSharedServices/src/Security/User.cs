@@ -126,7 +126,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
         public UserValidationResult Validate(string password)
         {
             State.Check(PrincipalState.Mapped | PrincipalState.NotMapped);
-            return SecuityService.ValidateUser(Name, Domain, password);
+            return SecuityService.ValidateUser(Name, Domain, password).ToClientResult();
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -199,7 +199,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
             }
         }
 
-        public override bool IsReadOnly => Connection != null && _innerUser.ProviderType != AuthenticationProviderType.Local;
+        public override bool IsReadOnly => Connection != null && _innerUser.ProviderType != AuthenticationProviderType.Internal;
 
         public bool IsMapped => State.Current == PrincipalState.Mapped;
 

@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
         {
         }
 
-        public ApplicationNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ApplicationNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
             ApplicationKey = info.GetString("ApplicationKey");
@@ -54,10 +50,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
         {
         }
 
-        public ApplicationAlreadyExistsException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ApplicationAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -76,10 +68,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
         }
 
         public ApplicationNullNotAllowedException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public ApplicationNullNotAllowedException(string message, Exception inner) : base(message, inner)
         {
         }
 

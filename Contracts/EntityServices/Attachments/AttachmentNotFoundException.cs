@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Attachments
         {
         }
 
-        public AttachmentNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected AttachmentNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }

@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
         {
         }
 
-        public InstrumentControllerNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentControllerNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -41,10 +37,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
         }
 
         public InstrumentControllerAlreadyExistsException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InstrumentControllerAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -69,10 +61,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
         {
         }
 
-        public InstrumentControllerNullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentControllerNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -91,10 +79,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
         }
 
         public InstrumentControllerCannotBeDeleted(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InstrumentControllerCannotBeDeleted(string message, Exception inner) : base(message, inner)
         {
         }
 

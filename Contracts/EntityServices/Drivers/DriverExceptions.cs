@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Drivers
         {
         }
 
-        public InstrumentDriverNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentDriverNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -44,10 +40,6 @@ namespace Agilent.CyvaVik.EntityServices.Drivers
         {
         }
 
-        public InstrumentDriverAlreadyExistsException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentDriverAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -66,10 +58,6 @@ namespace Agilent.CyvaVik.EntityServices.Drivers
         }
 
         public InstrumentDriverNullNotAllowedException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InstrumentDriverNullNotAllowedException(string message, Exception inner) : base(message, inner)
         {
         }
 

@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         {
         }
 
-        public InstrumentNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -41,10 +37,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         }
 
         public InstrumentAlreadyExistsException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InstrumentAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -69,10 +61,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         {
         }
 
-        public InstrumentNullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected InstrumentNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -91,10 +79,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         }
 
         public LocationNotFoundException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public LocationNotFoundException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -119,10 +103,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         {
         }
 
-        public LocationAlreadyExistsException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected LocationAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -141,10 +121,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         }
 
         public LocationNullNotAllowedException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public LocationNullNotAllowedException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -169,10 +145,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         {
         }
 
-        public LocationHasChildrenException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected LocationHasChildrenException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -191,10 +163,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
         }
 
         public InvalidLocationMovementException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InvalidLocationMovementException(string message, Exception inner) : base(message, inner)
         {
         }
 

@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         {
         }
 
-        public PrinterNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected PrinterNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -41,10 +37,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         }
 
         public PrinterAlreadyExistsException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public PrinterAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -69,10 +61,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         {
         }
 
-        public PrinterNullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected PrinterNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -91,10 +79,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         }
 
         public PrintServerNotFoundException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public PrintServerNotFoundException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -119,10 +103,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         {
         }
 
-        public PrintServerAlreadyExistsException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected PrintServerAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -141,10 +121,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
         }
 
         public PrintServerNullNotAllowedException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public PrintServerNullNotAllowedException(string message, Exception inner) : base(message, inner)
         {
         }
 

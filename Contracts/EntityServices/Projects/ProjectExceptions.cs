@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         {
         }
 
-        public ProjectNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ProjectNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -41,10 +37,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         }
 
         public ProjectAlreadyExistsException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public ProjectAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -69,10 +61,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         {
         }
 
-        public ProjectNullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ProjectNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -91,10 +79,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         }
 
         public InvalidProjectPathException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InvalidProjectPathException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -119,10 +103,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         {
         }
 
-        public ProjectGroupNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ProjectGroupNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -141,10 +121,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         }
 
         public ProjectGroupAlreadyExistsException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public ProjectGroupAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -169,10 +145,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         {
         }
 
-        public ProjectGroupNullNotAllowedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ProjectGroupNullNotAllowedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -194,10 +166,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         {
         }
 
-        public ProjectGroupHasChildrenException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ProjectGroupHasChildrenException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -216,10 +184,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
         }
 
         public InvalidProjectGroupMovementException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public InvalidProjectGroupMovementException(string message, Exception inner) : base(message, inner)
         {
         }
 

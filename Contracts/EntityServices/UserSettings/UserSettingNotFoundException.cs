@@ -19,10 +19,6 @@ namespace Agilent.CyvaVik.EntityServices.UserSettings
         {
         }
 
-        public UserSettingNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected UserSettingNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }

@@ -4,7 +4,6 @@ using Agilent.CyvaVik.ActivityLog;
 using Agilent.CyvaVik.ActivityLog.Data;
 using System.Net;
 using System.Security.Principal;
-using Agilent.CyvaVik.Storage.Helpers;
 
 namespace Agilent.CyvaVik.SharedServices.ClientServices.ActivityLog
 {
@@ -26,9 +25,9 @@ namespace Agilent.CyvaVik.SharedServices.ClientServices.ActivityLog
                              Application = _applicationName, 
                              UserLogin = GetCurrentUserName(),
                              ComputerName = HostName,
-                             Category = eventLevel,
+                             Category = (EventCategory)eventLevel,
                              ObjectId = objectId,
-                             Subsystem = subsystem,
+                             Subsystem = (Subsystem)subsystem,
                              Details = details,
                              Description = description
                          };
@@ -92,9 +91,9 @@ namespace Agilent.CyvaVik.SharedServices.ClientServices.ActivityLog
                 
                 Description = logSearchInfo.Description,
 
-                SortColumn = logSearchInfo.SortColumn,
+                SortColumn = (LogColumn)logSearchInfo.SortColumn,
 
-                SortOrder = logSearchInfo.SortOrder
+                SortOrder = (LogSortOrder)logSearchInfo.SortOrder
             };
             
             return searchInfo;

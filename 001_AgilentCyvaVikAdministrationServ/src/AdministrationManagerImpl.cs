@@ -1,0 +1,192 @@
+using System;
+using Agilent.CyvaVik.Administration.Data;
+using Agilent.CyvaVik.Configuration;
+using Agilent.CyvaVik.EntityServices.Service;
+using Agilent.CyvaVik.Security;
+using Agilent.CyvaVik.Security.Data;
+using Agilent.CyvaVik.Security.Service;
+using Agilent.CyvaVik.Storage;
+using EcmMembershipManager = Agilent.CyvaVik.Security.EcmMembershipManager;
+using WindowsMembershipManager = Agilent.CyvaVik.Security.WindowsMembershipManager;
+
+namespace Agilent.CyvaVik.Administration.Service
+{
+	/// <summary>
+	/// The authentication provider and the project storage of the server, as the administration
+	/// service changes them for the caller of <paramref name="ticket"/>: the storage parameters are the
+	/// entity service's section <see cref="StorageConfig"/>, the provider is the security service's.
+	/// ECM storage goes with the ECM provider only, and the other storages with the other providers.
+	/// </summary>
+	public class AdministrationManagerImpl : IDisposable
+	{
+		private const string ManagePermission = "Security_Manage";
+
+		private readonly UserTicket _ticket;
+		private readonly EntityService _entityService;
+		private SecurityService _securityService;
+
+		public AdministrationManagerImpl(UserTicket ticket, EntityService entityService)
+		{
+			_ticket = ticket;
+			_entityService = entityService;
+			_securityService = new SecurityService(ticket);
+		}
+
+		#region Storage
+
+		public StorageParams GetStorageParameters()
+		{
+			StorageConfig section = ConfigsRegistry.GetConfig<EntityService>().GetSectionWithDefault(new StorageConfig());
+			return new StorageParams(section.StorageParams);
+		}
+
+		/// <summary>
+		/// The storage that <paramref name="provider"/> is going to use: the current one, or the one
+		/// <paramref name="storageParamsString"/> describes; refused when the provider cannot use it.
+		/// </summary>
+		public StorageParams LoadStorageParameters(AuthenticationProviderType provider, bool doNotChangeStorage, string storageParamsString)
+		{
+			StorageParams sp;
+			if (doNotChangeStorage)
+			{
+				sp = GetStorageParameters();
+			}
+			else
+			{
+				try
+				{
+					sp = new StorageParams(storageParamsString);
+				}
+				catch (ArgumentException)
+				{
+					throw new ArgumentException(Errors.MisformattedStoragePath);
+				}
+				if (sp.StorageType == null)
+					throw new ArgumentException(Errors.MisformattedStoragePath);
+			}
+
+			CheckStorageFitsProvider(provider, sp);
+			return sp;
+		}
+
+		/// <summary>
+		/// Makes <paramref name="sp"/> the storage: to another kind of storage only while there are no
+		/// projects, within the same kind only to a root that holds all projects.
+		/// </summary>
+		public void ChangeStorage(StorageParams sp)
+		{
+			if (sp.StorageType == null)
+				throw new ArgumentException(Errors.MisformattedStoragePath);
+			CheckStorageFitsProvider(GetCurrentAuthProviderType(), sp);
+
+			UnifiedPath newRoot = sp.UnifiedStoragePath;
+			if (!string.IsNullOrEmpty(newRoot.AbsolutePath) && !RepositoryFactory.GetPathHelper(sp.StorageType).IsPathValid(newRoot))
+				throw new ArgumentException(Errors.StoragePathDoesNotMatchParams);
+
+			if (GetStorageParameters().StorageType != sp.StorageType)
+			{
+				if (_entityService.DoProjectsExist())
+					throw new InvalidOperationException(Errors.AllProjectsMustBeDeleted);
+			}
+			else if (!_entityService.CheckIfProjectsUnderRoot(newRoot.ToInternalPath()))
+			{
+				throw new InvalidOperationException(Errors.ProjectsAreNotUnderStoragePath);
+			}
+
+			ConfigsRegistry.GetConfig<EntityService>().WriteSection(new StorageConfig { StorageParams = sp.ToString() });
+		}
+
+		private static void CheckStorageFitsProvider(AuthenticationProviderType provider, StorageParams sp)
+		{
+			bool ecmStorage = sp.StorageType == StorageTypes.Ecm;
+			if (provider == AuthenticationProviderType.ECM && !ecmStorage)
+				throw new InvalidOperationException(Errors.ECMProviderSupportsOnlyECMStorage);
+			if (provider != AuthenticationProviderType.ECM && ecmStorage)
+				throw new InvalidOperationException(Errors.AuthProviderDoesNotSupportECMStorage);
+		}
+
+		#endregion
+
+		#region Authentication
+
+		public AuthenticationProviderType GetCurrentAuthProviderType()
+		{
+			return SecurityService.CurrentProviderType;
+		}
+
+		/// <summary>The caller must be allowed to manage the security of the site.</summary>
+		public void CheckPermissions()
+		{
+			var site = _entityService.ReadSite();
+			if (!_entityService.DoesUserHavePermissions(site.Reference, ManagePermission))
+				throw new AuthorizationException(String.Format(Errors.YouNeedPermission, ManagePermission));
+		}
+
+		/// <summary>Everybody is going to act as the caller.</summary>
+		public void ActivateNoSecurityProvider()
+		{
+			string userName = _securityService.GetMappedUserByRef(_ticket.User).Name;
+			SecurityService.ActivateProvider(AuthenticationProviderType.NoSecurity, userName, null, null);
+		}
+
+		public void ActivateDbProvider(InternalAuthParams authParams)
+		{
+			SecurityService.ActivateProvider(AuthenticationProviderType.Internal, authParams.UserName, null, authParams.Password);
+			if (string.IsNullOrEmpty(authParams.FullName))
+				return;
+
+			using (var security = new SecurityService(_ticket))
+			{
+				User admin = security.GetUserByName(authParams.UserName);
+				admin.FullName = authParams.FullName;
+				security.UpdateUser(admin);
+			}
+		}
+
+		public void ActivateEcmProvider(EcmParams authParams, string adminName, string adminDomain)
+		{
+			new DBConfigSource().WriteSection(new EcmMembershipManager.EcmMembershipConfiguration
+			{
+				EcmServerUrl = authParams.EcmServerUrl,
+				Account = authParams.Account
+			});
+			SecurityService.ActivateProvider(AuthenticationProviderType.ECM, adminName, adminDomain, null);
+		}
+
+		public void ActivateWinDomainProvider(WindowsDomainParams authParams, string adminName, string adminDomain)
+		{
+			new DBConfigSource().WriteSection(new WindowsMembershipManager.WinMembershipManagerConfig
+			{
+				Domain = authParams.Domain,
+				UserName = authParams.UserName,
+				ObsfuscatedPassword = PasswordObfuscator.Obfuscate(authParams.Password)
+			});
+			SecurityService.ActivateProvider(AuthenticationProviderType.WindowsDomain, adminName, adminDomain, null);
+		}
+
+		public void ActivateWinLocalProvider(string adminName)
+		{
+			SecurityService.ActivateProvider(AuthenticationProviderType.WindowsLocal, adminName, null, null);
+		}
+
+		/// <summary>
+		/// The configuration of a new server: no sign-in, everybody acts as <paramref name="defaultUserName"/>,
+		/// who may do everything.
+		/// </summary>
+		public static void SetupInitialEmptySecurityConfiguration(string defaultUserName)
+		{
+			SecurityService.SetupInitialEmptySecurityConfiguration(defaultUserName);
+		}
+
+		#endregion
+
+		public void Dispose()
+		{
+			if (_securityService != null)
+			{
+				_securityService.Dispose();
+				_securityService = null;
+			}
+		}
+	}
+}

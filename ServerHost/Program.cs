@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.ServiceModel;
+using System.Threading;
+using Agilent.CyvaVik.ActivityLog.Service;
+using Agilent.CyvaVik.Administration.Service;
+using Agilent.CyvaVik.Communication;
+using Agilent.CyvaVik.Configuration;
+using Agilent.CyvaVik.EntityServices.Service;
+using Agilent.CyvaVik.Notification.Service;
+using Agilent.CyvaVik.Security.Service;
+
+namespace Agilent.CyvaVik.ServerHost
+{
+    /// <summary>
+    /// The server program: hosts the services under one base URI, each at the name its client uses,
+    /// until it is stopped.
+    /// </summary>
+    public class ServerProgram : IDisposable
+    {
+        private readonly List<ServiceHost> _hosts = new List<ServiceHost>();
+
+        public Uri BaseUri { get; private set; }
+
+        /// <summary>Opens every service under <paramref name="baseUri"/>, keeping its data in <paramref name="dataFolder"/>.</summary>
+        public ServerProgram(Uri baseUri, string dataFolder, string adminName, string adminPassword)
+        {
+            BaseUri = baseUri;
+            if (!string.IsNullOrEmpty(dataFolder))
+                DataFolder.Path = dataFolder;
+            SecurityService.InitialAdministratorName = adminName;
+            SecurityService.InitialAdministratorPassword = adminPassword;
+            SecurityService.Initialize();
+
+            Open(typeof(EntityService), typeof(Agilent.CyvaVik.EntityServices.IEntityService), "Entity", true);
+            Open(typeof(EntityAwareSecurityService), typeof(Agilent.CyvaVik.Security.ISecurityService), "Security", true);
+            Open(typeof(AdministrationService), typeof(Agilent.CyvaVik.Administration.IAdministrationService), "Administration", true);
+            Open(typeof(ActivityLogService), typeof(Agilent.CyvaVik.ActivityLog.IActivityLogService), "ActivityLog", false);
+            Open(typeof(NotificationService), typeof(Agilent.CyvaVik.Notification.INotificationService), "Notification", false);
+        }
+
+        private void Open(Type service, Type contract, string name, bool ownsStaticData)
+        {
+            var host = new ServiceHost(service);
+            host.AddServiceEndpoint(contract, ServiceBinding.Create(), new Uri(BaseUri, name));
+            AuthorizationBehaviorAttribute.ApplyTo(host);
+            if (ownsStaticData)
+                ServiceStaticData.GrantOwnershipTo(host);
+            host.Open();
+            _hosts.Add(host);
+        }
+
+        public void Dispose()
+        {
+            foreach (var host in _hosts)
+                host.Close();
+            _hosts.Clear();
+        }
+
+        /// <summary>
+        /// Settings come from the config file's appSettings; a command-line argument key=value
+        /// (BaseUri, DataFolder, InitialAdministratorName, InitialAdministratorPassword) overrides one.
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            var settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string key in ConfigurationManager.AppSettings)
+                settings[key] = ConfigurationManager.AppSettings[key];
+            foreach (var arg in args)
+            {
+                var i = arg.IndexOf('=');
+                if (i > 0)
+                    settings[arg.Substring(0, i).TrimStart('-', '/')] = arg.Substring(i + 1);
+            }
+
+            string Get(string key) => settings.TryGetValue(key, out var value) && value.Length > 0 ? value : null;
+
+            using (var server = new ServerProgram(new Uri(Get("BaseUri") ?? "http://127.0.0.1:8090/CyvaVik/"),
+                Get("DataFolder"), Get("InitialAdministratorName"), Get("InitialAdministratorPassword")))
+            {
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+                Console.WriteLine("Serving at {0} with data in {1}. Ctrl+C stops.", server.BaseUri, DataFolder.Path);
+                stop.WaitOne();
+            }
+        }
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using Agilent.CyvaVik.Configuration;
+using Agilent.CyvaVik.DataObjects.Data;
+using Agilent.CyvaVik.DataObjects.Service;
+using Agilent.CyvaVik.Security;
+using Agilent.CyvaVik.Security.Data;
+using Agilent.CyvaVik.Security.Service;
+using Xunit;
+
+namespace Agilent.CyvaVik.Tests
+{
+    /// <summary>
+    /// The security service on a fresh data folder whose first start made "admin" the administrator
+    /// of the internal provider.
+    /// </summary>
+    [Collection("DataFolder")]
+    public class SecurityServiceTests : IDisposable
+    {
+        private readonly string _folder;
+        private readonly UserTicket _adminTicket;
+        private readonly SecurityService _admin;
+
+        public SecurityServiceTests()
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "SecurityServiceTests", Guid.NewGuid().ToString("N"));
+            DataFolder.Path = _folder;
+            SecurityService.InitialAdministratorName = "admin";
+            SecurityService.InitialAdministratorPassword = "first-secret";
+            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "first-secret");
+            _admin = new SecurityService(_adminTicket);
+        }
+
+        public void Dispose()
+        {
+            SecurityService.InitialAdministratorName = null;
+            SecurityService.InitialAdministratorPassword = null;
+            Directory.Delete(_folder, true);
+        }
+
+        private static DataObjectRef FindByType(string typeId)
+        {
+            var service = new DataObjectService(UserRef.Empty);
+            var type = service.GetAllDataObjectTypes().Single(t => t.AlternateId == typeId);
+            return service.SearchDataObjectsByType(type.Reference).Single();
+        }
+
+        private static DataObjectRef Create(string typeId, DataObjectRef parent, string name)
+        {
+            var service = new DataObjectService(UserRef.Empty);
+            var type = service.GetAllDataObjectTypes().Single(t => t.AlternateId == typeId);
+            return service.CreateDataObject(new DataObject { TypeRef = type.Reference, ParentRef = parent, Name = name });
+        }
+
+        private PermissionRef Permission(string key)
+        {
+            return _admin.GetPermissionByAlternateId(key).Reference;
+        }
+
+        private User CreateMappedUser(string name, string password)
+        {
+            var created = _admin.CreateUser(new User { Name = name, FullName = name }, password);
+            _admin.MapUser(created.NativeReference);
+            return _admin.GetMappedUserByName(name, null);
+        }
+
+        private void SetPolicy(int minimumLength, int maximumFailedAttempts)
+        {
+            _admin.SetUserSecurityPolicy(new UserSecurityPolicy
+            {
+                MinimumPasswordLength = minimumLength,
+                MaximumFailedLoginAttempts = maximumFailedAttempts,
+                UserAutoLockTimeMinutes = 5
+            });
+        }
+
+        [Fact]
+        public void FirstStartMakesTheAdministratorOfEverythingAndSurvivesARestart()
+        {
+            var site = FindByType("Type_System");
+            var everything = _admin.GetRoleEverythingRef();
+
+            Assert.True(SecurityService.IsTicketValid(_adminTicket));
+            Assert.Equal(UserManagementStyle.CrudSupported, _admin.GetCurrentProviderInfo().UserManagementStyle);
+            Assert.True(_admin.DoesUserHavePermissions(site, _adminTicket.User, new[] { Permission("Security_Manage"), Permission("Sign_Data_Files") }));
+            Assert.Equal(_admin.GetAllPermissions().Length, _admin.GetPermissionsOfRole(everything).Length);
+            Assert.Throws<InvalidSecurityOperationException>(() => _admin.AddPermissionToRole(everything, Permission("Project_View")));
+
+            var added = _admin.CreatePermission(new Permission { AlternateId = "Extra_Run", Name = "Run" });
+            Assert.Contains(added.Reference, _admin.GetPermissionsOfRole(everything).Select(p => p.Reference));
+
+            DataFolder.Path = Path.Combine(_folder, "other");
+            Assert.DoesNotContain(new SecurityService(null).GetAllPermissions(), p => p.AlternateId == "Extra_Run");
+            DataFolder.Path = _folder;
+            var restarted = new SecurityService(null);
+            Assert.True(SecurityService.IsTicketValid(_adminTicket));
+            Assert.Equal("Run", restarted.GetPermissionByAlternateId("Extra_Run").Name);
+            Assert.NotNull(restarted.ObtainUserTicket("admin", null, "first-secret"));
+        }
+
+        [Fact]
+        public void PasswordPolicyRulesLengthAndNewness()
+        {
+            SetPolicy(8, 3);
+            Assert.Throws<PasswordIsTooShortException>(() => _admin.CreateUser(new User { Name = "bob" }, "short"));
+            var bob = CreateMappedUser("bob", "long-enough");
+            var asBob = new SecurityService(_admin.ObtainUserTicket("bob", null, "long-enough"));
+
+            Assert.Throws<AuthenticationException>(() => asBob.ChangePassword(bob.NativeReference, "wrong-old-one", "another-one"));
+            Assert.Throws<PasswordIsTooShortException>(() => asBob.ChangePassword(bob.NativeReference, "long-enough", "tiny"));
+            Assert.Throws<PasswordMustBeNewException>(() => asBob.ChangePassword(bob.NativeReference, "long-enough", "long-enough"));
+
+            asBob.ChangePassword(bob.NativeReference, "long-enough", "brand-new-one");
+            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "long-enough"));
+            Assert.Equal(bob.Reference, _admin.ObtainUserTicket("bob", null, "brand-new-one").User);
+        }
+
+        [Fact]
+        public void FailedAttemptsLockTheUserUntilAnAdministratorResetsThePassword()
+        {
+            SetPolicy(0, 2);
+            var bob = CreateMappedUser("bob", "bobs-secret");
+
+            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "guess-1"));
+            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "guess-2"));
+            Assert.Throws<UserIsTemporarilyBlockedException>(() => _admin.ObtainUserTicket("bob", null, "bobs-secret"));
+            Assert.Equal(UserValidationResult.IsTemporarilyBlocked, _admin.ValidateUser("bob", null, "bobs-secret"));
+            Assert.True(_admin.GetMappedUserByRef(bob.Reference).TemporaryLocked);
+
+            _admin.SetPassword(bob.NativeReference, "reset-secret");
+            Assert.Equal(bob.Reference, _admin.ObtainUserTicket("bob", null, "reset-secret").User);
+        }
+
+        [Fact]
+        public void DisabledUserIsRefusedAndAnAdministratorCannotLockHimselfOut()
+        {
+            var bob = CreateMappedUser("bob", "bobs-secret");
+            var bobsTicket = _admin.ObtainUserTicket("bob", null, "bobs-secret");
+
+            _admin.SetUserIsEnabled(bob.Reference, false);
+            Assert.False(SecurityService.IsTicketValid(bobsTicket));
+            Assert.Throws<UserIsDisabledException>(() => _admin.ObtainUserTicket("bob", null, "bobs-secret"));
+            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "wrong"));
+
+            _admin.SetUserIsEnabled(bob.Reference, true);
+            Assert.NotNull(_admin.ObtainUserTicket("bob", null, "bobs-secret"));
+
+            Assert.Throws<InvalidSecurityOperationException>(() => _admin.SetUserIsEnabled(_adminTicket.User, false));
+            Assert.Throws<InvalidSecurityOperationException>(() => _admin.UnmapUser(_adminTicket.User));
+            Assert.True(SecurityService.IsTicketValid(_adminTicket));
+        }
+
+        [Fact]
+        public void InheritanceBrokenAndRestoredDecidesEffectivePermissions()
+        {
+            var site = FindByType("Type_System");
+            var group = Create("Type_ProjectGroup", FindByType("Type_RootProjectGroup"), "Chemistry");
+            var project = Create("Type_Project", group, "Batch 7");
+            var bob = CreateMappedUser("bob", "bobs-secret");
+            var everyone = _admin.GetPrincipalEveryone();
+            var view = Permission("Project_View");
+            var viewer = _admin.CreateRole(new Role { Name = "Viewer", Type = 3 });
+            _admin.AddPermissionToRole(viewer.Reference, view);
+            _admin.GrantPrincipalAccess(site, everyone, viewer.Reference);
+
+            Assert.True(_admin.IsPermissionsInherited(project));
+            Assert.Equal(site, _admin.GetSecuritySuperior(project));
+            Assert.True(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
+            Assert.False(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { Permission("Project_Edit") }));
+
+            _admin.BreakPermissionInheritance(group);
+            _admin.RemovePrincipalAccess(group, everyone, viewer.Reference);
+            Assert.False(_admin.IsPermissionsInherited(group));
+            Assert.Equal(group, _admin.GetSecuritySuperior(project));
+            Assert.False(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
+            Assert.True(_admin.DoesUserHavePermissions(site, bob.Reference, new[] { view }));
+            Assert.True(_admin.DoesUserHavePermissions(project, _adminTicket.User, new[] { view }));
+            var breaker = _admin.GetEffPermissionsOfDirectSecurityBreakers(everyone, site).Single();
+            Assert.Equal(group, breaker.DataObject);
+            Assert.Empty(breaker.EffectivePermissions);
+            Assert.Equal(group, _admin.GetEffPermissionsOfParent(everyone, project).DataObject);
+            Assert.Null(_admin.GetEffPermissionsOfParent(everyone, group));
+
+            _admin.InheritPermissionsFromParent(group);
+            Assert.True(_admin.IsPermissionsInherited(group));
+            Assert.True(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
+            Assert.Empty(_admin.GetEffPermissionsOfDirectSecurityBreakers(everyone, site));
+        }
+
+        [Fact]
+        public void PermissionsComeThroughInternalGroups()
+        {
+            var site = FindByType("Type_System");
+            var bob = CreateMappedUser("bob", "bobs-secret");
+            var lab = _admin.CreateInternalGroup(new InternalGroup { Name = "Lab" });
+            var labGroup = _admin.GetInternalGroupByRef(lab);
+            var manage = Permission("Components_Manage");
+            var manager = _admin.CreateRole(new Role { Name = "Manager", Type = 1 });
+            _admin.AddPermissionToRole(manager.Reference, manage);
+            _admin.GrantPrincipalAccess(site, labGroup.PrincipalReference, manager.Reference);
+
+            Assert.False(_admin.DoesUserHavePermissions(site, bob.Reference, new[] { manage }));
+            _admin.AddUserToInternalGroup(lab, bob.Reference);
+            Assert.Contains(labGroup.PrincipalReference, _admin.GetUserPrincipals(bob.Reference));
+            Assert.True(_admin.DoesUserHavePermissions(site, bob.Reference, new[] { manage }));
+            Assert.Equal(new[] { labGroup.PrincipalReference },
+                _admin.FilterPrincipalsByPermissions(site, _admin.GetUserPrincipals(bob.Reference), new[] { manage }));
+
+            _admin.DeleteRole(manager.Reference);
+            Assert.False(_admin.DoesUserHavePermissions(site, bob.Reference, new[] { manage }));
+        }
+
+        [Fact]
+        public void WithoutSecurityEverybodyActsAsTheDefaultUser()
+        {
+            CreateMappedUser("bob", "bobs-secret");
+            SecurityService.SetupInitialEmptySecurityConfiguration("operator");
+
+            var service = new SecurityService(null);
+            Assert.Equal(UserManagementStyle.None, service.GetCurrentProviderInfo().UserManagementStyle);
+            Assert.Throws<AuthenticationException>(() => service.ObtainUserTicket("admin", null, "first-secret"));
+            Assert.False(SecurityService.IsTicketValid(_adminTicket));
+            var ticket = service.ObtainDefaultUserTicket();
+            Assert.Equal("operator", ticket.UserDomainAndName);
+            Assert.True(service.DoesUserHavePermissions(FindByType("Type_RootLocation"), ticket.User, new[] { Permission("Instrument_Edit") }));
+            Assert.Equal(new[] { "operator" }, service.GetAllMappedUsers(false).Select(u => u.Name));
+        }
+    }
+}
