@@ -2,7 +2,7 @@
  * Reports an error to the user: the exception is logged, a lost server connection goes to the
  * handler that the bootstrapper set (OnConnectionFailure), anything else is shown as an error
  * dialog with the message, the exception's message as details and the exception itself as
- * additional details.
+ * additional details. An error without an exception is shown with the details given.
  */
 using System;
 using Agilent.CyvaVik.SharedServices;
@@ -28,6 +28,13 @@ namespace Agilent.CyvaVik.UI
             }
             var text = message != null && message.Contains("{0}") ? string.Format(message, exception.Message) : message;
             ServiceFactory.StandardDialogs.ShowDialog(MessageBoxType.Error, text, MessageBoxMode.Ok, exception.Message, exception.ToString());
+        }
+
+        /// <summary>Reports an error that no exception carries.</summary>
+        public static void Handle(string message, string details)
+        {
+            Logger.Error(message + " " + details);
+            ServiceFactory.StandardDialogs.ShowDialog(MessageBoxType.Error, message, MessageBoxMode.Ok, details, null);
         }
     }
 }

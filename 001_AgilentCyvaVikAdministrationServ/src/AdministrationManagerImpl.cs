@@ -29,7 +29,11 @@ namespace Agilent.CyvaVik.Administration.Service
 		{
 			_ticket = ticket;
 			_entityService = entityService;
-			_securityService = new SecurityService(ticket);
+		}
+
+		private SecurityService CallerSecurity
+		{
+			get { return _securityService ?? (_securityService = new SecurityService(_ticket)); }
 		}
 
 		#region Storage
@@ -71,7 +75,8 @@ namespace Agilent.CyvaVik.Administration.Service
 
 		/// <summary>
 		/// Makes <paramref name="sp"/> the storage: to another kind of storage only while there are no
-		/// projects, within the same kind only to a root that holds all projects.
+		/// projects, within the same kind only to a root that holds all projects where projects must lie
+		/// under the root (not on local or network folders, as for the entity service's projects).
 		/// </summary>
 		public void ChangeStorage(StorageParams sp)
 		{
@@ -88,7 +93,8 @@ namespace Agilent.CyvaVik.Administration.Service
 				if (_entityService.DoProjectsExist())
 					throw new InvalidOperationException(Errors.AllProjectsMustBeDeleted);
 			}
-			else if (!_entityService.CheckIfProjectsUnderRoot(newRoot.ToInternalPath()))
+			else if (sp.StorageType != StorageTypes.LocalFile && sp.StorageType != StorageTypes.NetworkShare
+				&& !_entityService.CheckIfProjectsUnderRoot(newRoot.ToInternalPath()))
 			{
 				throw new InvalidOperationException(Errors.ProjectsAreNotUnderStoragePath);
 			}
@@ -125,7 +131,7 @@ namespace Agilent.CyvaVik.Administration.Service
 		/// <summary>Everybody is going to act as the caller.</summary>
 		public void ActivateNoSecurityProvider()
 		{
-			string userName = _securityService.GetMappedUserByRef(_ticket.User).Name;
+			string userName = CallerSecurity.GetMappedUserByRef(_ticket.User).Name;
 			SecurityService.ActivateProvider(AuthenticationProviderType.NoSecurity, userName, null, null);
 		}
 
@@ -135,12 +141,9 @@ namespace Agilent.CyvaVik.Administration.Service
 			if (string.IsNullOrEmpty(authParams.FullName))
 				return;
 
-			using (var security = new SecurityService(_ticket))
-			{
-				User admin = security.GetUserByName(authParams.UserName);
-				admin.FullName = authParams.FullName;
-				security.UpdateUser(admin);
-			}
+			User admin = CallerSecurity.GetUserByName(authParams.UserName);
+			admin.FullName = authParams.FullName;
+			CallerSecurity.UpdateUser(admin);
 		}
 
 		public void ActivateEcmProvider(EcmParams authParams, string adminName, string adminDomain)

@@ -57,7 +57,7 @@ namespace Agilent.CyvaVik.Security.EcmMembershipManager
 
 		public AuthenticationProviderType Type
 		{
-			get { return AuthenticationProviderType.Ecm; }
+			get { return AuthenticationProviderType.ECM; }
 		}
 
 		public string ExecutionContextHash

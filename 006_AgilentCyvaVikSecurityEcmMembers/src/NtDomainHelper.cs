@@ -59,7 +59,7 @@ namespace Agilent.CyvaVik.Security.EcmMembershipManager
 
 		public override AuthenticationProviderType Type
 		{
-			get { return AuthenticationProviderType.Ecm; }
+			get { return AuthenticationProviderType.ECM; }
 		}
 
 		protected override PrincipalContext GetContext(string domain)

@@ -1,8 +1,8 @@
 /*
  * Observable collections for view models: ObservableCollectionExt changes many items with one
  * notification and sorts in place; ItemsWatchCollection knows whether items were added or removed
- * since its watching was reset; PropertyWatchCollection reports the items whose watched property
- * now differs from the value it had when the collection was made (AffectedObjects);
+ * since its watching was reset; PropertyWatchCollection reports the items of which a watched
+ * property now differs from the value it had when the item was added (AffectedObjects);
  * ItemCollectionContainer pairs an item with a collection (e.g. a user with the roles given to it).
  */
 using System;
@@ -94,21 +94,21 @@ namespace Agilent.CyvaVik.UI.Infrastructure
 
     public class PropertyWatchCollection<T> : ObservableCollection<T>
     {
-        readonly string _propertyName;
-        readonly Dictionary<T, object> _originalValues = new Dictionary<T, object>();
+        readonly string[] _propertyNames;
+        readonly Dictionary<T, object[]> _originalValues = new Dictionary<T, object[]>();
 
-        public PropertyWatchCollection(IEnumerable<T> items, string propertyName)
+        public PropertyWatchCollection(IEnumerable<T> items, params string[] propertyNames)
             : base(items)
         {
-            _propertyName = propertyName;
+            _propertyNames = propertyNames;
             foreach (var item in Items)
                 Watch(item);
         }
 
-        /// <summary>The items whose watched property differs from its first value.</summary>
+        /// <summary>The items of which a watched property differs from its first value.</summary>
         public IEnumerable<T> AffectedObjects
         {
-            get { return Items.Where(item => !Equals(_originalValues[item], Value(item))).ToList(); }
+            get { return Items.Where(item => !_originalValues[item].SequenceEqual(Values(item))).ToList(); }
         }
 
         protected override void InsertItem(int index, T item)
@@ -120,12 +120,12 @@ namespace Agilent.CyvaVik.UI.Infrastructure
         void Watch(T item)
         {
             if (!_originalValues.ContainsKey(item))
-                _originalValues[item] = Value(item);
+                _originalValues[item] = Values(item);
         }
 
-        object Value(T item)
+        object[] Values(T item)
         {
-            return item.GetType().GetProperty(_propertyName).GetValue(item, null);
+            return _propertyNames.Select(name => item.GetType().GetProperty(name).GetValue(item, null)).ToArray();
         }
     }
 

@@ -10,7 +10,6 @@
 using System;
 using Agilent.CyvaVik.Framework;
 using Agilent.CyvaVik.SharedServices;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.UI.Infrastructure;
 using Agilent.CyvaVik.UI.Infrastructure.Events;
 using Agilent.CyvaVik.UI.Infrastructure.Services;

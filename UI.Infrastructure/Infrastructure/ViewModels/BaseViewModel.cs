@@ -1,7 +1,7 @@
 /*
  * View model bases. BaseViewModel notifies property changes (SetValue stores a value and notifies
  * the names given, or the property of the lambda given). RegionViewModel is a view part the shell
- * shows in its main region, with a title. DialogContentViewModel is the content of a modal dialog
+ * shows in its main region, with a title and a switch that lets its view show validation errors. DialogContentViewModel is the content of a modal dialog
  * (IUserDialogService.ShowModalWindow): Close ends the dialog with a result and raises Closed.
  */
 using System;
@@ -27,6 +27,11 @@ namespace Agilent.CyvaVik.UI.Infrastructure.ViewModels
             _helper.NotifyPropertyChanged(this, propertyName);
         }
 
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
+        }
+
         protected bool SetValue<T>(ref T field, T value, params string[] propertyNames)
         {
             return _helper.SetValue(this, ref field, value, propertyNames);
@@ -41,11 +46,19 @@ namespace Agilent.CyvaVik.UI.Infrastructure.ViewModels
     public abstract class RegionViewModel : BaseViewModel, IViewPart
     {
         string _title;
+        bool _visualizeErrors;
 
         public string Title
         {
             get { return _title; }
             set { SetValue(ref _title, value, "Title"); }
+        }
+
+        /// <summary>Set once the view should show its validation errors (after the user first tried to go on).</summary>
+        public bool VisualizeErrors
+        {
+            get { return _visualizeErrors; }
+            set { SetValue(ref _visualizeErrors, value, "VisualizeErrors"); }
         }
 
         public abstract void Dispose();

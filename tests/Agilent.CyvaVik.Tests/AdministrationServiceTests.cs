@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using Agilent.CyvaVik.ActivityLog.Data;
+using Agilent.CyvaVik.ActivityLog.Service;
+using Agilent.CyvaVik.Administration.Data;
+using Agilent.CyvaVik.Administration.Service;
+using Agilent.CyvaVik.Configuration;
+using Agilent.CyvaVik.EntityServices;
+using Agilent.CyvaVik.EntityServices.Projects;
+using Agilent.CyvaVik.EntityServices.Service;
+using Agilent.CyvaVik.Security;
+using Agilent.CyvaVik.Security.Data;
+using Agilent.CyvaVik.Security.Service;
+using Xunit;
+
+namespace Agilent.CyvaVik.Tests
+{
+    /// <summary>
+    /// Storage and provider changes of the administration service on a fresh data folder whose first
+    /// start made "admin" the administrator of the internal provider.
+    /// </summary>
+    [Collection("DataFolder")]
+    public class AdministrationServiceTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "cyvavik-admin-" + Guid.NewGuid().ToString("N"));
+        private readonly UserTicket _adminTicket;
+
+        public AdministrationServiceTests()
+        {
+            DataFolder.Path = _folder;
+            ServiceStaticData.ReleaseInstance();
+            SecurityService.InitialAdministratorName = "admin";
+            SecurityService.InitialAdministratorPassword = "admin-secret";
+            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "admin-secret");
+            TrustedConnection.CurrentTicket = _adminTicket;
+        }
+
+        public void Dispose()
+        {
+            TrustedConnection.CurrentTicket = null;
+            SecurityService.InitialAdministratorName = null;
+            SecurityService.InitialAdministratorPassword = null;
+            ServiceStaticData.ReleaseInstance();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheLicenceServerAddressIsKeptAndItsChangeLogged()
+        {
+            var admin = new AdministrationService();
+            admin.SetLicenseServer("27000@licences");
+
+            Assert.Equal("27000@licences", admin.GetLicenseServer());
+            var entry = new ActivityLogService().Search(new SearchInfo { Subsystem = Subsystem.Administration }, new PageInfo { PageNumber = 1, PageSize = 5 }).Single();
+            Assert.Equal(new[] { "admin (admin)", "The licence server was changed to '27000@licences'." }, new[] { entry.UserLogin, entry.Description });
+        }
+
+        [Fact]
+        public void StorageChangesKeepTheProjectsAndTheEcmStorageGoesWithTheEcmProviderOnly()
+        {
+            var admin = new AdministrationService();
+            admin.ChangeStorage(@"StorageType=LocalFile;StoragePath=C:\data");
+            var entities = new EntityService();
+            entities.CreateProject(new Project
+            {
+                Name = "P1", ParentRef = entities.GetRootProjectGroupRef(),
+                ProjectPath = new UnifiedPath { StorageType = new StorageType("LocalFile"), AbsolutePath = @"D:\elsewhere\p1" }
+            });
+
+            admin.ChangeStorage(@"StorageType=LocalFile;StoragePath=C:\other");
+            Assert.Equal(@"C:\other", admin.GetStoragePath().AbsolutePath);
+            Assert.Contains("projects must be deleted", Assert.Throws<InvalidOperationException>(
+                () => admin.ChangeStorage(@"StorageType=UNC;StoragePath=\\server\share")).Message);
+            Assert.Contains("does not support ECM", Assert.Throws<InvalidOperationException>(
+                () => admin.ChangeStorage("StorageType=ECM;StoragePath=")).Message);
+            Assert.Contains("supports only ECM", Assert.Throws<InvalidOperationException>(
+                () => admin.ActivateEcmProvider(new EcmParams { EcmServerUrl = "ecm", Account = "lab" }, "analyst", null, true, null)).Message);
+            Assert.Equal(AuthenticationProviderType.Internal, admin.GetCurrentAuthProviderType());
+
+            var security = new SecurityService(_adminTicket);
+            security.MapUser(security.CreateUser(new User { Name = "bob" }, "bob-secret").NativeReference);
+            TrustedConnection.CurrentTicket = security.ObtainUserTicket("bob", null, "bob-secret");
+            Assert.Throws<AuthorizationException>(() => new AdministrationService().ActivateNoSecurityProvider(true, null));
+
+            TrustedConnection.CurrentTicket = _adminTicket;
+            new AdministrationService().ActivateNoSecurityProvider(true, null);
+            Assert.Equal(AuthenticationProviderType.NoSecurity, admin.GetCurrentAuthProviderType());
+            Assert.Equal("admin", new SecurityService(null).ObtainDefaultUserTicket().UserDomainAndName);
+        }
+    }
+}
