@@ -31,7 +31,7 @@ namespace Agilent.CyvaVik.UI
         }
 
         /// <summary>Reports an error that no exception carries.</summary>
-        public static void Handle(string message, string details)
+        public static void Handle(string message, string details = null)
         {
             Logger.Error(message + " " + details);
             ServiceFactory.StandardDialogs.ShowDialog(MessageBoxType.Error, message, MessageBoxMode.Ok, details, null);

@@ -153,7 +153,8 @@ namespace Agilent.CyvaVik.Administration.Service
 				EcmServerUrl = authParams.EcmServerUrl,
 				Account = authParams.Account
 			});
-			SecurityService.ActivateProvider(AuthenticationProviderType.ECM, adminName, adminDomain, null);
+			SecurityService.ActivateProvider(AuthenticationProviderType.ECM, adminName, adminDomain, null,
+				new EcmMembershipManager.MembershipManager(authParams.EcmServerUrl, authParams.UserName, authParams.Password, authParams.Account, authParams.Domain));
 		}
 
 		public void ActivateWinDomainProvider(WindowsDomainParams authParams, string adminName, string adminDomain)

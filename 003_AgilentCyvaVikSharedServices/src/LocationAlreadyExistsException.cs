@@ -6,6 +6,7 @@ using System;
 
 namespace Agilent.CyvaVik.SharedServices
 {
+    [Serializable]
     public class LocationAlreadyExistsException : SharedServicesException
     {
         public LocationAlreadyExistsException()

@@ -5,6 +5,7 @@
 using System;
 namespace Agilent.CyvaVik.SharedServices
 {
+    [Serializable]
     public class ProjectAlreadyExistsException : SharedServicesException
     {
         public ProjectAlreadyExistsException()

@@ -5,6 +5,7 @@
 using System;
 namespace Agilent.CyvaVik.SharedServices
 {
+    [Serializable]
     public class ProjectGroupAlreadyExistsException : SharedServicesException
     {
         public ProjectGroupAlreadyExistsException()

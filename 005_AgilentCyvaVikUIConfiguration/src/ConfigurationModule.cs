@@ -14,7 +14,7 @@ namespace Agilent.CyvaVik.UI.Configuration
 
 		public void Initialize()
 		{
-			Events.InitModuleEvent.PublishEvent(UIElements.UserModuleName);
+			Infrastructure.Events.InitModuleEvent.PublishEvent(UIElements.UserModuleName);
 			RegisterModuleTypes();
 			RegisterRibbons();
 			RegisterConfiguration();
@@ -23,6 +23,7 @@ namespace Agilent.CyvaVik.UI.Configuration
 		private void RegisterModuleTypes()
 		{
 			ServiceFactory.RegisterType<IServiceMode, Services.ServiceModeContainer>(true);
+			ServiceFactory.RegisterFactory(() => new SharedServices.Administration.UserSecuritySettingsManager(ConnectionPool.GetConnection()));
 
 			var resourceService = ServiceFactory.Get<IResourceService>();
 			resourceService.AddResource(new ResourceDescription(GetType().Assembly, "DataTemplates/DataTemplates.xaml"));

@@ -1,4 +1,3 @@
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.UI.Configuration.Properties;
 using Agilent.CyvaVik.UI.Common;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security;
@@ -10,24 +9,6 @@ namespace Agilent.CyvaVik.UI.Configuration
     /// </summary>
     public enum GroupTypeEnum
     {
-        /// <summary>
-        /// Internal Groups
-        /// </summary>
-        Internal,
-
-        /// <summary>
-        /// External Groups (Active Directory/ECM Groups)
-        /// </summary>
-        External
-    }
-}
-
-namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Groups
-{
-    /// <summary>
-    /// Specifies the group type.
-    /// </summary>
-    public enum GroupTypeEnum {
         /// <summary>
         /// Internal Groups
         /// </summary>

@@ -79,14 +79,14 @@ namespace Agilent.CyvaVik.Security.Service
         /// Makes <paramref name="type"/> the active provider (its own section, if any, written before).
         /// On a change of provider the users and groups of the old one are unmapped. The administrator
         /// (created with <paramref name="adminPassword"/> for the internal provider, else looked up) is
-        /// mapped, enabled and given the role Everything on the site and the roots.
+        /// mapped, enabled and given the role Everything on the site and the roots; <paramref name="lookup"/>, if given, looks it up.
         /// </summary>
-        public static void ActivateProvider(AuthenticationProviderType type, string adminName, string adminDomain, string adminPassword)
+        public static void ActivateProvider(AuthenticationProviderType type, string adminName, string adminDomain, string adminPassword, IMembershipManager lookup = null)
         {
             if (string.IsNullOrEmpty(adminName))
                 throw new ArgumentNullException("adminName");
             User admin;
-            var manager = CreateMembershipManager(type, null);
+            var manager = lookup ?? CreateMembershipManager(type, null);
             try
             {
                 if (type == AuthenticationProviderType.NoSecurity)

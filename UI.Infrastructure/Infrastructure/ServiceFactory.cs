@@ -4,6 +4,7 @@
  * The shortcuts (Layout, StandardDialogs, ...) resolve the registered service of that interface.
  * Shutdown disposes the container (and with it the services it holds) and starts a fresh one.
  */
+using System;
 using System.Collections.Generic;
 using Agilent.CyvaVik.UI.Infrastructure.Services;
 using Microsoft.Practices.Composite.Events;
@@ -95,6 +96,12 @@ namespace Agilent.CyvaVik.UI.Infrastructure
                 Container.RegisterType<TFrom, TTo>(new ContainerControlledLifetimeManager());
             else
                 Container.RegisterType<TFrom, TTo>();
+        }
+
+        /// <summary>Each Get of <typeparamref name="T"/> builds a new instance through <paramref name="factory"/>.</summary>
+        public static void RegisterFactory<T>(Func<T> factory)
+        {
+            Container.RegisterType<T>(new InjectionFactory(container => factory()));
         }
 
         public static void Shutdown()

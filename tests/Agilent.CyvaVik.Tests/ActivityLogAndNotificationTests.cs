@@ -124,7 +124,7 @@ namespace Agilent.CyvaVik.Tests
         }
 
         /// <summary>The least of SMTP that a client needs to hand over one mail; returns what it was told.</summary>
-        private static string ServeOneMail(TcpListener listener)
+        internal static string ServeOneMail(TcpListener listener)
         {
             var told = new StringBuilder();
             using (var client = listener.AcceptTcpClient())

@@ -6,6 +6,10 @@ using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Security.Service;
 using Agilent.CyvaVik.ServerHost;
 using Agilent.CyvaVik.SharedServices;
+using Xunit;
+
+// The data folder and the stand-ins' settings are process-wide: test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Agilent.CyvaVik.Tests
 {

@@ -78,6 +78,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
     /// <summary>
     /// Exception thrown due to Account temporarily blocked
     /// </summary>
+    [Serializable()]
     public class AccountIsTemporarilyBlockedException : UserAuthenticationException
     {
         /// <summary>

@@ -102,6 +102,11 @@ namespace Agilent.CyvaVik.UI.Infrastructure.Services
         bool ShowModalWindow(DialogContentViewModel viewModel);
     }
 
+    /// <summary>The service mode that the configuration module registers (ServiceModeContainer); it has no members yet.</summary>
+    public interface IServiceMode
+    {
+    }
+
     /// <summary>Runs work away from the UI thread while a progress window is shown.</summary>
     public interface ILongOperationService
     {

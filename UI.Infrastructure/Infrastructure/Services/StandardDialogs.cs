@@ -18,9 +18,11 @@ namespace Agilent.CyvaVik.UI.Infrastructure
 
     public static class StandardDialogServiceExtensions
     {
-        public static void ShowInformationDialog(this IStandardDialogService service, string message)
+        /// <summary>The message is formatted with <paramref name="args"/> when any are given.</summary>
+        public static void ShowInformationDialog(this IStandardDialogService service, string message, params object[] args)
         {
-            service.ShowDialog(MessageBoxType.Information, message, MessageBoxMode.Ok, null, null);
+            var text = args == null || args.Length == 0 ? message : string.Format(message, args);
+            service.ShowDialog(MessageBoxType.Information, text, MessageBoxMode.Ok, null, null);
         }
 
         public static void ShowDetailedInformationDialog(this IStandardDialogService service, string message, string details)

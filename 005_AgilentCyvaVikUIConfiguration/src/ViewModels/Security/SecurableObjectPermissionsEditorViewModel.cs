@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using Agilent.CyvaVik.SharedServices;
-using Agilent.CyvaVik.SharedServices.ContextResolver;
 using Agilent.CyvaVik.SharedServices.Security;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Groups;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles;
@@ -321,7 +320,7 @@ public class SecurableObjectPermissionsEditorViewModel : BaseViewModel
         try
         {
             var filteredRoles = _securableObjectProxy.IsRootLocation || _securableObjectProxy.IsRootProjectGroup
-                ? _securableObjectProxy.Subsystems.Except(new[] { Subsystem.System })
+                ? _securableObjectProxy.Subsystems.Except(new[] { Subsystem.None })
                 : _securableObjectProxy.Subsystems;
             
             // Load roles from database
@@ -481,11 +480,11 @@ public class SecurableObjectPermissionsEditorViewModel : BaseViewModel
 
         var validationResult = _securableObjectProxy.Validate();
 
-        if (validationResult == ValidationWarningType.ChildWithLessPermissions)
+        if (validationResult == ValidationWarningType.InaccessibleChild)
         {
             overrideValidation = ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.YesNoCancel, Messages.InaccessibleChild);
         }
-        else if (validationResult == ValidationWarningType.ParentWithMorePermission)
+        else if (validationResult == ValidationWarningType.InaccessibleParent)
         {
             overrideValidation = ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.YesNoCancel, Messages.InaccessibleParent);
         }

@@ -139,11 +139,11 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
             var subsystems = subsystem;
             switch (subsystems)
             {
-                case Subsystem.Administration:
+                case Subsystem.Administrative:
                     return WellKnownPermissions.Administration.ManageSecurity;
-                case Subsystem.Instruments:
+                case Subsystem.Instrument:
                     return WellKnownPermissions.Instrument.AccessControl;
-                case Subsystem.Projects:
+                case Subsystem.Project:
                     return WellKnownPermissions.Project.AccessControl;
             }
 

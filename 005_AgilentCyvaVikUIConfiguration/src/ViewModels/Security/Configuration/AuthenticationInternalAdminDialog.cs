@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Agilent.CyvaVik.SharedServices.Administration;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.UI.Infrastructure;
 using Agilent.CyvaVik.UI.Infrastructure.ViewModels;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Agilent.CyvaVik.SharedServices.Administration;
+using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Storage;
 using Agilent.CyvaVik.Storage.AgilentECM;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.SearchStrategies;
@@ -554,7 +555,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
 
         public static string GetName(AuthenticationActionType type)
         {
-            if (AuthenticationActionType.NoSecurity == type)
+            if (AuthenticationActionType.KeepCurrent == type)
                 return UIElements.KeepCurrent;
 
             var providerKey = EnumResolver.ResolveAuthenticationProvider(type);
@@ -585,7 +586,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
 
         public static string GetName(StorageActionType type)
         {
-            if (StorageActionType.NoStorage == type)
+            if (StorageActionType.KeepCurrent == type)
                 return UIElements.KeepCurrent;
 
             var storageKey = EnumResolver.ResolveStorageType(type);

@@ -6,7 +6,8 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
     using System.ComponentModel;
     using System.Linq;
 
-    using Agilent.CyvaVik.Domain;
+    using Agilent.CyvaVik.Administration.Data;
+    using Agilent.CyvaVik.Security.Data;
     using Agilent.CyvaVik.Exceptions;
     using Agilent.CyvaVik.SharedServices.Administration;
     using Agilent.CyvaVik.Storage;
@@ -361,7 +362,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
                     // verify ECM <-> Non-ECM flag is the same. Used for validation. Config manager will not allow such change anyway.
                     if (newStorageParams.StorageType != this.NewStorage.StorageType)
                     {
-                        throw new InvalidStorageTypeException();
+                        throw new WrongStorageTypeException();
                     }
 
                     config.ChangeStorage(newStorageParams);

@@ -1,6 +1,5 @@
 namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
 {
-    using Agilent.CyvaVik.Domain;
     using Agilent.CyvaVik.SharedServices.Administration;
     using Agilent.CyvaVik.Storage;
     using Agilent.CyvaVik.UI.Infrastructure;

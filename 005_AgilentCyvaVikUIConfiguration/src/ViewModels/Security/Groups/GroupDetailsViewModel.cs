@@ -260,14 +260,14 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Groups
                 ISecurableObject roleObject;
                 switch (roleItem.OriginalRole.Type)
                 {
-                    case Subsystem.ECM:
-                    case Subsystem.Records:
+                    case Subsystem.Administrative:
+                    case Subsystem.None:
                         roleObject = site;
                         break;
-                    case Subsystem.DataAcquisition:
+                    case Subsystem.Instrument:
                         roleObject = instruments;
                         break;
-                    case Subsystem.Classifications:
+                    case Subsystem.Project:
                         roleObject = projects;
                         break;
                     default:

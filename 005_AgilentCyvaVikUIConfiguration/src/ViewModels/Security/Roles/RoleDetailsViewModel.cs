@@ -178,7 +178,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
 
             switch (_roleType)
             {
-                case Subsystem.Data:
+                case Subsystem.Administrative:
                     Site site = conn.ReadRoot();
                     LoadAssignments(site.RoleAssignments);
                     break;
@@ -372,7 +372,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             Connection conn = ConnectionPool.GetConnection();
             switch (_roleType)
             {
-                case Subsystem.Data:
+                case Subsystem.Administrative:
                     Site site = conn.ReadRoot() ;
                     UpdateAssignment(site.RoleAssignments);
                     break;

@@ -1,6 +1,5 @@
 using Agilent.CyvaVik.SharedServices;
 using Agilent.CyvaVik.SharedServices.Administration;
-using Agilent.CyvaVik.SharedServices.Common;
 using Agilent.CyvaVik.UI.Common;
 using Agilent.CyvaVik.UI.Configuration.Properties;
 

@@ -21,7 +21,6 @@ using Agilent.CyvaVik.SharedServices.Security;
 using Agilent.CyvaVik.UI.Configuration.Events;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Groups;
 using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles;
-using Agilent.CyvaVik.UI.Configuration.ViewModels.Security.SecurityPolicy;
 using Agilent.CyvaVik.UI.Infrastructure;
 using Agilent.CyvaVik.UI.Infrastructure.Presentation;
 using Agilent.CyvaVik.UI.Infrastructure.Security;
@@ -368,7 +367,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Users
                 // Reached only after a successful create or update; any exception skips it.
                 Close(true);
             }
-            catch (PasswordIsTooShortException)
+            catch (SharedServices.PasswordIsTooShortException)
             {
                 ErrorHandler.Handle(ValidationMessages.PasswordTooShort);
             }
@@ -504,14 +503,14 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Users
                 ISecurableObject syst;
                 switch (vm.OriginalRole.Type)
                 {
-                    case Subsystem.Site:
-                    case Subsystem.FileSystem:
+                    case Subsystem.Administrative:
+                    case Subsystem.None:
                         syst = site;
                         break;
-                    case Subsystem.Instruments:
+                    case Subsystem.Instrument:
                         syst = instrumentSite;
                         break;
-                    case Subsystem.Projects:
+                    case Subsystem.Project:
                         syst = projectSite;
                         break;
                     default:
@@ -606,7 +605,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Users
                     return new string[0];
                 }
 
-                return new[] { "MinimumPasswordLength", "MaximumFailedLoginAttempts", "UserAutoLockTimeMinutes", "LockUITimeMinutes", "PasswordExpirationPeriodDays" };
+                return new[] { "Name", "Description", "Email", "FullName", "ContactInformation", "PasswordExpiration", "Password" };
             }
         }
 
