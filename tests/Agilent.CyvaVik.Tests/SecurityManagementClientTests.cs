@@ -72,18 +72,22 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
-        public void RolesAreMadeOfPermissionsOfTheirSubsystemAndEverythingIsReadOnly()
+        public void RolesAndPermissionsAreCreatedEditedAndDeletedAndEverythingIsReadOnly()
         {
             Role viewer = CreateRole("Viewer", Subsystem.Instrument, "Instrument_View");
             Assert.Throws<InvalidOperationException>(() => new Role { Name = "No view", Type = Subsystem.Instrument }.Create(_admin));
             Assert.Throws<InvalidOperationException>(() => viewer.Permissions.Add(_admin.Security.GetAllPermissions().Single(p => p.Key == "Project_View")));
 
-            viewer.Permissions.Add(_admin.Security.GetAllPermissions().Single(p => p.Key == "Instrument_Edit"));
-            viewer.Description = "sees and edits";
+            var run = new Permission("Instrument_Run") { Description = "starts runs", Type = Subsystem.Instrument };
+            run.Create(_admin);
+            viewer.Permissions.Add(run);
+            viewer.Description = "sees and runs";
             viewer.Update();
             Role read = _admin.Security.GetAllRoles().Single(r => r.Name == "Viewer");
-            Assert.Equal(new[] { "Instrument_Edit", "Instrument_View" }, read.Permissions.Select(p => p.Key).OrderBy(k => k));
-            Assert.Equal("sees and edits", read.Description);
+            Assert.Equal(new[] { "Instrument_Run", "Instrument_View" }, read.Permissions.Select(p => p.Key).OrderBy(k => k));
+            Assert.Equal("sees and runs", read.Description);
+            run.Delete();
+            Assert.Equal(new[] { "Instrument_View" }, _admin.Security.GetAllRoles().Single(r => r.Name == "Viewer").Permissions.Select(p => p.Key));
 
             Role everything = _admin.Security.Everything;
             Assert.True(everything.IsReadOnly);
@@ -144,6 +148,7 @@ namespace Agilent.CyvaVik.Tests
                 Assert.Throws<PasswordMustBeNewException>(() => me.ChangePassword("bobs-secret", "bobs-secret"));
                 Assert.Throws<UserAuthenticationException>(() => me.ChangePassword("wrong-old-one", "another-one"));
                 Assert.Throws<UserPermissionsException>(() => asBob.Security.GetMappedUserById(_admin.CurrentUser.UserId).ChangePassword("admin-secret", "another-one"));
+                Assert.Throws<UserPermissionsException>(() => new User { Name = "ann" }.Create(asBob, "anns-secret"));
                 me.ChangePassword("bobs-secret", "brand-new-one");
             }
             Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "bob", "bobs-secret"));

@@ -43,6 +43,11 @@ namespace Agilent.CyvaVik.Tests
                 return call(proxy.GetTransparentProxy());
         }
 
+        private void Administration(Connection connection, Action<IAdministrationService> call)
+        {
+            Administration(connection, s => { call(s); return 0; });
+        }
+
         private Location CreateLab()
         {
             var lab = new Location { Name = "Lab 1" };
@@ -74,10 +79,10 @@ namespace Agilent.CyvaVik.Tests
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var settings = new NotificationsSettings { SmtpServerHost = "127.0.0.1", SmtpServerPort = ((IPEndPoint)listener.LocalEndpoint).Port, FromAddress = "lab@example.com" };
-            Administration(_admin, s => { s.WriteNotificationsSettings(settings); return 0; });
+            Administration(_admin, s => s.WriteNotificationsSettings(settings));
             Assert.Equal(settings.SmtpServerPort, Administration(_admin, s => s.ReadNotificationsSettings()).SmtpServerPort);
             Task<string> testMail = Task.Run(() => ActivityLogAndNotificationTests.ServeOneMail(listener));
-            Administration(_admin, s => { s.SendTestEmailNotification("Test subject", "Test body", "admin@example.com"); return 0; });
+            Administration(_admin, s => s.SendTestEmailNotification("Test subject", "Test body", "admin@example.com"));
             Assert.Same(testMail, await Task.WhenAny(testMail, Task.Delay(10000)));
             Assert.Contains("RCPT TO:<admin@example.com>", await testMail);
 
@@ -103,12 +108,12 @@ namespace Agilent.CyvaVik.Tests
         {
             new User { Name = "bob", FullName = "Bob" }.Create(_admin, "bobs-secret");
             var bob = new Connection(_server.ConnectionString, "bob", "bobs-secret");
-            Assert.Throws<Agilent.CyvaVik.Security.AuthorizationException>(() => Administration(bob, s => { s.SetLicenseServer("27000@licences"); return 0; }));
+            Assert.Throws<Agilent.CyvaVik.Security.AuthorizationException>(() => Administration(bob, s => s.SetLicenseServer("27000@licences")));
 
-            Administration(_admin, s => { s.SetLicenseServer("27000@licences"); return 0; });
+            Administration(_admin, s => s.SetLicenseServer("27000@licences"));
             Assert.Equal("27000@licences", bob.LicenseServer);
 
-            Administration(_admin, s => { s.WriteActivityLogSettings(new ActivityLogSettings { IsEnabled = false }); return 0; });
+            Administration(_admin, s => s.WriteActivityLogSettings(new ActivityLogSettings { IsEnabled = false }));
             Assert.False(Administration(bob, s => s.ReadActivityLogSettings()).IsEnabled);
             Assert.False(bob.Reporting.ActivityLog.GetIsActivityLogEnabled());
             int before = _admin.Reporting.ActivityLog.GetTotalEntriesCount(new ActivityLogSearchInfo());
