@@ -21,30 +21,8 @@ namespace Agilent.CyvaVik.Tests
     /// start made "admin" the administrator of the internal provider.
     /// </summary>
     [Collection("DataFolder")]
-    public class AdministrationServiceTests : IDisposable
+    public class AdministrationServiceTests : AdminSessionTest
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "cyvavik-admin-" + Guid.NewGuid().ToString("N"));
-        private readonly UserTicket _adminTicket;
-
-        public AdministrationServiceTests()
-        {
-            DataFolder.Path = _folder;
-            ServiceStaticData.ReleaseInstance();
-            SecurityService.InitialAdministratorName = "admin";
-            SecurityService.InitialAdministratorPassword = "admin-secret";
-            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "admin-secret");
-            TrustedConnection.CurrentTicket = _adminTicket;
-        }
-
-        public void Dispose()
-        {
-            TrustedConnection.CurrentTicket = null;
-            SecurityService.InitialAdministratorName = null;
-            SecurityService.InitialAdministratorPassword = null;
-            ServiceStaticData.ReleaseInstance();
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void TheLicenceServerAddressIsKeptAndItsChangeLogged()
         {

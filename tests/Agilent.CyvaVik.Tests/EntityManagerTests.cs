@@ -22,30 +22,8 @@ namespace Agilent.CyvaVik.Tests
     /// administrator; each call runs as the user whose ticket is on the thread.
     /// </summary>
     [Collection("DataFolder")]
-    public class EntityManagerTests : IDisposable
+    public class EntityManagerTests : AdminSessionTest
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "cyvavik-entity-" + Guid.NewGuid().ToString("N"));
-        private readonly UserTicket _adminTicket;
-
-        public EntityManagerTests()
-        {
-            DataFolder.Path = _folder;
-            ServiceStaticData.ReleaseInstance();
-            SecurityService.InitialAdministratorName = "admin";
-            SecurityService.InitialAdministratorPassword = "admin-secret";
-            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "admin-secret");
-            TrustedConnection.CurrentTicket = _adminTicket;
-        }
-
-        public void Dispose()
-        {
-            TrustedConnection.CurrentTicket = null;
-            SecurityService.InitialAdministratorName = null;
-            SecurityService.InitialAdministratorPassword = null;
-            ServiceStaticData.ReleaseInstance();
-            Directory.Delete(_folder, true);
-        }
-
         private static EntityService AsCaller(Ticket ticket)
         {
             TrustedConnection.CurrentTicket = ticket;

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.EntityServices.Service;
+using Agilent.CyvaVik.Security;
+using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Security.Service;
 using Agilent.CyvaVik.ServerHost;
 using Agilent.CyvaVik.SharedServices;
@@ -53,6 +56,35 @@ namespace Agilent.CyvaVik.Tests
             Environment.SetEnvironmentVariable("EcmStubDataFolder", null);
             Environment.SetEnvironmentVariable("AccountDirectoryStubFile", null);
             try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>
+    /// A fresh data folder whose first start made "admin" the administrator of the internal provider;
+    /// the services are called in process as the user whose ticket is on the thread (first the administrator).
+    /// </summary>
+    public abstract class AdminSessionTest : IDisposable
+    {
+        protected readonly string _folder = Path.Combine(Path.GetTempPath(), "cyvavik-test-" + Guid.NewGuid().ToString("N"));
+        protected readonly UserTicket _adminTicket;
+
+        protected AdminSessionTest()
+        {
+            DataFolder.Path = _folder;
+            ServiceStaticData.ReleaseInstance();
+            SecurityService.InitialAdministratorName = "admin";
+            SecurityService.InitialAdministratorPassword = "admin-secret";
+            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "admin-secret");
+            TrustedConnection.CurrentTicket = _adminTicket;
+        }
+
+        public void Dispose()
+        {
+            TrustedConnection.CurrentTicket = null;
+            SecurityService.InitialAdministratorName = null;
+            SecurityService.InitialAdministratorPassword = null;
+            ServiceStaticData.ReleaseInstance();
+            Directory.Delete(_folder, true);
         }
     }
 }

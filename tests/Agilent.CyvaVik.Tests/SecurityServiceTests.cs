@@ -16,27 +16,13 @@ namespace Agilent.CyvaVik.Tests
     /// of the internal provider.
     /// </summary>
     [Collection("DataFolder")]
-    public class SecurityServiceTests : IDisposable
+    public class SecurityServiceTests : AdminSessionTest
     {
-        private readonly string _folder;
-        private readonly UserTicket _adminTicket;
         private readonly SecurityService _admin;
 
         public SecurityServiceTests()
         {
-            _folder = Path.Combine(Path.GetTempPath(), "SecurityServiceTests", Guid.NewGuid().ToString("N"));
-            DataFolder.Path = _folder;
-            SecurityService.InitialAdministratorName = "admin";
-            SecurityService.InitialAdministratorPassword = "first-secret";
-            _adminTicket = new SecurityService(null).ObtainUserTicket("admin", null, "first-secret");
             _admin = new SecurityService(_adminTicket);
-        }
-
-        public void Dispose()
-        {
-            SecurityService.InitialAdministratorName = null;
-            SecurityService.InitialAdministratorPassword = null;
-            Directory.Delete(_folder, true);
         }
 
         private static DataObjectRef FindByType(string typeId)
@@ -96,7 +82,7 @@ namespace Agilent.CyvaVik.Tests
             var restarted = new SecurityService(null);
             Assert.True(SecurityService.IsTicketValid(_adminTicket));
             Assert.Equal("Run", restarted.GetPermissionByAlternateId("Extra_Run").Name);
-            Assert.NotNull(restarted.ObtainUserTicket("admin", null, "first-secret"));
+            Assert.NotNull(restarted.ObtainUserTicket("admin", null, "admin-secret"));
         }
 
         [Fact]
@@ -219,7 +205,7 @@ namespace Agilent.CyvaVik.Tests
 
             var service = new SecurityService(null);
             Assert.Equal(UserManagementStyle.None, service.GetCurrentProviderInfo().UserManagementStyle);
-            Assert.Throws<AuthenticationException>(() => service.ObtainUserTicket("admin", null, "first-secret"));
+            Assert.Throws<AuthenticationException>(() => service.ObtainUserTicket("admin", null, "admin-secret"));
             Assert.False(SecurityService.IsTicketValid(_adminTicket));
             var ticket = service.ObtainDefaultUserTicket();
             Assert.Equal("operator", ticket.UserDomainAndName);
