@@ -7,8 +7,6 @@ namespace Agilent.CyvaVik.Storage
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
         internal StorageTypes() {
         }
         
@@ -20,40 +18,6 @@ namespace Agilent.CyvaVik.Storage
                     resourceMan = temp;
                 }
                 return resourceMan;
-            }
-        }
-        
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        internal static string Afs {
-            get {
-                return ResourceManager.GetString("Afs", resourceCulture);
-            }
-        }
-        
-        internal static string ECM {
-            get {
-                return ResourceManager.GetString("ECM", resourceCulture);
-            }
-        }
-        
-        internal static string LocalFile {
-            get {
-                return ResourceManager.GetString("LocalFile", resourceCulture);
-            }
-        }
-        
-        internal static string UNC {
-            get {
-                return ResourceManager.GetString("UNC", resourceCulture);
             }
         }
     }

@@ -269,7 +269,7 @@ namespace Agilent.CyvaVik.DataObjects.Service
 
         public static void RemoveAttachments(DataObjectStoreData data, ICollection<AttachmentEntry> entries)
         {
-            foreach (var entry in entries.ToList())
+            foreach (var entry in entries)
             {
                 data.Attachments.Remove(entry);
                 File.Delete(DataFolder.GetFilePath(AttachmentFilePrefix + entry.File + ".xml"));

@@ -234,7 +234,7 @@ namespace Agilent.CyvaVik.Security.Service
                     info.IsSingleSignOnPossible = true;
                     break;
             }
-            info.AvailableDomains = Manager == null ? new string[0] : Manager.GetAllAvailableDomains();
+            info.AvailableDomains = GetAllAvailableDomains();
             return info;
         }
 

@@ -3,7 +3,6 @@
  * user may move them (fixed columns are not Configurable).
  */
 using Agilent.CyvaVik.UI.Infrastructure;
-using Agilent.CyvaVik.UI.Infrastructure.ViewModels;
 
 namespace Agilent.CyvaVik.UI.ColumnEditor
 {
@@ -17,16 +16,10 @@ namespace Agilent.CyvaVik.UI.ColumnEditor
         public ObservableCollectionExt<ColumnInfo> Columns { get; private set; }
     }
 
-    public class ColumnInfo : BaseViewModel
+    public class ColumnInfo
     {
-        int _index;
-
         public bool Configurable { get; set; }
 
-        public int Index
-        {
-            get { return _index; }
-            set { SetValue(ref _index, value, "Index"); }
-        }
+        public int Index { get; set; }
     }
 }

@@ -56,11 +56,7 @@ namespace Agilent.ECMAPI
             EnsureConnected();
             string parent = EcmServer.Locate(parentId);
             string[] parts = EcmServer.SplitId(parentId.StringValue);
-            if (!Directory.Exists(parent) || parts.Length >= 4 || string.IsNullOrEmpty(name)
-                || name.IndexOfAny(new[] { '\\', '/' }) >= 0 || name.Trim('.').Length == 0)
-                throw new ECMException(EcmServer.InvalidPathCode, "Invalid path specified: " + name);
-            if (Directory.GetFileSystemEntries(parent).Any(e => string.Equals(Path.GetFileName(e), name, StringComparison.OrdinalIgnoreCase)))
-                throw new ECMException(1, "The folder exists already: " + name);
+            CheckNewEntry(parent, name, parts.Length < 4);
 
             Directory.CreateDirectory(Path.Combine(parent, name));
             return new FolderInfo(this) { ID = new ECMObjectID(EcmServer.MakeId(parts.Concat(new[] { name }))) };

@@ -54,9 +54,7 @@ namespace Agilent.ECMAPI
                 {
                     Id = Guid.NewGuid().ToString(),
                     UserId = user.Id,
-                    Account = account,
-                    ApplicationId = get("ApplicationID"),
-                    LoginType = get("LoginType")
+                    Account = account
                 };
                 data.Licences.Add(created);
                 DomainID = data.DomainID;

@@ -204,8 +204,6 @@ namespace Agilent.ECMAPI
         [DataMember] public string Id;
         [DataMember] public string UserId;
         [DataMember] public string Account;
-        [DataMember] public string ApplicationId;
-        [DataMember] public string LoginType;
     }
 
     [DataContract(Name = "Privilege", Namespace = "")]

@@ -150,14 +150,10 @@ namespace System.DirectoryServices.AccountManagement
         [DataMember] public bool IsGroup;
         [DataMember] public string Sid;
         [DataMember] public string SamAccountName;
-        [DataMember] public string Name;
         [DataMember] public string DisplayName;
         [DataMember] public string Description;
         [DataMember] public string EmailAddress;
-        [DataMember] public string GivenName;
-        [DataMember] public string Surname;
         [DataMember] public bool? Enabled;
-        [DataMember] public bool UserCannotChangePassword;
         [DataMember] public string PasswordHash;
         /// <summary>SIDs of the groups of this store that hold this account.</summary>
         [DataMember] public List<string> MemberOf = new List<string>();

@@ -54,7 +54,7 @@ namespace System.DirectoryServices.AccountManagement
                 DirectoryAccount account = store.Find(samAccountName);
                 if (account == null)
                 {
-                    account = new DirectoryAccount { IsGroup = isGroup, Sid = store.NewSid(), SamAccountName = samAccountName, Name = samAccountName };
+                    account = new DirectoryAccount { IsGroup = isGroup, Sid = store.NewSid(), SamAccountName = samAccountName };
                     store.Accounts.Add(account);
                 }
                 else if (account.IsGroup != isGroup)

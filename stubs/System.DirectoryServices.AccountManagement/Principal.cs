@@ -7,8 +7,6 @@ namespace System.DirectoryServices.AccountManagement
 {
     public enum IdentityType
     {
-        SamAccountName,
-        Name,
         Sid
     }
 
@@ -24,21 +22,10 @@ namespace System.DirectoryServices.AccountManagement
 
         public PrincipalContext Context { get; private set; }
 
-        public ContextType ContextType
-        {
-            get { return Context.ContextType; }
-        }
-
         public string SamAccountName
         {
             get { return Account.SamAccountName; }
             set { Account.SamAccountName = value; }
-        }
-
-        public string Name
-        {
-            get { return Account.Name; }
-            set { Account.Name = value; }
         }
 
         public string DisplayName
@@ -87,39 +74,16 @@ namespace System.DirectoryServices.AccountManagement
             set { Account.EmailAddress = value; }
         }
 
-        public string GivenName
-        {
-            get { return Account.GivenName; }
-            set { Account.GivenName = value; }
-        }
-
-        public string Surname
-        {
-            get { return Account.Surname; }
-            set { Account.Surname = value; }
-        }
-
         public bool? Enabled
         {
             get { return Account.Enabled; }
             set { Account.Enabled = value; }
         }
 
-        public bool UserCannotChangePassword
-        {
-            get { return Account.UserCannotChangePassword; }
-            set { Account.UserCannotChangePassword = value; }
-        }
-
-        /// <summary>The user that the value names as sAM account name, name or SID; null if none.</summary>
-        public static UserPrincipal FindByIdentity(PrincipalContext context, string identityValue)
-        {
-            return (UserPrincipal)context.FindByIdentity(false, null, identityValue);
-        }
-
+        /// <summary>The user of that SID; null if none.</summary>
         public static UserPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
-            return (UserPrincipal)context.FindByIdentity(false, identityType, identityValue);
+            return (UserPrincipal)context.FindByIdentity(false, identityValue);
         }
     }
 
@@ -135,26 +99,16 @@ namespace System.DirectoryServices.AccountManagement
         {
         }
 
-        public PrincipalSearchResult<Principal> GetMembers()
-        {
-            return GetMembers(false);
-        }
-
         /// <summary>The direct members (users and groups), or with recursive all users in the group and its groups.</summary>
         public PrincipalSearchResult<Principal> GetMembers(bool recursive)
         {
             return new PrincipalSearchResult<Principal>(Context.MembersOf(Account, recursive).Select(Context.Wrap));
         }
 
-        /// <summary>The group that the value names as sAM account name, name or SID; null if none.</summary>
-        public static GroupPrincipal FindByIdentity(PrincipalContext context, string identityValue)
-        {
-            return (GroupPrincipal)context.FindByIdentity(true, null, identityValue);
-        }
-
+        /// <summary>The group of that SID; null if none.</summary>
         public static GroupPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
-            return (GroupPrincipal)context.FindByIdentity(true, identityType, identityValue);
+            return (GroupPrincipal)context.FindByIdentity(true, identityValue);
         }
     }
 }

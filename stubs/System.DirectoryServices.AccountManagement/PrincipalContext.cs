@@ -18,11 +18,6 @@ namespace System.DirectoryServices.AccountManagement
         {
         }
 
-        public PrincipalContext(ContextType contextType, string name)
-            : this(contextType, name, null, null, null)
-        {
-        }
-
         public PrincipalContext(ContextType contextType, string name, string container)
             : this(contextType, name, container, null, null)
         {
@@ -42,8 +37,6 @@ namespace System.DirectoryServices.AccountManagement
         {
             ContextType = contextType;
             Name = name;
-            Container = container;
-            UserName = userName;
 
             Store = AccountDirectory.Load().Find(contextType, name, container);
             if (Store == null)
@@ -61,10 +54,6 @@ namespace System.DirectoryServices.AccountManagement
         public ContextType ContextType { get; private set; }
 
         public string Name { get; private set; }
-
-        public string Container { get; private set; }
-
-        public string UserName { get; private set; }
 
         /// <summary>The name of the store bound to.</summary>
         public string ConnectedServer
@@ -90,17 +79,12 @@ namespace System.DirectoryServices.AccountManagement
             return account.IsGroup ? (Principal)new GroupPrincipal(this, account) : new UserPrincipal(this, account);
         }
 
-        /// <summary>The one account of the kind that the identity names (no type: any of sAM account name, name, SID), or null.</summary>
-        internal Principal FindByIdentity(bool isGroup, IdentityType? identityType, string identityValue)
+        /// <summary>The one account of the kind that has the SID, or null.</summary>
+        internal Principal FindByIdentity(bool isGroup, string sid)
         {
-            Func<IdentityType, bool> by = type => identityType == null || identityType == type;
-            var found = Store.Accounts.Where(a => a.IsGroup == isGroup && (
-                by(IdentityType.SamAccountName) && AccountDirectory.SameName(a.SamAccountName, AccountDirectory.PlainName(identityValue))
-                || by(IdentityType.Name) && AccountDirectory.SameName(a.Name, identityValue)
-                || by(IdentityType.Sid) && AccountDirectory.SameName(a.Sid, identityValue)))
-                .ToList();
+            var found = Store.Accounts.Where(a => a.IsGroup == isGroup && AccountDirectory.SameName(a.Sid, sid)).ToList();
             if (found.Count > 1)
-                throw new MultipleMatchesException("More than one principal matches " + identityValue);
+                throw new MultipleMatchesException("More than one principal matches " + sid);
             return found.Count == 0 ? null : Wrap(found[0]);
         }
 

@@ -9,16 +9,12 @@ namespace System.DirectoryServices.AccountManagement
 {
     public class PrincipalSearcher : IDisposable
     {
-        public PrincipalSearcher()
-        {
-        }
-
         public PrincipalSearcher(Principal queryFilter)
         {
             QueryFilter = queryFilter;
         }
 
-        public Principal QueryFilter { get; set; }
+        public Principal QueryFilter { get; private set; }
 
         public Principal FindOne()
         {
@@ -37,10 +33,9 @@ namespace System.DirectoryServices.AccountManagement
             DirectoryAccount filter = QueryFilter.Account;
             PrincipalContext context = QueryFilter.Context;
             return context.Store.Accounts.Where(a => a.IsGroup == filter.IsGroup
-                    && Like(a.SamAccountName, filter.SamAccountName) && Like(a.Name, filter.Name)
+                    && Like(a.SamAccountName, filter.SamAccountName)
                     && Like(a.DisplayName, filter.DisplayName) && Like(a.Description, filter.Description)
-                    && Like(a.EmailAddress, filter.EmailAddress) && Like(a.GivenName, filter.GivenName)
-                    && Like(a.Surname, filter.Surname) && (filter.Enabled == null || a.Enabled == filter.Enabled))
+                    && Like(a.EmailAddress, filter.EmailAddress) && (filter.Enabled == null || a.Enabled == filter.Enabled))
                 .Select(context.Wrap).ToList();
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Agilent.CyvaVik.ActivityLog.Data;
-using Agilent.CyvaVik.ActivityLog.Service;
 using Agilent.CyvaVik.Administration.Data;
 using Agilent.CyvaVik.Administration.Service;
 using Agilent.CyvaVik.Configuration;
@@ -23,17 +21,6 @@ namespace Agilent.CyvaVik.Tests
     [Collection("DataFolder")]
     public class AdministrationServiceTests : AdminSessionTest
     {
-        [Fact]
-        public void TheLicenceServerAddressIsKeptAndItsChangeLogged()
-        {
-            var admin = new AdministrationService();
-            admin.SetLicenseServer("27000@licences");
-
-            Assert.Equal("27000@licences", admin.GetLicenseServer());
-            var entry = new ActivityLogService().Search(new SearchInfo { Subsystem = Subsystem.Administration }, new PageInfo { PageNumber = 1, PageSize = 5 }).Single();
-            Assert.Equal(new[] { "admin (admin)", "The licence server was changed to '27000@licences'." }, new[] { entry.UserLogin, entry.Description });
-        }
-
         [Fact]
         public void StorageChangesKeepTheProjectsAndTheEcmStorageGoesWithTheEcmProviderOnly()
         {

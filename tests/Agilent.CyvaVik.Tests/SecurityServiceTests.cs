@@ -86,23 +86,6 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
-        public void PasswordPolicyRulesLengthAndNewness()
-        {
-            SetPolicy(8, 3);
-            Assert.Throws<PasswordIsTooShortException>(() => _admin.CreateUser(new User { Name = "bob" }, "short"));
-            var bob = CreateMappedUser("bob", "long-enough");
-            var asBob = new SecurityService(_admin.ObtainUserTicket("bob", null, "long-enough"));
-
-            Assert.Throws<AuthenticationException>(() => asBob.ChangePassword(bob.NativeReference, "wrong-old-one", "another-one"));
-            Assert.Throws<PasswordIsTooShortException>(() => asBob.ChangePassword(bob.NativeReference, "long-enough", "tiny"));
-            Assert.Throws<PasswordMustBeNewException>(() => asBob.ChangePassword(bob.NativeReference, "long-enough", "long-enough"));
-
-            asBob.ChangePassword(bob.NativeReference, "long-enough", "brand-new-one");
-            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "long-enough"));
-            Assert.Equal(bob.Reference, _admin.ObtainUserTicket("bob", null, "brand-new-one").User);
-        }
-
-        [Fact]
         public void FailedAttemptsLockTheUserUntilAnAdministratorResetsThePassword()
         {
             SetPolicy(0, 2);

@@ -84,7 +84,10 @@ namespace Agilent.CyvaVik.Tests
             Task<string> testMail = Task.Run(() => ActivityLogAndNotificationTests.ServeOneMail(listener));
             Administration(_admin, s => s.SendTestEmailNotification("Test subject", "Test body", "admin@example.com"));
             Assert.Same(testMail, await Task.WhenAny(testMail, Task.Delay(10000)));
-            Assert.Contains("RCPT TO:<admin@example.com>", await testMail);
+            string toldTest = await testMail;
+            Assert.Contains("RCPT TO:<admin@example.com>", toldTest);
+            Assert.Contains("Test subject", toldTest);
+            Assert.Contains("Test body", toldTest);
 
             Location lab = CreateLab();
             lab.Notifications.Add(new NotificationRegistration("Door open", new NotificationTarget[] { new EmailTarget("tech@example.com") }, "Check the lab."));
@@ -112,6 +115,9 @@ namespace Agilent.CyvaVik.Tests
 
             Administration(_admin, s => s.SetLicenseServer("27000@licences"));
             Assert.Equal("27000@licences", bob.LicenseServer);
+            Assert.Equal("27000@licences", Administration(_admin, s => s.GetLicenseServer()));
+            ActivityLogEntry changed = _admin.Reporting.ActivityLog.Search(new ActivityLogSearchInfo { Description = "licence server" }, 1, 5).Single();
+            Assert.Equal(new[] { "admin (admin)", "The licence server was changed to '27000@licences'." }, new[] { changed.User, changed.Description });
 
             Administration(_admin, s => s.WriteActivityLogSettings(new ActivityLogSettings { IsEnabled = false }));
             Assert.False(Administration(bob, s => s.ReadActivityLogSettings()).IsEnabled);

@@ -174,8 +174,7 @@ namespace Agilent.CyvaVik.SharedServices.ClientServices
 
         public void Dispose()
         {
-            _singleChannel = false;
-            ReleaseChannels();
+            LeaveSingleChannelMode();
         }
 
         private void ReleaseChannels()

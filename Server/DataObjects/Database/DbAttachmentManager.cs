@@ -1,4 +1,5 @@
 using Agilent.CyvaVik.DataObjects.Data;
+using Agilent.CyvaVik.Security.Data;
 
 namespace Agilent.CyvaVik.DataObjects.Service.Database
 {
@@ -30,9 +31,7 @@ namespace Agilent.CyvaVik.DataObjects.Service.Database
 
         public Attachment ReadAttachment(DataObjectRef objRef, string name)
         {
-            var stored = DataObjectStore.ReadAttachment(objRef, name, 0);
-            if (stored == null)
-                throw new AttachmentNotFoundException(string.Format("The data object {0} has no attachment '{1}'.", objRef, name));
+            var stored = new DataObjectService(UserRef.Empty).ReadAttachment(objRef, name);
             return new Attachment { ObjectReference = stored.ObjectReference, Name = stored.Name, Type = stored.Type, TextData = stored.TextData };
         }
 

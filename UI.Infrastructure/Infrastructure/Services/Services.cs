@@ -3,7 +3,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using Agilent.CyvaVik.UI.Infrastructure.ViewModels;
 
 namespace Agilent.CyvaVik.UI.Infrastructure.Services
@@ -68,18 +67,14 @@ namespace Agilent.CyvaVik.UI.Infrastructure.Services
 
     public interface IMessageStatusService
     {
-        void ShowMessage(string message);
     }
 
     public interface IProgressStatusService
     {
-        /// <summary>Shows the progress in percent; null hides the progress bar.</summary>
-        void ShowProgress(double? percent);
     }
 
     public interface ISecurityStatusService
     {
-        void ShowSecurityStatus(string text);
     }
 
     public interface IStatusBarService : IMessageStatusService, IProgressStatusService, ISecurityStatusService
@@ -89,11 +84,7 @@ namespace Agilent.CyvaVik.UI.Infrastructure.Services
     /// <summary>Watches the user's input and locks the application after the idle time that the security policy sets.</summary>
     public interface IActivityService
     {
-        void Start();
-
         void Lock();
-
-        void Register(Window window);
     }
 
     public interface IUserDialogService
