@@ -1,12 +1,13 @@
 /*
  * The configuration module's context: its group in the shell's navigation bar lists the sections
  * that the modules add through IConfigurationService (those the signed-in user is permitted to see);
- * selecting a section shows its view.
+ * selecting a section shows its view, and a refresh (RefreshRequestedEvent) shows it again.
  */
 using System;
 using System.Collections.ObjectModel;
 using Agilent.CyvaVik.UI.Infrastructure;
 using Agilent.CyvaVik.UI.Infrastructure.Configuration;
+using Agilent.CyvaVik.UI.Infrastructure.Events;
 
 namespace Agilent.CyvaVik.UI.Configuration
 {
@@ -20,6 +21,7 @@ namespace Agilent.CyvaVik.UI.Configuration
             Header = UIElements.ConfigurationManagerTitle;
             Sections = new ObservableCollection<ConfigurationSection>();
             NavigationContent = this;
+            ServiceFactory.Events.GetEvent<RefreshRequestedEvent>().Subscribe(shell => SelectedSection = SelectedSection);
         }
 
         public ObservableCollection<ConfigurationSection> Sections { get; private set; }

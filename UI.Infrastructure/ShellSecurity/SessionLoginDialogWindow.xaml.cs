@@ -86,6 +86,8 @@ namespace Agilent.CyvaVik.UI.ShellSecurity
                 PasswordInput.Clear();
                 return;
             }
+            if (!_isNewSession)
+                ConnectionPool.GetConnection().Dispose();
             ConnectionPool.SetConnection(Connection);
             ServiceFactory.Events.GetEvent<AuthenticatedEvent>().Publish(Connection.CurrentUser.UserName);
             DialogResult = true;
