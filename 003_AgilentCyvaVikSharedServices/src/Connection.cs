@@ -573,9 +573,7 @@ namespace Agilent.CyvaVik.SharedServices
 
         public void Dispose()
         {
-            // After Close, reading InnerConnection here throws ConnectionNotOpenException from its
-            // getter.
-            if (InnerConnection == null)
+            if (_innerConnection == null)
             {
                 throw new ObjectDisposedException(this.GetType().ToString());
             }

@@ -51,6 +51,7 @@ namespace Agilent.CyvaVik.Tests
             byTicket.Close();
             Assert.Equal(ConnectionState.Closed, byTicket.State);
             Assert.Throws<ConnectionNotOpenException>(() => byTicket.GetServerInfo());
+            Assert.Throws<ObjectDisposedException>(() => byTicket.Dispose());
             Assert.Equal(InProcessServer.AdminName, byContainer.CurrentUser.UserName);
             byContainer.Close();
             byPassword.Close();

@@ -37,6 +37,14 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
+        public void EcmParentFolderKeepsTheLeadingSeparator()
+        {
+            var ecm = new StorageType("ECM");
+
+            Assert.Equal(@"\Site1\Lab", RepositoryFactory.GetPathHelper(ecm).GetParentFolderPath(new UnifiedPath(ecm, @"\Site1\Lab\ProjA")).AbsolutePath);
+        }
+
+        [Fact]
         public void LocalPathRulesRefuseAnotherStoragesPath()
         {
             var foreign = new UnifiedPath(new StorageType("UNC"), @"\\server\share");

@@ -9,7 +9,7 @@ namespace Agilent.CyvaVik.Tests
 {
     /// <summary>
     /// The repository factory and the repositories it opens, as far as they run off Windows:
-    /// ECM on the ECM stand-in, AFS sign-in on the Win32 sign-in stand-in.
+    /// ECM on the ECM stand-in, AFS on the Win32 sign-in stand-in.
     /// </summary>
     [Collection("EcmStub")]
     public class StorageRepositoryTests
@@ -85,23 +85,28 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
-        public void AfsSignsInWithItsAccountAndListsFiles()
+        public void AfsSignsInWithItsAccountListsFilesAndRefusesAnInvalidFolderName()
         {
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(root);
-            System.IO.File.WriteAllText(Path.Combine(root, "data.txt"), "1");
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // A Windows network path, as AFS takes: Mono with MONO_IOMAP=all opens \\tmp\x as /tmp/x.
+            var root = new UnifiedPath(new StorageType("Afs"), @"\" + folder.Replace('/', '\\'));
+            System.IO.File.WriteAllText(Path.Combine(folder, "data.txt"), "1");
             Environment.SetEnvironmentVariable("Win32SignInAccount", @"LAB\afs");
             Environment.SetEnvironmentVariable("Win32SignInPassword", "secret");
             try
             {
-                var storageParams = new StorageParams { StorageTypeId = "Afs", StoragePath = root };
+                var storageParams = new StorageParams { StorageTypeId = "Afs", StoragePath = root.AbsolutePath };
                 storageParams["Domain"] = "lab";
                 storageParams["UserName"] = "afs";
                 storageParams["Password"] = "secret";
                 IRepository afs = RepositoryFactory.GetRepository(storageParams, null);
 
-                Assert.Equal(root, afs.GetRootFolder().Path.AbsolutePath);
-                Assert.Equal(new[] { "data.txt" }, afs.GetFiles(afs.GetRootFolder().Path).Select(f => f.Name));
+                Assert.Equal(folder, afs.GetRootFolder().Path.AbsolutePath);
+                Assert.Equal(new[] { "data.txt" }, afs.GetFiles(root).Select(f => f.Name));
+                afs.CreateFolder(root, "New1");
+                Assert.Throws<ExternalStorageException>(() => afs.CreateFolder(root, "Bad|Name"));
+                Assert.Equal(new[] { "New1" }, afs.GetFolders(root).Select(f => f.Name));
 
                 storageParams["Password"] = "guess";
                 var refused = Assert.Throws<ExternalStorageException>(() => RepositoryFactory.GetRepository(storageParams, null).GetRootFolder());
@@ -112,7 +117,7 @@ namespace Agilent.CyvaVik.Tests
             {
                 Environment.SetEnvironmentVariable("Win32SignInAccount", null);
                 Environment.SetEnvironmentVariable("Win32SignInPassword", null);
-                Directory.Delete(root, true);
+                Directory.Delete(folder, true);
             }
         }
 

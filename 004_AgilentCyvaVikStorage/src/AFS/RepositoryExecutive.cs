@@ -39,8 +39,8 @@ namespace Agilent.CyvaVik.Storage.AFS
         private void AssertPathValid(UnifiedPath folderPath)
         {
             PathHelper.AssertPathType(folderPath);
-            PathHelper.IsPathValid(folderPath);
-            if (folderPath.AbsolutePath != _repo.RootPath
+            if (!PathHelper.IsPathValid(folderPath)
+                || folderPath.AbsolutePath != _repo.RootPath
                 && !PathHelper.IsSubpathOf(new UnifiedPath(AfsRepository.StorageType, _repo.RootPath), folderPath))
             {
                 throw new InvalidPathException ( string.Format ( "Invalid path: {0}", folderPath.AbsolutePath ) );

@@ -94,7 +94,7 @@ namespace Agilent.CyvaVik.Storage.AgilentECM
         /// <returns></returns>
         public static UnifiedPath Combine ( IEnumerable<string> elements )
         {
-            return new UnifiedPath ( EcmRepository.StorageType, string.Join ( "\\", elements.ToArray () ) );
+            return new UnifiedPath ( EcmRepository.StorageType, string.Concat ( elements.Select ( e => "\\" + e ).ToArray () ) );
         }
 
         /// <summary>
