@@ -46,7 +46,8 @@ namespace Agilent.CyvaVik.Administration.Service
 
 		/// <summary>
 		/// The storage that <paramref name="provider"/> is going to use: the current one, or the one
-		/// <paramref name="storageParamsString"/> describes; refused when the provider cannot use it.
+		/// <paramref name="storageParamsString"/> describes; refused when the provider cannot use it,
+		/// or when <see cref="ChangeStorage"/> would refuse it.
 		/// </summary>
 		public StorageParams LoadStorageParameters(AuthenticationProviderType provider, bool doNotChangeStorage, string storageParamsString)
 		{
@@ -54,6 +55,7 @@ namespace Agilent.CyvaVik.Administration.Service
 			if (doNotChangeStorage)
 			{
 				sp = GetStorageParameters();
+				CheckStorageFitsProvider(provider, sp);
 			}
 			else
 			{
@@ -65,24 +67,30 @@ namespace Agilent.CyvaVik.Administration.Service
 				{
 					throw new ArgumentException(Errors.MisformattedStoragePath);
 				}
-				if (sp.StorageType == null)
-					throw new ArgumentException(Errors.MisformattedStoragePath);
+				CheckStorage(provider, sp);
 			}
-
-			CheckStorageFitsProvider(provider, sp);
 			return sp;
 		}
 
 		/// <summary>
-		/// Makes <paramref name="sp"/> the storage: to another kind of storage only while there are no
-		/// projects, within the same kind only to a root that holds all projects where projects must lie
-		/// under the root (not on local or network folders, as for the entity service's projects).
+		/// Makes <paramref name="sp"/> the storage, as <see cref="CheckStorage"/> allows.
 		/// </summary>
 		public void ChangeStorage(StorageParams sp)
 		{
+			CheckStorage(GetCurrentAuthProviderType(), sp);
+			ConfigsRegistry.GetConfig<EntityService>().WriteSection(new StorageConfig { StorageParams = sp.ToString() });
+		}
+
+		/// <summary>
+		/// Refuses <paramref name="sp"/> as the storage of <paramref name="provider"/>: another kind of storage
+		/// only while there are no projects, within the same kind only a root that holds all projects where
+		/// projects must lie under the root (not on local or network folders, as for the entity service's projects).
+		/// </summary>
+		private void CheckStorage(AuthenticationProviderType provider, StorageParams sp)
+		{
 			if (sp.StorageType == null)
 				throw new ArgumentException(Errors.MisformattedStoragePath);
-			CheckStorageFitsProvider(GetCurrentAuthProviderType(), sp);
+			CheckStorageFitsProvider(provider, sp);
 
 			UnifiedPath newRoot = sp.UnifiedStoragePath;
 			if (!string.IsNullOrEmpty(newRoot.AbsolutePath) && !RepositoryFactory.GetPathHelper(sp.StorageType).IsPathValid(newRoot))
@@ -98,8 +106,6 @@ namespace Agilent.CyvaVik.Administration.Service
 			{
 				throw new InvalidOperationException(Errors.ProjectsAreNotUnderStoragePath);
 			}
-
-			ConfigsRegistry.GetConfig<EntityService>().WriteSection(new StorageConfig { StorageParams = sp.ToString() });
 		}
 
 		private static void CheckStorageFitsProvider(AuthenticationProviderType provider, StorageParams sp)

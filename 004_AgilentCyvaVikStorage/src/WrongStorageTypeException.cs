@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Agilent.CyvaVik.Storage
 {
     /// <summary>
     /// Exception is thrown when a specified storage type is not supported.
     /// </summary>
+    [Serializable]
     public class WrongStorageTypeException : ExternalStorageException
     {
         /// <summary>
@@ -33,6 +35,12 @@ namespace Agilent.CyvaVik.Storage
         /// </summary>
         /// <param name="innerException">The inner exception.</param>
         public WrongStorageTypeException(Exception innerException) : base(innerException.Message, innerException)
+        { }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="WrongStorageTypeException"/> class with serialized data.
+        /// </summary>
+        protected WrongStorageTypeException(SerializationInfo info, StreamingContext context) : base(info, context)
         { }
     }
 }

@@ -100,6 +100,7 @@ namespace Agilent.CyvaVik.DataObjects.Service
                     throw new OptimisticLockException(string.Format("The data object '{0}' was changed by {1} at {2:u}.",
                         record.Name, record.LastModifiedBy, record.LastModifiedTime));
                 DataObjectStore.CheckName(d, dataObject.Name, record.ParentRef, record.TypeRef, record.Reference);
+                DataObjectStore.CheckUniqueKey(d, dataObject.Metadata, record.TypeRef, record.Reference);
 
                 var changed = DataObjectStore.Copy(dataObject);
                 record.Name = changed.Name;

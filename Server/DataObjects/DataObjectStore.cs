@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.DataObjects.Data;
+using Agilent.CyvaVik.DataObjects.Filters;
 using Agilent.CyvaVik.Exceptions;
 using Agilent.CyvaVik.Security.Data;
 using Attachment = Agilent.CyvaVik.EntityServices.Data.Attachment;
@@ -69,6 +70,13 @@ namespace Agilent.CyvaVik.DataObjects.Service
             new[] { "Type_RootPrinter", "PrintersRoot", "Printers" },
             new[] { "Type_PrintServer", "PrintServer", null },
             new[] { "Type_Printer", "Printer", null },
+        };
+
+        /// <summary>The metadata that make the unique key of a record, by type: an application's key, a driver's key with its application.</summary>
+        private static readonly Dictionary<string, string[]> UniqueKeys = new Dictionary<string, string[]>
+        {
+            { "Type_Application", new[] { "UniqueKey" } },
+            { "Type_InstrumentDriver", new[] { "driver", "application" } },
         };
 
         private static DataObjectStoreData Data
@@ -151,6 +159,7 @@ namespace Agilent.CyvaVik.DataObjects.Service
             if (!DataObjectRef.IsNullOrEmpty(prototype.ParentRef))
                 Find(data, prototype.ParentRef);
             CheckName(data, prototype.Name, prototype.ParentRef, type.Reference, null);
+            CheckUniqueKey(data, prototype.Metadata, type.Reference, null);
 
             var id = ++data.LastObjectId;
             var now = DateTime.UtcNow;
@@ -176,6 +185,18 @@ namespace Agilent.CyvaVik.DataObjects.Service
                 : Children(data, parentRef);
             if (siblings.Any(o => o.TypeRef.Equals(typeRef) && o.Name == name && !o.Reference.Equals(self)))
                 throw new DataObjectAlreadyExistsException(string.Format("A data object named '{0}' already exists there.", name));
+        }
+
+        /// <summary>Unique keys are unique among the records of one type.</summary>
+        public static void CheckUniqueKey(DataObjectStoreData data, Metadata[] metadata, DataObjectTypeRef typeRef, DataObjectRef self)
+        {
+            string[] names;
+            if (!UniqueKeys.TryGetValue(data.Types.First(t => t.Reference.Equals(typeRef)).AlternateId, out names))
+                return;
+            Func<Metadata[], string, Metadata> item = (items, name) => (items ?? new Metadata[0]).FirstOrDefault(m => m.Name == name);
+            if (data.Objects.Any(o => o.TypeRef.Equals(typeRef) && !o.Reference.Equals(self) && names.All(n =>
+                    item(metadata, n) == null ? item(o.Metadata, n) == null : new MetadataFilter(item(metadata, n)).Matches(o))))
+                throw new DataObjectAlreadyExistsException("A data object with this unique key already exists.");
         }
 
         public static DataObject Copy(DataObject source)

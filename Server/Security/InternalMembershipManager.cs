@@ -55,7 +55,6 @@ namespace Agilent.CyvaVik.Security.Service
                 user.Domain = null;
                 user.AccountEnabled = true;
                 user.TemporaryLocked = false;
-                user.CanChangePassword = true;
                 user.CreationTimeUtc = user.LastModificationTimeUtc = DateTime.UtcNow;
                 var record = new InternalUserRecord { User = user };
                 record.SetPassword(defaultPassword ?? string.Empty);
@@ -75,6 +74,7 @@ namespace Agilent.CyvaVik.Security.Service
                 stored.Title = user.Title;
                 stored.ContactInformation = user.ContactInformation;
                 stored.MustChangePassword = user.MustChangePassword;
+                stored.CanChangePassword = user.CanChangePassword;
                 stored.LastModificationTimeUtc = DateTime.UtcNow;
                 return SecurityState.Copy(stored);
             });

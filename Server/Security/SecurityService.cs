@@ -105,7 +105,7 @@ namespace Agilent.CyvaVik.Security.Service
                 {
                     admin = manager.SearchUsers(adminName, null).FirstOrDefault(u => InternalMembershipManager.SameName(u.Name, adminName));
                     if (admin == null)
-                        admin = manager.CreateUser(new User { Name = adminName, FullName = adminName }, adminPassword);
+                        admin = manager.CreateUser(new User { Name = adminName, FullName = adminName, CanChangePassword = true }, adminPassword);
                     else
                         manager.SetPassword(admin.NativeReference, adminPassword);
                 }
@@ -227,11 +227,9 @@ namespace Agilent.CyvaVik.Security.Service
                 case AuthenticationProviderType.WindowsDomain:
                     info.DisplayName = "Windows domain";
                     info.IsDomainRequired = true;
-                    info.IsSingleSignOnPossible = true;
                     break;
                 case AuthenticationProviderType.WindowsLocal:
                     info.DisplayName = "Windows local";
-                    info.IsSingleSignOnPossible = true;
                     break;
             }
             info.AvailableDomains = GetAllAvailableDomains();
@@ -432,12 +430,14 @@ namespace Agilent.CyvaVik.Security.Service
         }
 
         /// <summary>
-        /// The owner's change of password: the old one must be right, the new one long enough and new.
+        /// The owner's change of password: the user may change it, the old one must be right, the new one long enough and new.
         /// </summary>
         public void ChangePassword(NativeUserRef userRef, string oldPassword, string newPassword)
         {
             var manager = RequireManager();
             var user = manager.GetUserByRef(userRef);
+            if (!user.CanChangePassword)
+                throw new AuthorizationException("The user " + user.Name + " may not change the password.");
             var result = manager.ValidateUser(user.Name, user.Domain, oldPassword);
             if (result != UserValidationResult.Valid && result != UserValidationResult.ValidButDifferent)
                 throw new AuthenticationException("The old password is wrong.");

@@ -59,6 +59,7 @@ namespace Agilent.CyvaVik.Tests
         {
             var config = new ConfigurationManager(_connection);
             config.ChangeStorage(new StorageParams { StorageTypeId = "LocalFile", StoragePath = @"C:\lab\data" });
+            Assert.Throws<WrongStorageTypeException>(() => config.ChangeStorage(new StorageParams { StorageTypeId = "Floppy", StoragePath = @"A:\data" }));
 
             UnifiedPath path = config.GetStoragePath();
             Assert.Equal(new[] { "LocalFile", @"C:\lab\data" }, new[] { path.StorageType.Id, path.AbsolutePath });
@@ -148,6 +149,18 @@ namespace Agilent.CyvaVik.Tests
                 Assert.Equal(AuthenticationProviderType.WindowsLocal, asLabtech.GetCurrentAuthProviderType());
                 Assert.Equal(@"C:\lab\other", asLabtech.GetStoragePath().AbsolutePath);
             }
+            Assert.False(SharedServices.Security.Authentication.IsSingleSignOnPossible(new Uri(_server.ConnectionString)));
+        }
+
+        [Fact]
+        public void AProviderIsNotActivatedWithAStorageThatIsRefused()
+        {
+            AccountDirectoryStub.AddUser(ContextType.Machine, null, "labtech", "pw");
+
+            Assert.Throws<ArgumentException>(() => new ConfigurationManager(_connection).ChangeConfiguration(
+                new WindowsLocalProviderDescription("labtech"), new UnifiedPath(new StorageType("UNC"), @"C:\not-a-share")));
+            using (var admin = _server.ConnectAsAdmin())
+                Assert.Equal(AuthenticationProviderType.Internal, new ConfigurationManager(admin).GetCurrentAuthProviderType());
         }
     }
 }

@@ -266,6 +266,16 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
+        public void AnApplicationsKeyAndADriversKeyForItsApplicationAreUnique()
+        {
+            Application app = CreateApplication("Chromatography");
+            new InstrumentDriver(app, "pump", "Pump driver").Create(_connection);
+
+            Assert.Throws<ApplicationAlreadyExistsException>(() => new Application("Chromatography") { Name = "Other" }.Create(_connection));
+            Assert.Throws<InstrumentDriverAlreadyExistsException>(() => new InstrumentDriver(app, "pump", "Other pump").Create(_connection));
+        }
+
+        [Fact]
         public void PrintServersAndPrintersAreKeptAndAssignedToLocations()
         {
             var server = new PrintServer { Name = "Print host", Location = "print-host.lab" };

@@ -27,7 +27,7 @@ namespace Agilent.CyvaVik.Tests
 
         private User CreateUser(string name, string password)
         {
-            var user = new User { Name = name, FullName = name };
+            var user = new User { Name = name, FullName = name, CanChangePassword = true };
             user.Create(_admin, password);
             return user;
         }
@@ -153,6 +153,22 @@ namespace Agilent.CyvaVik.Tests
             }
             Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "bob", "bobs-secret"));
             Assert.Equal("bob", new Connection(_server.ConnectionString, "bob", "brand-new-one").CurrentUser.UserName);
+        }
+
+        [Fact]
+        public void AUserWhoMayNotChangeHisPasswordKeepsThatAndIsRefused()
+        {
+            new User { Name = "carl", FullName = "carl", CanChangePassword = false }.Create(_admin, "carls-secret");
+            User bob = CreateUser("bob", "bobs-secret");
+            bob.CanChangePassword = false;
+            bob.Update();
+
+            Assert.False(_admin.Security.GetMappedUserByName("carl", null).CanChangePassword);
+            using (var asBob = new Connection(_server.ConnectionString, "bob", "bobs-secret"))
+            {
+                Assert.False(asBob.Security.IsPasswordChangingAllowedForCurrentUser);
+                Assert.Throws<UserPermissionsException>(() => asBob.Security.GetMappedUserById(asBob.CurrentUser.UserId).ChangePassword("bobs-secret", "brand-new-one"));
+            }
         }
     }
 }
