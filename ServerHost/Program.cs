@@ -4,12 +4,14 @@ using System.Configuration;
 using System.ServiceModel;
 using System.Threading;
 using Agilent.CyvaVik.ActivityLog.Service;
+using Agilent.CyvaVik.Administration.Data;
 using Agilent.CyvaVik.Administration.Service;
 using Agilent.CyvaVik.Communication;
 using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Notification.Service;
 using Agilent.CyvaVik.Security.Service;
+using Agilent.CyvaVik.Storage;
 
 namespace Agilent.CyvaVik.ServerHost
 {
@@ -23,12 +25,22 @@ namespace Agilent.CyvaVik.ServerHost
 
         public Uri BaseUri { get; private set; }
 
-        /// <summary>Opens every service under <paramref name="baseUri"/>, keeping its data in <paramref name="dataFolder"/>.</summary>
-        public ServerProgram(Uri baseUri, string dataFolder, string adminName, string adminPassword)
+        /// <summary>
+        /// Opens every service under <paramref name="baseUri"/>, keeping its data in <paramref name="dataFolder"/>;
+        /// the first start writes the installation type (Server when null) and the storage (when null, LocalFile on
+        /// the folder Projects in the data folder).
+        /// </summary>
+        public ServerProgram(Uri baseUri, string dataFolder, string adminName, string adminPassword, string installationType = null, string initialStorage = null)
         {
             BaseUri = baseUri;
             if (!string.IsNullOrEmpty(dataFolder))
                 DataFolder.Path = dataFolder;
+            var config = new DBConfigSource();
+            if (!config.TryGetSection(out StorageConfig _))
+            {
+                config.WriteSection(new InstallationInfo { Type = (ServerSystemType)Enum.Parse(typeof(ServerSystemType), installationType ?? "Server", true) });
+                config.WriteSection(new StorageConfig { StorageParams = initialStorage ?? new StorageParams { StorageTypeId = "LocalFile", StoragePath = System.IO.Path.Combine(DataFolder.Path, "Projects") }.ToString() });
+            }
             SecurityService.InitialAdministratorName = adminName;
             SecurityService.InitialAdministratorPassword = adminPassword;
             SecurityService.Initialize();
@@ -59,8 +71,8 @@ namespace Agilent.CyvaVik.ServerHost
         }
 
         /// <summary>
-        /// Settings come from the config file's appSettings; a command-line argument key=value
-        /// (BaseUri, DataFolder, InitialAdministratorName, InitialAdministratorPassword) overrides one.
+        /// Settings come from the config file's appSettings; a command-line argument key=value overrides one,
+        /// for the stand-ins too (they read it from the environment).
         /// </summary>
         public static void Main(string[] args)
         {
@@ -71,13 +83,13 @@ namespace Agilent.CyvaVik.ServerHost
             {
                 var i = arg.IndexOf('=');
                 if (i > 0)
-                    settings[arg.Substring(0, i).TrimStart('-', '/')] = arg.Substring(i + 1);
+                    Environment.SetEnvironmentVariable(arg.Substring(0, i).TrimStart('-', '/'), settings[arg.Substring(0, i).TrimStart('-', '/')] = arg.Substring(i + 1));
             }
 
             string Get(string key) => settings.TryGetValue(key, out var value) && value.Length > 0 ? value : null;
 
             using (var server = new ServerProgram(new Uri(Get("BaseUri") ?? "http://127.0.0.1:8090/CyvaVik/"),
-                Get("DataFolder"), Get("InitialAdministratorName"), Get("InitialAdministratorPassword")))
+                Get("DataFolder"), Get("InitialAdministratorName"), Get("InitialAdministratorPassword"), Get("InstallationType"), Get("InitialStorage")))
             {
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };

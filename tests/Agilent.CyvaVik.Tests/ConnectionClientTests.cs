@@ -1,8 +1,12 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Agilent.CyvaVik.Administration.Data;
 using Agilent.CyvaVik.SharedServices;
+using Agilent.CyvaVik.SharedServices.Administration;
 using Agilent.CyvaVik.SharedServices.Security;
+using Agilent.CyvaVik.Storage;
 using Xunit;
 
 namespace Agilent.CyvaVik.Tests
@@ -33,6 +37,22 @@ namespace Agilent.CyvaVik.Tests
             int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Assert.False(Connection.Test(new Uri("http://127.0.0.1:" + closedPort + "/CyvaVik/"), false));
+        }
+
+        [Fact]
+        public void FirstStartSetsTheInstallationTypeAndALocalStorageInTheDataFolder()
+        {
+            _server.Dispose();
+            using (var server = new InProcessServer("Workstation"))
+            using (var connection = server.ConnectAsAdmin())
+            {
+                var config = new ConfigurationManager(connection);
+                Assert.Equal(ServerSystemType.Workstation, config.GetServerSystemType());
+                Assert.Equal(new[] { "LocalFile", Path.Combine(server.Folder, "data", "Projects") },
+                    new[] { connection.GetServerInfo().StorageParams.StorageTypeId, connection.Storage.Params.StoragePath });
+                config.ChangeStorage(new StorageParams(connection.Storage.Params.ToString()) { StoragePath = @"C:\lab" });
+                Assert.Equal(@"C:\lab", config.GetStoragePath().AbsolutePath);
+            }
         }
 
         [Fact]

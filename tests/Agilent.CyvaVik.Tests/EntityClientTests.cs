@@ -341,7 +341,6 @@ namespace Agilent.CyvaVik.Tests
         [Fact]
         public void StorageIsOpenedFromTheServersStorageSettings()
         {
-            Assert.Null(_connection.Storage.Repository);
             new ConfigurationManager(_connection).ChangeStorage(new StorageParams { StorageTypeId = "LocalFile", StoragePath = @"C:\lab" });
 
             using (var connection = _server.ConnectAsAdmin())

@@ -29,7 +29,7 @@ namespace Agilent.CyvaVik.Tests
         public ServerProgram Server { get; }
         public string ConnectionString => Server.BaseUri.ToString();
 
-        public InProcessServer()
+        public InProcessServer(string installationType = null)
         {
             Environment.SetEnvironmentVariable("EcmStubDataFolder", Path.Combine(Folder, "ecm"));
             Environment.SetEnvironmentVariable("AccountDirectoryStubFile", Path.Combine(Folder, "directory.xml"));
@@ -38,7 +38,7 @@ namespace Agilent.CyvaVik.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Server = new ServerProgram(new Uri("http://127.0.0.1:" + port + "/CyvaVik/"), Path.Combine(Folder, "data"), AdminName, AdminPassword);
+            Server = new ServerProgram(new Uri("http://127.0.0.1:" + port + "/CyvaVik/"), Path.Combine(Folder, "data"), AdminName, AdminPassword, installationType);
         }
 
         /// <summary>A connection signed in as the first administrator.</summary>
