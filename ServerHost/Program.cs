@@ -83,7 +83,11 @@ namespace Agilent.CyvaVik.ServerHost
             {
                 var i = arg.IndexOf('=');
                 if (i > 0)
-                    Environment.SetEnvironmentVariable(arg.Substring(0, i).TrimStart('-', '/'), settings[arg.Substring(0, i).TrimStart('-', '/')] = arg.Substring(i + 1));
+                {
+                    var key = arg.Substring(0, i).TrimStart('-', '/');
+                    settings[key] = arg.Substring(i + 1);
+                    Environment.SetEnvironmentVariable(key, settings[key]);
+                }
             }
 
             string Get(string key) => settings.TryGetValue(key, out var value) && value.Length > 0 ? value : null;
