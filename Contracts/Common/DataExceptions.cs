@@ -9,14 +9,6 @@ namespace Agilent.CyvaVik.Data
     [Serializable]
     public class DuplicateKeyException : Exception
     {
-        public DuplicateKeyException()
-        {
-        }
-
-        public DuplicateKeyException(string message) : base(message)
-        {
-        }
-
         public DuplicateKeyException(string message, Exception inner) : base(message, inner)
         {
         }

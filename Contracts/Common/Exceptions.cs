@@ -9,15 +9,7 @@ namespace Agilent.CyvaVik.Exceptions
     [Serializable]
     public class NullNotAllowedException : Exception
     {
-        public NullNotAllowedException()
-        {
-        }
-
         public NullNotAllowedException(string message) : base(message)
-        {
-        }
-
-        public NullNotAllowedException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -33,18 +25,6 @@ namespace Agilent.CyvaVik.Exceptions
     [Serializable]
     public class ServerIsUnderMaintenanceException : Exception
     {
-        public ServerIsUnderMaintenanceException()
-        {
-        }
-
-        public ServerIsUnderMaintenanceException(string message) : base(message)
-        {
-        }
-
-        public ServerIsUnderMaintenanceException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ServerIsUnderMaintenanceException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -56,18 +36,6 @@ namespace Agilent.CyvaVik.Exceptions
     [Serializable]
     public class NotEnoughLicensesException : Exception
     {
-        public NotEnoughLicensesException()
-        {
-        }
-
-        public NotEnoughLicensesException(string message) : base(message)
-        {
-        }
-
-        public NotEnoughLicensesException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected NotEnoughLicensesException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }

@@ -9,15 +9,7 @@ namespace Agilent.CyvaVik.SharedServices.Exceptions
     [Serializable]
     public class SharedServicesServerException : Exception
     {
-        public SharedServicesServerException()
-        {
-        }
-
         public SharedServicesServerException(string message) : base(message)
-        {
-        }
-
-        public SharedServicesServerException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -32,10 +24,6 @@ namespace Agilent.CyvaVik.SharedServices.Exceptions
     [Serializable]
     public class ProviderNotAvailableException : Exception
     {
-        public ProviderNotAvailableException()
-        {
-        }
-
         public ProviderNotAvailableException(string message) : base(message)
         {
         }
@@ -55,18 +43,6 @@ namespace Agilent.CyvaVik.SharedServices.Exceptions
     [Serializable]
     public class ServerIsUnderMaintenanceException : Agilent.CyvaVik.Exceptions.ServerIsUnderMaintenanceException
     {
-        public ServerIsUnderMaintenanceException()
-        {
-        }
-
-        public ServerIsUnderMaintenanceException(string message) : base(message)
-        {
-        }
-
-        public ServerIsUnderMaintenanceException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected ServerIsUnderMaintenanceException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -78,18 +54,6 @@ namespace Agilent.CyvaVik.SharedServices.Exceptions
     [Serializable]
     public class NotEnoughLicensesException : Agilent.CyvaVik.Exceptions.NotEnoughLicensesException
     {
-        public NotEnoughLicensesException()
-        {
-        }
-
-        public NotEnoughLicensesException(string message) : base(message)
-        {
-        }
-
-        public NotEnoughLicensesException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected NotEnoughLicensesException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }

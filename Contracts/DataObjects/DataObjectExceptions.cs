@@ -7,15 +7,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class DataObjectNotFoundException : Exception
     {
-        public DataObjectNotFoundException()
-        {
-        }
-
         public DataObjectNotFoundException(string message) : base(message)
-        {
-        }
-
-        public DataObjectNotFoundException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -28,15 +20,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class DataObjectAlreadyExistsException : Exception
     {
-        public DataObjectAlreadyExistsException()
-        {
-        }
-
         public DataObjectAlreadyExistsException(string message) : base(message)
-        {
-        }
-
-        public DataObjectAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -49,15 +33,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class DataObjectHasChildrenException : Exception
     {
-        public DataObjectHasChildrenException()
-        {
-        }
-
         public DataObjectHasChildrenException(string message) : base(message)
-        {
-        }
-
-        public DataObjectHasChildrenException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -70,15 +46,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class InvalidDataObjectMovementException : Exception
     {
-        public InvalidDataObjectMovementException()
-        {
-        }
-
         public InvalidDataObjectMovementException(string message) : base(message)
-        {
-        }
-
-        public InvalidDataObjectMovementException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -91,15 +59,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class OptimisticLockException : Exception
     {
-        public OptimisticLockException()
-        {
-        }
-
         public OptimisticLockException(string message) : base(message)
-        {
-        }
-
-        public OptimisticLockException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -112,15 +72,7 @@ namespace Agilent.CyvaVik.DataObjects
     [Serializable]
     public class AttachmentNotFoundException : Exception
     {
-        public AttachmentNotFoundException()
-        {
-        }
-
         public AttachmentNotFoundException(string message) : base(message)
-        {
-        }
-
-        public AttachmentNotFoundException(string message, Exception inner) : base(message, inner)
         {
         }
 

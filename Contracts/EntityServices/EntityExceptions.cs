@@ -15,10 +15,6 @@ namespace Agilent.CyvaVik.EntityServices
         {
         }
 
-        public EntityServicesException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
         public EntityServicesException(string message, Exception inner) : base(message, inner)
         {
         }
@@ -57,14 +53,6 @@ namespace Agilent.CyvaVik.EntityServices
     [Serializable]
     public class EntityIsOutOfDateException : EntityServicesException
     {
-        public EntityIsOutOfDateException()
-        {
-        }
-
-        public EntityIsOutOfDateException(string message) : base(message)
-        {
-        }
-
         public EntityIsOutOfDateException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -78,19 +66,7 @@ namespace Agilent.CyvaVik.EntityServices
     [Serializable]
     public class DataFormatException : EntityServicesException
     {
-        public DataFormatException()
-        {
-        }
-
         public DataFormatException(string message) : base(message)
-        {
-        }
-
-        public DataFormatException(Exception inner) : base(inner.Message, inner)
-        {
-        }
-
-        public DataFormatException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -103,15 +79,7 @@ namespace Agilent.CyvaVik.EntityServices
     [Serializable]
     public class WrongMetadataFormatException : DataFormatException
     {
-        public WrongMetadataFormatException()
-        {
-        }
-
         public WrongMetadataFormatException(string message) : base(message)
-        {
-        }
-
-        public WrongMetadataFormatException(Exception inner) : base(inner.Message, inner)
         {
         }
 
@@ -124,15 +92,7 @@ namespace Agilent.CyvaVik.EntityServices
     [Serializable]
     public class WrongDataObjectTypeException : DataFormatException
     {
-        public WrongDataObjectTypeException()
-        {
-        }
-
         public WrongDataObjectTypeException(string message) : base(message)
-        {
-        }
-
-        public WrongDataObjectTypeException(Exception inner) : base(inner.Message, inner)
         {
         }
 

@@ -25,10 +25,6 @@ namespace Agilent.CyvaVik.Notification
     [Serializable]
     public class TestNotificationException : Exception
     {
-        public TestNotificationException()
-        {
-        }
-
         public TestNotificationException(string message) : base(message)
         {
         }

@@ -17,10 +17,6 @@ namespace Agilent.CyvaVik.Security
         {
         }
 
-        public AuthenticationException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected AuthenticationException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -37,10 +33,6 @@ namespace Agilent.CyvaVik.Security
         }
 
         public UserIsDisabledException(string message) : base(message)
-        {
-        }
-
-        public UserIsDisabledException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -63,10 +55,6 @@ namespace Agilent.CyvaVik.Security
         {
         }
 
-        public UserIsTemporarilyBlockedException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected UserIsTemporarilyBlockedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -78,15 +66,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class AuthorizationException : Exception
     {
-        public AuthorizationException()
-        {
-        }
-
         public AuthorizationException(string message) : base(message)
-        {
-        }
-
-        public AuthorizationException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -101,15 +81,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class InvalidSecurityOperationException : Exception
     {
-        public InvalidSecurityOperationException()
-        {
-        }
-
         public InvalidSecurityOperationException(string message) : base(message)
-        {
-        }
-
-        public InvalidSecurityOperationException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -124,15 +96,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class PasswordIsTooShortException : Exception
     {
-        public PasswordIsTooShortException()
-        {
-        }
-
         public PasswordIsTooShortException(string message) : base(message)
-        {
-        }
-
-        public PasswordIsTooShortException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -147,15 +111,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class PasswordMustBeNewException : Exception
     {
-        public PasswordMustBeNewException()
-        {
-        }
-
         public PasswordMustBeNewException(string message) : base(message)
-        {
-        }
-
-        public PasswordMustBeNewException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -178,10 +134,6 @@ namespace Agilent.CyvaVik.Security
         {
         }
 
-        public UserNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected UserNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -201,10 +153,6 @@ namespace Agilent.CyvaVik.Security
         {
         }
 
-        public GroupNotFoundException(string message, Exception inner) : base(message, inner)
-        {
-        }
-
         protected GroupNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
@@ -216,10 +164,6 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class UserAlreadyExistsException : Exception
     {
-        public UserAlreadyExistsException()
-        {
-        }
-
         public UserAlreadyExistsException(string message) : base(message)
         {
         }
@@ -239,10 +183,6 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class GroupAlreadyExistsException : Exception
     {
-        public GroupAlreadyExistsException()
-        {
-        }
-
         public GroupAlreadyExistsException(string message) : base(message)
         {
         }
@@ -262,15 +202,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class RoleAlreadyExistsException : Exception
     {
-        public RoleAlreadyExistsException()
-        {
-        }
-
         public RoleAlreadyExistsException(string message) : base(message)
-        {
-        }
-
-        public RoleAlreadyExistsException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -285,15 +217,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class UserIsNotMappedException : Exception
     {
-        public UserIsNotMappedException()
-        {
-        }
-
         public UserIsNotMappedException(string message) : base(message)
-        {
-        }
-
-        public UserIsNotMappedException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -308,15 +232,7 @@ namespace Agilent.CyvaVik.Security
     [Serializable]
     public class UserAlreadyMappedException : Exception
     {
-        public UserAlreadyMappedException()
-        {
-        }
-
         public UserAlreadyMappedException(string message) : base(message)
-        {
-        }
-
-        public UserAlreadyMappedException(string message, Exception inner) : base(message, inner)
         {
         }
 
@@ -336,10 +252,6 @@ namespace Agilent.CyvaVik.Security
         }
 
         public OperationNotAllowedByProvider(string message) : base(message)
-        {
-        }
-
-        public OperationNotAllowedByProvider(string message, Exception inner) : base(message, inner)
         {
         }
 

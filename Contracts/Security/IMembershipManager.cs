@@ -13,11 +13,6 @@ namespace Agilent.CyvaVik.Security
         AuthenticationProviderType Type { get; }
 
         /// <summary>
-        /// A value that tells apart the execution contexts (accounts) the provider runs in.
-        /// </summary>
-        string ExecutionContextHash { get; }
-
-        /// <summary>
         /// The provider's own sign-in token, or null where it has none.
         /// </summary>
         string GetExtAuthToken();
@@ -34,13 +29,11 @@ namespace Agilent.CyvaVik.Security
         User GetUserByName(string name, string domain);
         User[] SearchUsers(string pattern, string domain);
         void SetPassword(NativeUserRef userRef, string password);
-        void SetUserIsEnabled(NativeUserRef userRef, bool isEnabled);
 
         ExternalGroup CreateGroup(ExternalGroup groupPrototype);
         ExternalGroup UpdateGroup(ExternalGroup group);
         void DeleteGroup(NativeGroupRef groupRef);
         ExternalGroup GetGroupByRef(NativeGroupRef groupRef);
-        ExternalGroup[] GetGroupsByRefBatch(NativeGroupRef[] groupRefs);
         ExternalGroup GetGroupByName(string name, string domain);
         ExternalGroup[] SearchGroups(string pattern, string domain);
         ExternalGroup[] GetGroupsOfUser(NativeUserRef userRef);

@@ -15,11 +15,6 @@ namespace Agilent.CyvaVik.Security.Service
             get { return AuthenticationProviderType.Internal; }
         }
 
-        public string ExecutionContextHash
-        {
-            get { return string.Empty; }
-        }
-
         public string GetExtAuthToken()
         {
             return null;
@@ -118,11 +113,6 @@ namespace Agilent.CyvaVik.Security.Service
             SecurityState.Change(s => Find(s, userRef).SetPassword(password ?? string.Empty));
         }
 
-        public void SetUserIsEnabled(NativeUserRef userRef, bool isEnabled)
-        {
-            SecurityState.Change(s => { Find(s, userRef).User.AccountEnabled = isEnabled; });
-        }
-
         public ExternalGroup CreateGroup(ExternalGroup groupPrototype)
         {
             throw new OperationNotAllowedByProvider();
@@ -141,11 +131,6 @@ namespace Agilent.CyvaVik.Security.Service
         public ExternalGroup GetGroupByRef(NativeGroupRef groupRef)
         {
             throw new GroupNotFoundException("The internal provider has no group " + groupRef + ".");
-        }
-
-        public ExternalGroup[] GetGroupsByRefBatch(NativeGroupRef[] groupRefs)
-        {
-            return groupRefs.Select(GetGroupByRef).ToArray();
         }
 
         public ExternalGroup GetGroupByName(string name, string domain)

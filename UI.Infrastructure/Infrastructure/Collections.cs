@@ -29,11 +29,6 @@ namespace Agilent.CyvaVik.UI.Infrastructure
         {
         }
 
-        public ObservableCollectionExt(IEnumerable<T> items)
-            : base(items)
-        {
-        }
-
         public void AddRangeAndNotifyOnce(IEnumerable<T> items)
         {
             foreach (var item in items.ToList())

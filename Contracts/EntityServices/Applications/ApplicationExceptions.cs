@@ -11,10 +11,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
         {
         }
 
-        public ApplicationNotFoundException(string message) : base(message)
-        {
-        }
-
         public ApplicationNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -38,14 +34,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
     [Serializable]
     public class ApplicationAlreadyExistsException : EntityServicesException
     {
-        public ApplicationAlreadyExistsException()
-        {
-        }
-
-        public ApplicationAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public ApplicationAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -59,14 +47,6 @@ namespace Agilent.CyvaVik.EntityServices.Applications
     [Serializable]
     public class ApplicationNullNotAllowedException : EntityServicesException
     {
-        public ApplicationNullNotAllowedException()
-        {
-        }
-
-        public ApplicationNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public ApplicationNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }

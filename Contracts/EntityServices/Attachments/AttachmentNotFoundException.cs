@@ -7,14 +7,6 @@ namespace Agilent.CyvaVik.EntityServices.Attachments
     [Serializable]
     public class AttachmentNotFoundException : EntityServicesException
     {
-        public AttachmentNotFoundException()
-        {
-        }
-
-        public AttachmentNotFoundException(string message) : base(message)
-        {
-        }
-
         public AttachmentNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }

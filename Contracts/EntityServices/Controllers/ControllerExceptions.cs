@@ -11,10 +11,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
         {
         }
 
-        public InstrumentControllerNotFoundException(string message) : base(message)
-        {
-        }
-
         public InstrumentControllerNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -28,14 +24,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
     [Serializable]
     public class InstrumentControllerAlreadyExistsException : EntityServicesException
     {
-        public InstrumentControllerAlreadyExistsException()
-        {
-        }
-
-        public InstrumentControllerAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public InstrumentControllerAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -49,14 +37,6 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
     [Serializable]
     public class InstrumentControllerNullNotAllowedException : EntityServicesException
     {
-        public InstrumentControllerNullNotAllowedException()
-        {
-        }
-
-        public InstrumentControllerNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public InstrumentControllerNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -70,15 +50,7 @@ namespace Agilent.CyvaVik.EntityServices.Controllers
     [Serializable]
     public class InstrumentControllerCannotBeDeleted : EntityServicesException
     {
-        public InstrumentControllerCannotBeDeleted()
-        {
-        }
-
         public InstrumentControllerCannotBeDeleted(string message) : base(message)
-        {
-        }
-
-        public InstrumentControllerCannotBeDeleted(Exception inner) : base(inner.Message, inner)
         {
         }
 

@@ -28,14 +28,6 @@ namespace Agilent.CyvaVik.EntityServices.Drivers
     [Serializable]
     public class InstrumentDriverAlreadyExistsException : EntityServicesException
     {
-        public InstrumentDriverAlreadyExistsException()
-        {
-        }
-
-        public InstrumentDriverAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public InstrumentDriverAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -49,14 +41,6 @@ namespace Agilent.CyvaVik.EntityServices.Drivers
     [Serializable]
     public class InstrumentDriverNullNotAllowedException : EntityServicesException
     {
-        public InstrumentDriverNullNotAllowedException()
-        {
-        }
-
-        public InstrumentDriverNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public InstrumentDriverNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }

@@ -7,14 +7,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class InstrumentNotFoundException : EntityNotFoundException
     {
-        public InstrumentNotFoundException()
-        {
-        }
-
-        public InstrumentNotFoundException(string message) : base(message)
-        {
-        }
-
         public InstrumentNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -28,14 +20,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class InstrumentAlreadyExistsException : EntityServicesException
     {
-        public InstrumentAlreadyExistsException()
-        {
-        }
-
-        public InstrumentAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public InstrumentAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -49,14 +33,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class InstrumentNullNotAllowedException : EntityServicesException
     {
-        public InstrumentNullNotAllowedException()
-        {
-        }
-
-        public InstrumentNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public InstrumentNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -70,14 +46,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class LocationNotFoundException : EntityNotFoundException
     {
-        public LocationNotFoundException()
-        {
-        }
-
-        public LocationNotFoundException(string message) : base(message)
-        {
-        }
-
         public LocationNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -91,14 +59,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class LocationAlreadyExistsException : EntityServicesException
     {
-        public LocationAlreadyExistsException()
-        {
-        }
-
-        public LocationAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public LocationAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -112,14 +72,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class LocationNullNotAllowedException : EntityServicesException
     {
-        public LocationNullNotAllowedException()
-        {
-        }
-
-        public LocationNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public LocationNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -133,14 +85,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class LocationHasChildrenException : EntityServicesException
     {
-        public LocationHasChildrenException()
-        {
-        }
-
-        public LocationHasChildrenException(string message) : base(message)
-        {
-        }
-
         public LocationHasChildrenException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -154,14 +98,6 @@ namespace Agilent.CyvaVik.EntityServices.Instruments
     [Serializable]
     public class InvalidLocationMovementException : EntityServicesException
     {
-        public InvalidLocationMovementException()
-        {
-        }
-
-        public InvalidLocationMovementException(string message) : base(message)
-        {
-        }
-
         public InvalidLocationMovementException(Exception inner) : base(inner.Message, inner)
         {
         }

@@ -7,14 +7,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrinterNotFoundException : EntityNotFoundException
     {
-        public PrinterNotFoundException()
-        {
-        }
-
-        public PrinterNotFoundException(string message) : base(message)
-        {
-        }
-
         public PrinterNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -28,14 +20,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrinterAlreadyExistsException : EntityServicesException
     {
-        public PrinterAlreadyExistsException()
-        {
-        }
-
-        public PrinterAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public PrinterAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -49,14 +33,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrinterNullNotAllowedException : EntityServicesException
     {
-        public PrinterNullNotAllowedException()
-        {
-        }
-
-        public PrinterNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public PrinterNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -70,14 +46,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrintServerNotFoundException : EntityNotFoundException
     {
-        public PrintServerNotFoundException()
-        {
-        }
-
-        public PrintServerNotFoundException(string message) : base(message)
-        {
-        }
-
         public PrintServerNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -91,14 +59,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrintServerAlreadyExistsException : EntityServicesException
     {
-        public PrintServerAlreadyExistsException()
-        {
-        }
-
-        public PrintServerAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public PrintServerAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -112,14 +72,6 @@ namespace Agilent.CyvaVik.EntityServices.Printers
     [Serializable]
     public class PrintServerNullNotAllowedException : EntityServicesException
     {
-        public PrintServerNullNotAllowedException()
-        {
-        }
-
-        public PrintServerNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public PrintServerNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }

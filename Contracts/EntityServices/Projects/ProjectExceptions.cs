@@ -7,14 +7,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectNotFoundException : EntityNotFoundException
     {
-        public ProjectNotFoundException()
-        {
-        }
-
-        public ProjectNotFoundException(string message) : base(message)
-        {
-        }
-
         public ProjectNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -28,14 +20,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectAlreadyExistsException : EntityServicesException
     {
-        public ProjectAlreadyExistsException()
-        {
-        }
-
-        public ProjectAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public ProjectAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -49,14 +33,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectNullNotAllowedException : EntityServicesException
     {
-        public ProjectNullNotAllowedException()
-        {
-        }
-
-        public ProjectNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public ProjectNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -70,15 +46,7 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class InvalidProjectPathException : EntityServicesException
     {
-        public InvalidProjectPathException()
-        {
-        }
-
         public InvalidProjectPathException(string message) : base(message)
-        {
-        }
-
-        public InvalidProjectPathException(Exception inner) : base(inner.Message, inner)
         {
         }
 
@@ -91,14 +59,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectGroupNotFoundException : EntityNotFoundException
     {
-        public ProjectGroupNotFoundException()
-        {
-        }
-
-        public ProjectGroupNotFoundException(string message) : base(message)
-        {
-        }
-
         public ProjectGroupNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -112,14 +72,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectGroupAlreadyExistsException : EntityServicesException
     {
-        public ProjectGroupAlreadyExistsException()
-        {
-        }
-
-        public ProjectGroupAlreadyExistsException(string message) : base(message)
-        {
-        }
-
         public ProjectGroupAlreadyExistsException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -133,14 +85,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectGroupNullNotAllowedException : EntityServicesException
     {
-        public ProjectGroupNullNotAllowedException()
-        {
-        }
-
-        public ProjectGroupNullNotAllowedException(string message) : base(message)
-        {
-        }
-
         public ProjectGroupNullNotAllowedException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -154,14 +98,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class ProjectGroupHasChildrenException : EntityServicesException
     {
-        public ProjectGroupHasChildrenException()
-        {
-        }
-
-        public ProjectGroupHasChildrenException(string message) : base(message)
-        {
-        }
-
         public ProjectGroupHasChildrenException(Exception inner) : base(inner.Message, inner)
         {
         }
@@ -175,14 +111,6 @@ namespace Agilent.CyvaVik.EntityServices.Projects
     [Serializable]
     public class InvalidProjectGroupMovementException : EntityServicesException
     {
-        public InvalidProjectGroupMovementException()
-        {
-        }
-
-        public InvalidProjectGroupMovementException(string message) : base(message)
-        {
-        }
-
         public InvalidProjectGroupMovementException(Exception inner) : base(inner.Message, inner)
         {
         }

@@ -7,14 +7,6 @@ namespace Agilent.CyvaVik.EntityServices.UserSettings
     [Serializable]
     public class UserSettingNotFoundException : EntityServicesException
     {
-        public UserSettingNotFoundException()
-        {
-        }
-
-        public UserSettingNotFoundException(string message) : base(message)
-        {
-        }
-
         public UserSettingNotFoundException(Exception inner) : base(inner.Message, inner)
         {
         }

@@ -2,7 +2,6 @@
  * The services that the shell registers in ServiceFactory and that the modules use.
  */
 using System;
-using System.Collections.Generic;
 using Agilent.CyvaVik.UI.Infrastructure.ViewModels;
 
 namespace Agilent.CyvaVik.UI.Infrastructure.Services
@@ -24,14 +23,6 @@ namespace Agilent.CyvaVik.UI.Infrastructure.Services
 
     public interface ICommandLineService
     {
-        StartupModeEnum StartupMode { get; }
-
-        /// <summary>The values given with -param.</summary>
-        List<string> Parameters { get; }
-
-        string WorkingDirectory { get; }
-
-        string TargetPath { get; }
     }
 
     /// <summary>Shows view parts in the shell's main region.</summary>
