@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): the calls on a logged-in connection, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): the calls on a logged-in connection, see EcmServer.cs.
+ */
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): a licence (login) on the server, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): a licence (login) on the server, see EcmServer.cs.
+ */
 using System;
 using System.Linq;
 using System.Xml.Linq;

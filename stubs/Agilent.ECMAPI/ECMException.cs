@@ -1,6 +1,8 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): an error answered by the server, see EcmServer.cs.
-// Codes used: -22 no server, -6 wrong user name or password, -75 licence not valid or not logged in,
-// -77 user disabled, 1 folder exists, -2147221304 invalid path.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): an error answered by the server, see EcmServer.cs.
+ * Codes used: -22 no server, -6 wrong user name or password, -75 licence not valid or not logged in,
+ * -77 user disabled, 1 folder exists, -2147221304 invalid path.
+ */
 using System;
 using System.Runtime.Serialization;
 

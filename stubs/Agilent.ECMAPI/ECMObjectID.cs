@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): the id of a server object, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): the id of a server object, see EcmServer.cs.
+ */
 namespace Agilent.ECMAPI
 {
     public class ECMObjectID

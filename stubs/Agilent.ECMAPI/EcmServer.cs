@@ -1,8 +1,11 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): the server side.
-// No network: the server address that callers pass is only a name. The server's state lies in the folder named
-// by the setting EcmStubDataFolder (environment variable, else appSettings key; default: EcmStub under the temp
-// directory): users, groups, licences, privileges and settings in ecm.xml, folders and files as a real directory
-// tree under files\. An object id of a folder or file is its path below that tree ("\" is the root).
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): the server side.
+ * No network: the server address that callers pass is only a name. The server's state lies in the folder named
+ * by the setting EcmStubDataFolder (environment variable, else appSettings key; default: EcmStub under the temp
+ * directory): users, groups, licences, privileges and settings in ecm.xml, folders and files as a real directory
+ * tree under files\. An object id of a folder or file is its path below that tree ("\" is the root).
+ * Users and groups are filled in ecm.xml by hand (the README gives its format); the rest the stand-in writes.
+ */
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -164,12 +167,6 @@ namespace Agilent.ECMAPI
         {
             return Users.FirstOrDefault(u => EcmServer.SameDomain(u.Domain, domain)
                 && string.Equals(u.UserName, userName, StringComparison.OrdinalIgnoreCase));
-        }
-
-        internal EcmGroup FindGroup(string domain, string name)
-        {
-            return Groups.FirstOrDefault(g => EcmServer.SameDomain(g.Domain, domain)
-                && string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase));
         }
     }
 

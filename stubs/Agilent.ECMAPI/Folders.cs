@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): folders and files, kept as a real directory tree, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): folders and files, kept as a real directory tree, see EcmServer.cs.
+ */
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

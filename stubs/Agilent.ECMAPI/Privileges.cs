@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): privileges and per-application settings, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): privileges and per-application settings, see EcmServer.cs.
+ */
 using System.Collections.Generic;
 using System.Linq;
 

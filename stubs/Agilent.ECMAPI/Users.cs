@@ -1,4 +1,6 @@
-// Stand-in for the ECM server's client API (Agilent.ECMAPI): users and groups of the server, see EcmServer.cs.
+/*
+ * Stand-in for the ECM server's client API (Agilent.ECMAPI): users and groups of the server, see EcmServer.cs.
+ */
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,10 @@
-// Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement; Mono has none): its store.
-// The domains and the machines' local account stores, with their users, groups, memberships and passwords (SHA-256),
-// lie in one XML file named by the setting AccountDirectoryStubFile (environment variable, else appSettings key;
-// default: AccountDirectoryStub\directory.xml under the temp directory). A context reads the file when it is made.
-// SIDs are stable strings: a prefix made from the store's name and a relative id counted up from 1000.
+/*
+ * Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement; Mono has none): its store.
+ * The domains and the machines' local account stores, with their users, groups, memberships and passwords (SHA-256),
+ * lie in one XML file named by the setting AccountDirectoryStubFile (environment variable, else appSettings key;
+ * default: AccountDirectoryStub\directory.xml under the temp directory). A context reads the file when it is made.
+ * The file is filled by hand, SIDs included (the README gives its format); the stand-in only reads it.
+ */
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -53,23 +55,6 @@ namespace System.DirectoryServices.AccountManagement
             }
         }
 
-        internal static T Change<T>(Func<DirectoryData, T> change)
-        {
-            lock (Sync)
-            {
-                DirectoryData data = Load();
-                T result = change(data);
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-                string temp = FilePath + ".tmp";
-                using (var stream = File.Create(temp))
-                    new DataContractSerializer(typeof(DirectoryData)).WriteObject(stream, data);
-                if (File.Exists(FilePath))
-                    File.Delete(FilePath);
-                File.Move(temp, FilePath);
-                return result;
-            }
-        }
-
         internal static string Hash(string password)
         {
             using (var sha = SHA256.Create())
@@ -114,33 +99,16 @@ namespace System.DirectoryServices.AccountManagement
     {
         [DataMember] public ContextType Type;
         [DataMember] public string Name;
-        [DataMember] public string SidPrefix;
-        [DataMember] public int LastRid;
         [DataMember] public List<DirectoryAccount> Accounts = new List<DirectoryAccount>();
 
         internal static DirectoryStore Create(ContextType type, string name)
         {
-            using (var md5 = MD5.Create())
-            {
-                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(name.ToUpperInvariant()));
-                return new DirectoryStore
-                {
-                    Type = type,
-                    Name = name,
-                    SidPrefix = string.Format("S-1-5-21-{0}-{1}-{2}", BitConverter.ToUInt32(hash, 0), BitConverter.ToUInt32(hash, 4), BitConverter.ToUInt32(hash, 8)),
-                    LastRid = 1000
-                };
-            }
+            return new DirectoryStore { Type = type, Name = name };
         }
 
         internal DirectoryAccount Find(string samAccountName)
         {
             return Accounts.FirstOrDefault(a => AccountDirectory.SameName(a.SamAccountName, AccountDirectory.PlainName(samAccountName)));
-        }
-
-        internal string NewSid()
-        {
-            return SidPrefix + "-" + (++LastRid);
         }
     }
 

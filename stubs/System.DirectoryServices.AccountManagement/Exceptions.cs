@@ -1,4 +1,6 @@
-// Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): its errors, see AccountDirectory.cs.
+/*
+ * Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): its errors, see AccountDirectory.cs.
+ */
 using System.Runtime.Serialization;
 
 namespace System.DirectoryServices.AccountManagement
@@ -15,13 +17,6 @@ namespace System.DirectoryServices.AccountManagement
     {
         public MultipleMatchesException(string message) : base(message) { }
         protected MultipleMatchesException(SerializationInfo info, StreamingContext context) : base(info, context) { }
-    }
-
-    [Serializable]
-    public class NoMatchingPrincipalException : PrincipalException
-    {
-        public NoMatchingPrincipalException(string message) : base(message) { }
-        protected NoMatchingPrincipalException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]

@@ -1,5 +1,7 @@
-// Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): users and groups of a
-// store, see AccountDirectory.cs. A principal made with "new" is a query filter for PrincipalSearcher.
+/*
+ * Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): users and groups of a
+ * store, see AccountDirectory.cs. A principal made with "new" is a query filter for PrincipalSearcher.
+ */
 using System.Linq;
 using System.Security.Principal;
 

@@ -1,5 +1,7 @@
-// Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): a domain or machine
-// account store, bound when made, see AccountDirectory.cs.
+/*
+ * Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): a domain or machine
+ * account store, bound when made, see AccountDirectory.cs.
+ */
 using System.Collections.Generic;
 using System.Linq;
 

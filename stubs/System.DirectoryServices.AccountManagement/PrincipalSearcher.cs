@@ -1,5 +1,7 @@
-// Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): search by example,
-// see AccountDirectory.cs. The filter's set properties must all match, case-insensitive, '*' standing for any text.
+/*
+ * Stand-in for the Windows account directory (System.DirectoryServices.AccountManagement): search by example,
+ * see AccountDirectory.cs. The filter's set properties must all match, case-insensitive, '*' standing for any text.
+ */
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

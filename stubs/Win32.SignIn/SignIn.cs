@@ -1,9 +1,11 @@
-// Stand-in for the Win32 sign-in calls that AFS impersonation makes (advapi32 LogonUser and DuplicateToken,
-// kernel32 FormatMessage and CloseHandle), with the same signatures. No Windows account is signed in: LogonUser
-// accepts the one account that the setting Win32SignInAccount names ("domain\user", or "user" for an account of
-// this machine) with the password in the setting Win32SignInPassword (environment variables, else appSettings
-// keys), refuses every other with ERROR_LOGON_FAILURE, and hands out the token of the process's own account,
-// so that impersonating it changes nothing.
+/*
+ * Stand-in for the Win32 sign-in calls that AFS impersonation makes (advapi32 LogonUser and DuplicateToken,
+ * kernel32 FormatMessage and CloseHandle), with the same signatures. No Windows account is signed in: LogonUser
+ * accepts the one account that the setting Win32SignInAccount names ("domain\user", or "user" for an account of
+ * this machine) with the password in the setting Win32SignInPassword (environment variables, else appSettings
+ * keys), refuses every other with ERROR_LOGON_FAILURE, and hands out the token of the process's own account,
+ * so that impersonating it changes nothing.
+ */
 using System;
 using System.Configuration;
 using System.Runtime.InteropServices;

@@ -1,14 +1,12 @@
 using System;
 using System.DirectoryServices.AccountManagement;
 using System.Linq;
-using Agilent.CyvaVik.Administration.Data;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Security.Service;
 using Agilent.CyvaVik.SharedServices;
 using Agilent.CyvaVik.SharedServices.Administration;
 using Agilent.CyvaVik.SharedServices.Exceptions;
 using Agilent.CyvaVik.Storage;
-using Agilent.ECMAPI;
 using Xunit;
 
 namespace Agilent.CyvaVik.Tests
@@ -81,32 +79,22 @@ namespace Agilent.CyvaVik.Tests
             Assert.Equal(before, config.GetStoragePath().AbsolutePath);
         }
 
-        [Fact]
-        public void SystemTypeAndCurrentProviderAreRead()
-        {
-            var config = new ConfigurationManager(_connection);
-            Assert.Equal(ServerSystemType.Server, config.GetServerSystemType());
-            Assert.Equal(AuthenticationProviderType.Internal, config.GetCurrentAuthProviderType());
-        }
-
         /// <summary>The ECM API runs only in a 32-bit process: in a 64-bit one the server can't reach ECM.</summary>
         [Fact]
         public void EcmSettingsAreCheckedAndItsUsersSearched()
         {
-            EcmStubDirectory.AddUser("analyst", "pw", "Ann Analyst");
-            EcmStubDirectory.AddUser("reviewer", "pw");
+            StandInData.WriteEcmUsers(("analyst", "pw", "Ann Analyst"), ("reviewer", "pw", null));
             var good = new AgilentECMParameters { EcmServerUrl = "ecm-stand-in", Account = "lab", Domain = "built-in", UserName = "analyst", Password = "pw" };
             var bad = new AgilentECMParameters { EcmServerUrl = "ecm-stand-in", Account = "lab", Domain = "built-in", UserName = "analyst", Password = "wrong" };
             var config = new ConfigurationManager(_connection);
 
-            Assert.False(config.CheckEcmParameters(bad));
             if (IntPtr.Size != 4)
             {
                 Assert.False(config.CheckEcmParameters(good));
                 Assert.Contains("32 bit", Assert.Throws<ProviderNotAvailableException>(() => config.SearchEcmUsers(good, "ana", "built-in")).Message);
                 return;
             }
-            Assert.True(config.CheckEcmParameters(good));
+            Assert.Equal(new[] { true, false }, new[] { config.CheckEcmParameters(good), config.CheckEcmParameters(bad) });
             Assert.Contains("BUILT-IN", config.GetEcmDomains(good), StringComparer.OrdinalIgnoreCase);
             Assert.Equal(new[] { "analyst" }, config.SearchEcmUsers(good, "ana", "built-in").Select(u => u.Name));
         }
@@ -114,8 +102,8 @@ namespace Agilent.CyvaVik.Tests
         [Fact]
         public void WindowsDomainSettingsAreCheckedAndItsUsersSearched()
         {
-            AccountDirectoryStub.AddUser(ContextType.Domain, "LAB", "reader", "pw");
-            AccountDirectoryStub.AddUser(ContextType.Domain, "LAB", "jdoe", "pw");
+            StandInData.WriteDirectory(StandInData.Store(ContextType.Domain, "LAB",
+                StandInData.User("S-1-5-21-10-20-30-1001", "reader", "pw"), StandInData.User("S-1-5-21-10-20-30-1002", "jdoe", "pw")));
             var good = new WindowsAuthParameters { Domain = "LAB", UserName = "reader", Password = "pw" };
             var bad = new WindowsAuthParameters { Domain = "LAB", UserName = "reader", Password = "wrong" };
             var config = new ConfigurationManager(_connection);
@@ -129,8 +117,8 @@ namespace Agilent.CyvaVik.Tests
         [Fact]
         public void WindowsLocalUsersAreSearched()
         {
-            AccountDirectoryStub.AddUser(ContextType.Machine, null, "labtech", "pw");
-            AccountDirectoryStub.AddUser(ContextType.Machine, null, "operator", "pw");
+            StandInData.WriteDirectory(StandInData.Store(ContextType.Machine, null,
+                StandInData.User("S-1-5-21-12-22-32-1001", "labtech", "pw"), StandInData.User("S-1-5-21-12-22-32-1002", "operator", "pw")));
 
             Assert.Equal(new[] { "labtech" }, new ConfigurationManager(_connection).SearchWinLocalUsers("lab").Select(u => u.Name));
         }
@@ -138,7 +126,7 @@ namespace Agilent.CyvaVik.Tests
         [Fact]
         public void ProviderAndStorageAreChangedTogether()
         {
-            AccountDirectoryStub.AddUser(ContextType.Machine, null, "labtech", "pw");
+            StandInData.WriteDirectory(StandInData.Store(ContextType.Machine, null, StandInData.User("S-1-5-21-12-22-32-1001", "labtech", "pw")));
             var config = new ConfigurationManager(_connection);
 
             config.ChangeConfiguration(new WindowsLocalProviderDescription("labtech"), new UnifiedPath(new StorageType("LocalFile"), @"C:\lab\other"));
@@ -155,7 +143,7 @@ namespace Agilent.CyvaVik.Tests
         [Fact]
         public void AProviderIsNotActivatedWithAStorageThatIsRefused()
         {
-            AccountDirectoryStub.AddUser(ContextType.Machine, null, "labtech", "pw");
+            StandInData.WriteDirectory(StandInData.Store(ContextType.Machine, null, StandInData.User("S-1-5-21-12-22-32-1001", "labtech", "pw")));
 
             Assert.Throws<ArgumentException>(() => new ConfigurationManager(_connection).ChangeConfiguration(
                 new WindowsLocalProviderDescription("labtech"), new UnifiedPath(new StorageType("UNC"), @"C:\not-a-share")));

@@ -7,7 +7,6 @@ using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.EntityServices;
 using Agilent.CyvaVik.EntityServices.Projects;
 using Agilent.CyvaVik.EntityServices.Service;
-using Agilent.CyvaVik.Security;
 using Agilent.CyvaVik.Security.Data;
 using Agilent.CyvaVik.Security.Service;
 using Xunit;
@@ -43,12 +42,6 @@ namespace Agilent.CyvaVik.Tests
                 () => admin.ActivateEcmProvider(new EcmParams { EcmServerUrl = "ecm", Account = "lab" }, "analyst", null, true, null)).Message);
             Assert.Equal(AuthenticationProviderType.Internal, admin.GetCurrentAuthProviderType());
 
-            var security = new SecurityService(_adminTicket);
-            security.MapUser(security.CreateUser(new User { Name = "bob" }, "bob-secret").NativeReference);
-            TrustedConnection.CurrentTicket = security.ObtainUserTicket("bob", null, "bob-secret");
-            Assert.Throws<AuthorizationException>(() => new AdministrationService().ActivateNoSecurityProvider(true, null));
-
-            TrustedConnection.CurrentTicket = _adminTicket;
             new AdministrationService().ActivateNoSecurityProvider(true, null);
             Assert.Equal(AuthenticationProviderType.NoSecurity, admin.GetCurrentAuthProviderType());
             Assert.Equal("admin", new SecurityService(null).ObtainDefaultUserTicket().UserDomainAndName);

@@ -25,12 +25,8 @@ namespace Agilent.CyvaVik.Tests
         private Uri Uri => new Uri(_server.ConnectionString);
 
         [Fact]
-        public void ServerInfoIsReadAnonymouslyAndTheVersionIsChecked()
+        public void TheServerIsReachedAnonymouslyAndAClosedPortIsNot()
         {
-            ServerInfo info = Connection.GetServerInfo(Uri);
-            Version client = typeof(Connection).Assembly.GetName().Version;
-
-            Assert.Equal(new[] { client.Major, client.Minor }, new[] { info.MajorVersion, info.MinorVersion });
             Assert.True(Connection.Test(Uri, true));
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -121,10 +117,15 @@ namespace Agilent.CyvaVik.Tests
             Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "bob", "guess-2"));
             Assert.Throws<AccountIsTemporarilyBlockedException>(() => new Connection(_server.ConnectionString, "bob", "bobs-secret"));
             Assert.True(admin.Security.GetMappedUserByName("bob", null).TemporaryLocked);
+            Assert.Equal(UserValidationResult.TemporarilyBlocked, bob.Validate("bobs-secret"));
 
             bob.SetPassword("new-secret");
+            Connection asBob = new Connection(_server.ConnectionString, "bob", "new-secret");
             bob.Disable();
+            Assert.Throws<UserAuthenticationException>(() => asBob.Security.GetMappedUserById(asBob.CurrentUser.UserId));
             Assert.Throws<AccountIsDisabledException>(() => new Connection(_server.ConnectionString, "bob", "new-secret"));
+            Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "bob", "wrong"));
+            Assert.Throws<InvalidSecurityOperationException>(() => admin.Security.GetMappedUserById(admin.CurrentUser.UserId).Disable());
             bob.Enable();
             Assert.Equal("bob", new Connection(_server.ConnectionString, "bob", "new-secret").CurrentUser.UserName);
             admin.Close();

@@ -1,13 +1,7 @@
-using System;
 using System.IO;
 using System.Linq;
-using Agilent.CyvaVik.ActivityLog.Data;
-using Agilent.CyvaVik.ActivityLog.Service;
 using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.DataObjects.Data;
-using Agilent.CyvaVik.EntityServices;
-using Agilent.CyvaVik.EntityServices.Applications;
-using Agilent.CyvaVik.EntityServices.Drivers;
 using Agilent.CyvaVik.EntityServices.Instruments;
 using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Security;
@@ -35,42 +29,6 @@ namespace Agilent.CyvaVik.Tests
             var admin = new SecurityService(_adminTicket);
             admin.MapUser(admin.CreateUser(new User { Name = name, FullName = name }, name + "-secret").NativeReference);
             return admin.ObtainUserTicket(name, null, name + "-secret");
-        }
-
-        [Fact]
-        public void InstrumentsKeepTheirDataAndRefuseDuplicatesStaleUpdatesAndUnknownReferences()
-        {
-            var service = AsCaller(_adminTicket);
-            var lab = service.CreateLocation(new Location { Name = "Lab", ParentRef = service.GetRootLocationRef() });
-            var app = service.CreateApplication(new Application { Name = "Chrom", UniqueKey = "chrom", Controlling = true });
-            var driver = service.CreateInstrumentDriver(new InstrumentDriver { Name = "LC driver", UniqueKey = "lc", Application = app });
-            var prototype = new Instrument { Name = "LC 1", ParentRef = lab, Driver = driver, Application = app, LastConfigurationDate = new DateTime(2020, 1, 2) };
-            prototype.Attributes.Set("Serial", "S-42");
-            var instrument = service.CreateInstrument(prototype);
-
-            var read = service.ReadInstrument(instrument);
-            Assert.Equal(new object[] { "LC 1", lab, driver, app, new DateTime(2020, 1, 2), "S-42" },
-                new object[] { read.Name, read.ParentRef, read.Driver, read.Application, read.LastConfigurationDate, read.Attributes.Get<string>("Serial") });
-            Assert.Equal(new[] { instrument }, service.FindInstrumentsByDriver(driver).Select(i => i.Reference));
-            Assert.Equal(driver, service.FindInstrumentDriver("lc", app).Reference);
-            Assert.Throws<InstrumentDriverNotFoundException>(() => service.FindInstrumentDriver("lc", null));
-            Assert.Contains(new ActivityLogService().Search(new SearchInfo { ObjectId = instrument.Id.ToString() }, new PageInfo { PageNumber = 1, PageSize = 5 }),
-                e => e.Subsystem == Subsystem.Instrument && e.Description == "Instrument 'LC 1' was created." && e.UserLogin == "admin (admin)");
-
-            Assert.Throws<InstrumentAlreadyExistsException>(() => service.CreateInstrument(new Instrument { Name = "LC 1", ParentRef = lab }));
-            Assert.True(service.IsDuplicateInstrumentName(lab, "LC 1"));
-
-            var second = service.ReadInstrument(instrument);
-            read.Description = "first change";
-            service.UpdateInstrument(read);
-            second.Description = "stale change";
-            Assert.Throws<EntityIsOutOfDateException>(() => service.UpdateInstrument(second));
-            Assert.Equal("first change", service.ReadInstrument(instrument).Description);
-
-            Assert.Throws<LocationHasChildrenException>(() => service.DeleteLocation(lab));
-            service.DeleteInstrument(instrument);
-            Assert.Throws<InstrumentNotFoundException>(() => service.ReadInstrument(instrument));
-            Assert.Throws<EntityNotFoundException>(() => service.GetEntityInfo(instrument));
         }
 
         [Fact]

@@ -5,10 +5,8 @@ using System.Linq;
 using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.Security;
 using Agilent.CyvaVik.Security.Data;
-using Agilent.CyvaVik.Security.Service;
 using Agilent.CyvaVik.Security.WindowsMembershipManager;
 using Agilent.CyvaVik.SharedServices.Exceptions;
-using Agilent.ECMAPI;
 using Xunit;
 using EcmMembershipManager = Agilent.CyvaVik.Security.EcmMembershipManager.MembershipManager;
 
@@ -23,19 +21,22 @@ namespace Agilent.CyvaVik.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "MembershipTests", Guid.NewGuid().ToString("N"));
         private readonly string _previousDirectory = Environment.GetEnvironmentVariable("AccountDirectoryStubFile");
-        private readonly string _aliceSid;
-        private readonly string _analystsSid;
+        private const string AliceSid = "S-1-5-21-10-20-30-1001";
+        private const string AnalystsSid = "S-1-5-21-10-20-30-1004";
 
         public WindowsMembershipTests()
         {
             Environment.SetEnvironmentVariable("AccountDirectoryStubFile", Path.Combine(_folder, "directory.xml"));
-            _aliceSid = AccountDirectoryStub.AddUser(ContextType.Domain, "LAB", "alice", "a-pw", "Alice Archer", "alice@lab.example");
-            AccountDirectoryStub.AddUser(ContextType.Domain, "LAB", "albert", "b-pw", enabled: false);
-            AccountDirectoryStub.AddUser(ContextType.Domain, "LAB", "reader", "r-pw");
-            _analystsSid = AccountDirectoryStub.AddGroup(ContextType.Domain, "LAB", "analysts", new[] { "alice" }, "Lab analysts");
-            AccountDirectoryStub.AddUser(ContextType.Domain, "CORP", "carol", "c-pw");
-            AccountDirectoryStub.AddUser(ContextType.Machine, null, "operator", "o-pw");
-            AccountDirectoryStub.AddGroup(ContextType.Machine, null, "operators", new[] { "operator" });
+            StandInData.WriteDirectory(
+                StandInData.Store(ContextType.Domain, "LAB",
+                    StandInData.User(AliceSid, "alice", "a-pw", "Alice Archer", "alice@lab.example", memberOf: AnalystsSid),
+                    StandInData.User("S-1-5-21-10-20-30-1002", "albert", "b-pw", enabled: false),
+                    StandInData.User("S-1-5-21-10-20-30-1003", "reader", "r-pw"),
+                    StandInData.Group(AnalystsSid, "analysts", "Lab analysts")),
+                StandInData.Store(ContextType.Domain, "CORP", StandInData.User("S-1-5-21-11-21-31-1001", "carol", "c-pw")),
+                StandInData.Store(ContextType.Machine, null,
+                    StandInData.User("S-1-5-21-12-22-32-1001", "operator", "o-pw", memberOf: "S-1-5-21-12-22-32-1002"),
+                    StandInData.Group("S-1-5-21-12-22-32-1002", "operators")));
         }
 
         public void Dispose()
@@ -54,7 +55,7 @@ namespace Agilent.CyvaVik.Tests
                 User[] users = manager.SearchUsers("AL", "LAB").OrderBy(u => u.Name).ToArray();
                 Assert.Equal(new[] { "albert", "alice" }, users.Select(u => u.Name));
                 User alice = users[1];
-                Assert.Equal(new[] { "LAB", "Alice Archer", "alice@lab.example", _aliceSid },
+                Assert.Equal(new[] { "LAB", "Alice Archer", "alice@lab.example", AliceSid },
                     new[] { alice.Domain, alice.FullName, alice.Email, alice.NativeReference.Id });
                 Assert.Equal(AuthenticationProviderType.WindowsDomain, alice.ProviderType);
                 Assert.True(alice.AccountEnabled);
@@ -63,7 +64,7 @@ namespace Agilent.CyvaVik.Tests
                 Assert.Empty(manager.SearchUsers("lice", "LAB"));
 
                 ExternalGroup analysts = manager.SearchGroups("ana", null).Single();
-                Assert.Equal(new[] { "Lab analysts", "LAB", _analystsSid }, new[] { analysts.Description, analysts.Domain, analysts.NativeReference.Id });
+                Assert.Equal(new[] { "Lab analysts", "LAB", AnalystsSid }, new[] { analysts.Description, analysts.Domain, analysts.NativeReference.Id });
                 Assert.Equal("alice", manager.GetUserByRef(alice.NativeReference).Name);
                 Assert.Equal("analysts", manager.GetGroupsOfUser(alice.NativeReference).Single().Name);
                 Assert.Equal("alice", manager.GetUsersFromGroup(analysts.NativeReference).Single().Name);
@@ -116,77 +117,11 @@ namespace Agilent.CyvaVik.Tests
             {
                 Assert.Equal(new[] { "BUILT-IN", "CORP", "LAB" }, manager.GetAllAvailableDomains().OrderBy(d => d));
                 User alice = manager.SearchUsers("ali", "LAB").Single();
-                Assert.Equal("LAB::alice::" + _aliceSid, alice.NativeReference.Id);
+                Assert.Equal("LAB::alice::" + AliceSid, alice.NativeReference.Id);
                 Assert.Equal("Alice Archer", manager.GetUserByRef(alice.NativeReference).FullName);
                 ExternalGroup analysts = manager.GetGroupsOfUser(alice.NativeReference).Single();
-                Assert.Equal("LAB::" + _analystsSid, analysts.NativeReference.Id);
+                Assert.Equal("LAB::" + AnalystsSid, analysts.NativeReference.Id);
                 Assert.Equal("alice", manager.GetUsersFromGroup(analysts.NativeReference).Single().Name);
-            }
-        }
-
-        [Fact]
-        public void SecurityServiceSignsInMappedUsersOfTheActiveWindowsProvider()
-        {
-            DataFolder.Path = Path.Combine(_folder, "data");
-            new SecurityService(null);
-
-            SecurityService.ActivateProvider(AuthenticationProviderType.WindowsDomain, "alice", "LAB", null);
-            var service = new SecurityService(null);
-            Assert.Equal(new[] { "CORP", "LAB" }, service.GetAllAvailableDomains().OrderBy(d => d));
-            UserTicket ticket = service.ObtainUserTicket("alice", "LAB", "a-pw");
-            Assert.Equal(@"LAB\alice", ticket.UserDomainAndName);
-            Assert.Throws<AuthenticationException>(() => service.ObtainUserTicket("alice", "LAB", "wrong"));
-            Assert.Throws<AuthenticationException>(() => service.ObtainUserTicket("reader", "LAB", "r-pw"));
-
-            var admin = new SecurityService(ticket);
-            admin.MapUser(admin.SearchExternalUsers("rea", "LAB").Single().NativeReference);
-            admin.MapGroup(admin.SearchExternalGroups("ana", "LAB").Single().NativeReference);
-            Assert.NotNull(new SecurityService(null).ObtainUserTicket("reader", "LAB", "r-pw"));
-            Assert.Equal("analysts", admin.GetAllMappedGroups(false).Single().Name);
-
-            SecurityService.ActivateProvider(AuthenticationProviderType.WindowsLocal, "operator", null, null);
-            Assert.NotNull(new SecurityService(null).ObtainUserTicket("operator", null, "o-pw"));
-            Assert.Throws<AuthenticationException>(() => new SecurityService(null).ObtainUserTicket("alice", "LAB", "a-pw"));
-        }
-    }
-
-    /// <summary>
-    /// The ECM provider's own (built-in) users on the ECM stand-in. The ECM API runs only in a 32-bit process:
-    /// in a 64-bit one the provider refuses to connect.
-    /// </summary>
-    [Collection("EcmStub")]
-    public class EcmMembershipTests
-    {
-        [Fact]
-        public void EcmBuiltInUsersSignInAndAreFoundOnlyInA32BitProcess()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string previous = Environment.GetEnvironmentVariable("EcmStubDataFolder");
-            Environment.SetEnvironmentVariable("EcmStubDataFolder", folder);
-            try
-            {
-                EcmStubDirectory.AddUser("analyst", "pw", "Ann Analyst");
-                EcmStubDirectory.AddGroup("chemists", new[] { "analyst" });
-                using (var manager = new EcmMembershipManager("ecm-stand-in", "lab"))
-                {
-                    if (IntPtr.Size != 4)
-                    {
-                        Assert.Contains("32 bit", Assert.Throws<ProviderNotAvailableException>(() => manager.ValidateUser("analyst", "built-in", "pw")).Message);
-                        return;
-                    }
-                    Assert.Equal(UserValidationResult.AuthenticationFailed, manager.ValidateUser("analyst", "built-in", "wrong"));
-                    Assert.Equal(UserValidationResult.Valid, manager.ValidateUser("analyst", "built-in", "pw"));
-                    User analyst = manager.SearchUsers("ana", "BUILT-IN").Single();
-                    Assert.Equal("Ann Analyst", analyst.FullName);
-                    Assert.Equal("chemists", manager.GetGroupsOfUser(analyst.NativeReference).Single().Name);
-                    Assert.Equal("chemists", manager.SearchGroups("chem", "built-in").Single().Name);
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("EcmStubDataFolder", previous);
-                if (Directory.Exists(folder))
-                    Directory.Delete(folder, true);
             }
         }
     }

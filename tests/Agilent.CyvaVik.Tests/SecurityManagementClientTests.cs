@@ -1,4 +1,5 @@
 using System;
+using System.DirectoryServices.AccountManagement;
 using System.Linq;
 using Agilent.CyvaVik.SharedServices;
 using Agilent.CyvaVik.SharedServices.Administration;
@@ -168,6 +169,36 @@ namespace Agilent.CyvaVik.Tests
             {
                 Assert.False(asBob.Security.IsPasswordChangingAllowedForCurrentUser);
                 Assert.Throws<UserPermissionsException>(() => asBob.Security.GetMappedUserById(asBob.CurrentUser.UserId).ChangePassword("bobs-secret", "brand-new-one"));
+            }
+        }
+
+        [Fact]
+        public void UsersAndGroupsOfAWindowsDomainAreSearchedMappedSignedInAndUnmapped()
+        {
+            StandInData.WriteDirectory(StandInData.Store(ContextType.Domain, "LAB",
+                StandInData.User("S-1-5-21-10-20-30-1001", "alice", "a-pw"),
+                StandInData.User("S-1-5-21-10-20-30-1002", "reader", "r-pw", memberOf: "S-1-5-21-10-20-30-1003"),
+                StandInData.Group("S-1-5-21-10-20-30-1003", "analysts")));
+            new ConfigurationManager(_admin).ChangeAuthenticationProvider(new WindowsDomainProviderDescription(
+                new WindowsAuthParameters { Domain = "LAB", UserName = "reader", Password = "r-pw" }, "alice", "LAB"), false);
+            Assert.Throws<UserAuthenticationException>(() => _server.ConnectAsAdmin());
+
+            using (var alice = new Connection(_server.ConnectionString, "alice", "LAB", "a-pw"))
+            {
+                Assert.True(alice.Security.IsUserMappingEnabled);
+                Assert.Equal(new[] { "LAB" }, alice.Security.GetAvailableDomains());
+                Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "reader", "LAB", "r-pw"));
+                User reader = alice.Security.SearchExternalUsers("rea", "LAB").Single();
+                reader.Map();
+                ExternalGroup analysts = alice.Security.SearchExternalGroups("ana", "LAB").Single();
+                analysts.Map();
+                using (var asReader = new Connection(_server.ConnectionString, "reader", "LAB", "r-pw"))
+                    Assert.Equal(new[] { "analysts" }, alice.Security.GetAllMappedGroupsOfUser(asReader.CurrentUser.UserId).Select(g => g.Name));
+
+                reader.Unmap();
+                analysts.Unmap();
+                Assert.Empty(alice.Security.GetAllMappedGroups());
+                Assert.Throws<UserAuthenticationException>(() => new Connection(_server.ConnectionString, "reader", "LAB", "r-pw"));
             }
         }
     }

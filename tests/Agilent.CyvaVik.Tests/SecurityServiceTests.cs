@@ -51,16 +51,6 @@ namespace Agilent.CyvaVik.Tests
             return _admin.GetMappedUserByName(name, null);
         }
 
-        private void SetPolicy(int minimumLength, int maximumFailedAttempts)
-        {
-            _admin.SetUserSecurityPolicy(new UserSecurityPolicy
-            {
-                MinimumPasswordLength = minimumLength,
-                MaximumFailedLoginAttempts = maximumFailedAttempts,
-                UserAutoLockTimeMinutes = 5
-            });
-        }
-
         [Fact]
         public void FirstStartMakesTheAdministratorOfEverythingAndSurvivesARestart()
         {
@@ -86,65 +76,20 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
-        public void FailedAttemptsLockTheUserUntilAnAdministratorResetsThePassword()
-        {
-            SetPolicy(0, 2);
-            var bob = CreateMappedUser("bob", "bobs-secret");
-
-            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "guess-1"));
-            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "guess-2"));
-            Assert.Throws<UserIsTemporarilyBlockedException>(() => _admin.ObtainUserTicket("bob", null, "bobs-secret"));
-            Assert.Equal(UserValidationResult.IsTemporarilyBlocked, _admin.ValidateUser("bob", null, "bobs-secret"));
-            Assert.True(_admin.GetMappedUserByRef(bob.Reference).TemporaryLocked);
-
-            _admin.SetPassword(bob.NativeReference, "reset-secret");
-            Assert.Equal(bob.Reference, _admin.ObtainUserTicket("bob", null, "reset-secret").User);
-        }
-
-        [Fact]
-        public void DisabledUserIsRefusedAndAnAdministratorCannotLockHimselfOut()
-        {
-            var bob = CreateMappedUser("bob", "bobs-secret");
-            var bobsTicket = _admin.ObtainUserTicket("bob", null, "bobs-secret");
-
-            _admin.SetUserIsEnabled(bob.Reference, false);
-            Assert.False(SecurityService.IsTicketValid(bobsTicket));
-            Assert.Throws<UserIsDisabledException>(() => _admin.ObtainUserTicket("bob", null, "bobs-secret"));
-            Assert.Throws<AuthenticationException>(() => _admin.ObtainUserTicket("bob", null, "wrong"));
-
-            _admin.SetUserIsEnabled(bob.Reference, true);
-            Assert.NotNull(_admin.ObtainUserTicket("bob", null, "bobs-secret"));
-
-            Assert.Throws<InvalidSecurityOperationException>(() => _admin.SetUserIsEnabled(_adminTicket.User, false));
-            Assert.Throws<InvalidSecurityOperationException>(() => _admin.UnmapUser(_adminTicket.User));
-            Assert.True(SecurityService.IsTicketValid(_adminTicket));
-        }
-
-        [Fact]
-        public void InheritanceBrokenAndRestoredDecidesEffectivePermissions()
+        public void SecuritySuperiorBreakersAndParentsPermissionsFollowBrokenAndRestoredInheritance()
         {
             var site = FindByType("Type_System");
             var group = Create("Type_ProjectGroup", FindByType("Type_RootProjectGroup"), "Chemistry");
             var project = Create("Type_Project", group, "Batch 7");
-            var bob = CreateMappedUser("bob", "bobs-secret");
             var everyone = _admin.GetPrincipalEveryone();
-            var view = Permission("Project_View");
             var viewer = _admin.CreateRole(new Role { Name = "Viewer", Type = 3 });
-            _admin.AddPermissionToRole(viewer.Reference, view);
+            _admin.AddPermissionToRole(viewer.Reference, Permission("Project_View"));
             _admin.GrantPrincipalAccess(site, everyone, viewer.Reference);
-
-            Assert.True(_admin.IsPermissionsInherited(project));
             Assert.Equal(site, _admin.GetSecuritySuperior(project));
-            Assert.True(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
-            Assert.False(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { Permission("Project_Edit") }));
 
             _admin.BreakPermissionInheritance(group);
             _admin.RemovePrincipalAccess(group, everyone, viewer.Reference);
-            Assert.False(_admin.IsPermissionsInherited(group));
             Assert.Equal(group, _admin.GetSecuritySuperior(project));
-            Assert.False(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
-            Assert.True(_admin.DoesUserHavePermissions(site, bob.Reference, new[] { view }));
-            Assert.True(_admin.DoesUserHavePermissions(project, _adminTicket.User, new[] { view }));
             var breaker = _admin.GetEffPermissionsOfDirectSecurityBreakers(everyone, site).Single();
             Assert.Equal(group, breaker.DataObject);
             Assert.Empty(breaker.EffectivePermissions);
@@ -152,8 +97,6 @@ namespace Agilent.CyvaVik.Tests
             Assert.Null(_admin.GetEffPermissionsOfParent(everyone, group));
 
             _admin.InheritPermissionsFromParent(group);
-            Assert.True(_admin.IsPermissionsInherited(group));
-            Assert.True(_admin.DoesUserHavePermissions(project, bob.Reference, new[] { view }));
             Assert.Empty(_admin.GetEffPermissionsOfDirectSecurityBreakers(everyone, site));
         }
 

@@ -62,11 +62,13 @@ namespace Agilent.CyvaVik.Tests
             Location lab = CreateLab();
             lab.LogMessage("Door checked");
             var log = _admin.Reporting.ActivityLog;
-            var byAdmin = new ActivityLogSearchInfo { User = "admin (admin)", SortColumn = ActivityLogColumn.Time, SortOrder = SortOrder.Ascending };
+            var byAdmin = new ActivityLogSearchInfo { User = "ADMIN (admin)", SortColumn = ActivityLogColumn.Time, SortOrder = SortOrder.Ascending };
 
             Assert.True(log.GetIsActivityLogEnabled());
             Assert.Equal(3, log.GetTotalEntriesCount(byAdmin));
             Assert.Equal(new[] { "Location 'Lab 1' was created." }, log.Search(byAdmin, 2, 1).Select(e => e.Description));
+            byAdmin.SortOrder = SortOrder.Descending;
+            Assert.Equal(new[] { "Door checked" }, log.Search(byAdmin, 1, 1).Select(e => e.Description));
             var aboutLab = new ActivityLogSearchInfo { ObjectId = lab.Id.ToString(), Subsystem = ActivityLogSubsystem.InstrumentManagement, Description = "door" };
             ActivityLogEntry entry = log.Search(aboutLab, 1, 10).Single();
             Assert.Equal(new[] { "Door checked", "admin (admin)" }, new[] { entry.Description, entry.User });
@@ -74,7 +76,7 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Fact]
-        public async Task RegistrationsOnALocationAreKeptAndNotifyAndTheTestMailReachTheMailServerOfTheSettings()
+        public async Task RegistrationsOnALocationAreKeptAndNotifyFromARecordBelowItAndTheTestMailReachTheMailServerOfTheSettings()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -97,13 +99,16 @@ namespace Agilent.CyvaVik.Tests
             Assert.Equal("tech@example.com", read[0].Targets.Single().Address);
             Assert.Contains(read.SupportedEvents, e => e.Name == "Door open");
 
+            var hplc = new Instrument { Name = "HPLC 1" };
+            hplc.Create(_admin, lab);
             Task<string> mail = Task.Run(() => ActivityLogAndNotificationTests.ServeOneMail(listener));
-            lab.Notify("Door open", "The door of Lab 1 is open.");
+            hplc.Notify("Door open", "The door of HPLC 1 is open.");
             Assert.Same(mail, await Task.WhenAny(mail, Task.Delay(10000)));
             listener.Stop();
             string told = await mail;
             Assert.Contains("RCPT TO:<tech@example.com>", told);
-            Assert.Contains("The door of Lab 1 is open.", told);
+            Assert.Contains("Check the lab.", told);
+            Assert.Contains("The door of HPLC 1 is open.", told);
         }
 
         [Fact]

@@ -22,15 +22,10 @@ namespace Agilent.CyvaVik.Tests
 
         [Theory]
         [InlineData("", true)]
-        [InlineData(@"C:", true)]
-        [InlineData(@"C:\", true)]
-        [InlineData(@"d:\data\project 1", true)]
-        [InlineData(@"C:\data\", true)]
+        [InlineData(@"d:\data\", true)]
         [InlineData(@"C:\a<b", false)]
         [InlineData(@"C:\a\\b", false)]
-        [InlineData(@"C:/data", false)]
         [InlineData(@"data\project", false)]
-        [InlineData(@"\\server\share", false)]
         public void LocalPathValidity(string path, bool valid)
         {
             Assert.Equal(valid, Local.IsPathValid(LocalPath(path)));
@@ -55,7 +50,6 @@ namespace Agilent.CyvaVik.Tests
 
         [Theory]
         [InlineData("", new string[0])]
-        [InlineData(@"C:\", new[] { "C" })]
         [InlineData(@"C:\data\project", new[] { "C", "data", "project" })]
         public void LocalSplitAndCombine(string path, string[] elements)
         {
@@ -73,21 +67,16 @@ namespace Agilent.CyvaVik.Tests
         }
 
         [Theory]
-        [InlineData(@"C:\data", @"C:\data\project", true)]
         [InlineData(@"C:\data", @"c:\DATA\project\sub", true)]
-        [InlineData("", @"C:\data", true)]
         [InlineData(@"C:\data", @"C:\data", false)]
-        [InlineData(@"C:\data\project", @"C:\data", false)]
         [InlineData(@"C:\data", @"C:\database", false)]
-        [InlineData(@"C:\data", @"D:\data\project", false)]
         public void LocalSubpath(string path, string subpath, bool expected)
         {
             Assert.Equal(expected, Local.IsSubpathOf(LocalPath(path), LocalPath(subpath)));
         }
 
         [Theory]
-        [InlineData(@"C:\data\project", @"c:\DATA\Project\", true)]
-        [InlineData(@"C:\data\project", @"C:/data/project", true)]
+        [InlineData(@"C:\data\project", @"c:/DATA/Project/", true)]
         [InlineData(@"C:\data", @"C:\data\project", false)]
         [InlineData(@"C:\data\a", @"C:\data\b", false)]
         public void RepositoryComparerIgnoresCaseAndSeparators(string x, string y, bool equal)

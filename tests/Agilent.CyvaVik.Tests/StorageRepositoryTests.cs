@@ -129,7 +129,7 @@ namespace Agilent.CyvaVik.Tests
             Environment.SetEnvironmentVariable("EcmStubDataFolder", folder);
             try
             {
-                Agilent.ECMAPI.EcmStubDirectory.AddUser("analyst", "pw");
+                StandInData.WriteEcmUsers(("analyst", "pw", null));
                 var storageParams = new StorageParams { StorageTypeId = "ECM" };
                 storageParams["ServerName"] = "ecm-stand-in";
                 storageParams["AccountName"] = "lab";
