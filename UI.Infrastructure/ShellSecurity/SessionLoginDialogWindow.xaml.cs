@@ -1,9 +1,11 @@
 /*
- * Signs in to the server through a new Connection and puts it in the ConnectionPool. Made with a
- * connection string, it is the first sign-in of the application: any user, and Cancel gives up.
- * Made with an owner only, it asks the signed-in user to sign in again after the application was
- * locked: the user name is fixed, and the window cannot be closed by the user until the sign-in
- * succeeds; only Close from code (an automatic lock that ends) closes it otherwise.
+ * Signs in to the server through a new Connection. Made with a connection string, it is the first
+ * sign-in of the application and puts the connection in the ConnectionPool: any user, and Cancel
+ * gives up. Made with an owner only, it asks the signed-in user to sign in again after the
+ * application was locked: the user name is fixed, the sign-in only proves the password (its
+ * connection is closed, and the pool keeps the one the loaded records hold), and the window cannot
+ * be closed by the user until the sign-in succeeds; only Close from code (an automatic lock that
+ * ends) closes it otherwise.
  */
 using System;
 using System.ComponentModel;
@@ -86,9 +88,13 @@ namespace Agilent.CyvaVik.UI.ShellSecurity
                 PasswordInput.Clear();
                 return;
             }
-            if (!_isNewSession)
-                ConnectionPool.GetConnection().Dispose();
-            ConnectionPool.SetConnection(Connection);
+            if (_isNewSession)
+                ConnectionPool.SetConnection(Connection);
+            else
+            {
+                Connection.Dispose();
+                Connection = ConnectionPool.GetConnection();
+            }
             ServiceFactory.Events.GetEvent<AuthenticatedEvent>().Publish(Connection.CurrentUser.UserName);
             DialogResult = true;
         }

@@ -31,12 +31,15 @@ namespace Agilent.CyvaVik.Tests
             Assert.Equal(valid, Local.IsPathValid(LocalPath(path)));
         }
 
-        [Fact]
-        public void EcmParentFolderKeepsTheLeadingSeparator()
+        [Theory]
+        [InlineData("ECM", @"\Site1\Lab\ProjA", @"\Site1\Lab")]
+        [InlineData("Afs", @"\\srv\afs\Proj\Sub", @"\\srv\afs\Proj")]
+        [InlineData("Afs", @"X:\afs\Proj", @"X:\afs")]
+        public void ParentFolderKeepsTheLeadingSeparators(string storageTypeId, string path, string parent)
         {
-            var ecm = new StorageType("ECM");
+            var storageType = new StorageType(storageTypeId);
 
-            Assert.Equal(@"\Site1\Lab", RepositoryFactory.GetPathHelper(ecm).GetParentFolderPath(new UnifiedPath(ecm, @"\Site1\Lab\ProjA")).AbsolutePath);
+            Assert.Equal(parent, RepositoryFactory.GetPathHelper(storageType).GetParentFolderPath(new UnifiedPath(storageType, path)).AbsolutePath);
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace Agilent.CyvaVik.Storage.AFS
                 throw new InvalidPathException("Root folder does not have parent folder");
             }
 
-            return Combine(components.Take(components.Length - 1));
+            string root = path.AbsolutePath.Substring(0, path.AbsolutePath.Length - path.AbsolutePath.TrimStart('\\').Length);
+            return new UnifiedPath(AfsRepository.StorageType, root + Combine(components.Take(components.Length - 1)).AbsolutePath);
         }
 
         /// <summary>
