@@ -53,7 +53,7 @@ namespace Agilent.CyvaVik.Administration.Service
                 Host = settings.SmtpServerHost,
                 Port = settings.SmtpServerPort,
                 Username = settings.SmtpServerUsername,
-                Password = settings.SmtpServerPassword,
+                Password = string.IsNullOrEmpty(settings.SmtpServerPassword) ? new NotificationService().GetConfiguration().Password : settings.SmtpServerPassword,
                 NextRetryTimeoutMsc = 60000,
                 SendingTimeoutMsc = 10000
             };
