@@ -192,7 +192,7 @@ namespace Agilent.CyvaVik.UI.Shell
                     {
                         // Failures such as an unreadable file or a missing dependency are logged.
                         Logger.Error(ex);
-                        break;
+                        continue;
                     }
                 }
 
