@@ -108,7 +108,7 @@ namespace Agilent.CyvaVik.SharedServices
         /// </returns>
         public override int GetHashCode()
         {
-            return MacAddress.GetHashCode();
+            return MacAddress == null ? 0 : MacAddress.GetHashCode();
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Agilent.CyvaVik.SharedServices
         public static bool IsMacAddressValid(string macAddress)
         {
             if ( string.IsNullOrEmpty(macAddress)) return false;
-            var regex = new Regex("([0-9a-fA-F][0-9a-fA-F](-|:)){5}([0-9a-fA-F][0-9a-fA-F])", RegexOptions.IgnoreCase);
+            var regex = new Regex("^[0-9a-fA-F][0-9a-fA-F](-|:)([0-9a-fA-F][0-9a-fA-F]\\1){4}([0-9a-fA-F][0-9a-fA-F])\\z", RegexOptions.IgnoreCase);
             var match = regex.Match(macAddress);
             var m = match.Groups[0].Value;
             return m.Length == 17;
