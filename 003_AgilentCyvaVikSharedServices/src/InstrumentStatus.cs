@@ -97,7 +97,7 @@ namespace Agilent.CyvaVik.SharedServices
 				return 0L;
 			}
 			unchecked {
-				long updateNumber = _updatesCount++;
+				long updateNumber = ++_updatesCount;
 				var dataToSend = _data.ToInternalStatus();
 
 				System.Threading.ThreadPool.QueueUserWorkItem(o => {
