@@ -37,7 +37,8 @@ namespace Agilent.CyvaVik.SharedServices.Notification
                 foreach (var target in externalRegistration.Targets)
                 {
                     var internalTarget = new Agilent.CyvaVik.Notification.Data.NotificationTarget();
-                    internalTarget.RecipientName = target.Address.Substring(0, target.Address.IndexOf('@'));
+                    int atIndex = target.Address == null ? -1 : target.Address.IndexOf('@');
+                    internalTarget.RecipientName = atIndex < 0 ? target.Address : target.Address.Substring(0, atIndex);
                     internalTarget.Address = target.Address;
                     internalTargets.Add(internalTarget);
                 }
