@@ -50,7 +50,7 @@ namespace Agilent.CyvaVik.SharedServices
             _innerData = _connection.InnerConnection.EntityClient.ReadProjectSignatures(project.Reference);
             _maxLevel = _innerData.MaxLevel;
             _assignedLevels = this.ToExternalSignature(_innerData.AssignedLevels);
-            _reasons = _innerData.Reasons.Count > 0 ? _innerData.Reasons : DefaultReasons;
+            _reasons = _innerData.Reasons.Count > 0 ? _innerData.Reasons : new List<string>(DefaultReasons);
             _levels = _innerData.Levels.Select(signatureLevel => new SignatureLevel()
             {
                 Description = signatureLevel.Description,
@@ -191,7 +191,7 @@ namespace Agilent.CyvaVik.SharedServices
                     foreach (var g in groups)
                     {
                         _assignedLevels.TryGetValue(g.PrincipalId, out signatureLevel);
-                        return signatureLevel;
+                        if (signatureLevel != null) return signatureLevel;
                     }
 
 
@@ -199,7 +199,7 @@ namespace Agilent.CyvaVik.SharedServices
                     foreach (var internlGroup in internalGroups)
                     {
                         _assignedLevels.TryGetValue(internlGroup.PrincipalId, out signatureLevel);
-                        return signatureLevel;
+                        if (signatureLevel != null) return signatureLevel;
                     }
 
                 }
