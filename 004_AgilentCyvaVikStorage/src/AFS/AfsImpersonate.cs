@@ -90,8 +90,10 @@ namespace Agilent.CyvaVik.Storage.AFS
                 throw new AuthenticationException(Resources.Error_AFS_DuplicateToken);
             }
 
-            var winId = new WindowsIdentity(_dupeTokenHandle);
-            _impersonatedUser = winId.Impersonate();
+            using (var winId = new WindowsIdentity(_dupeTokenHandle))
+            {
+                _impersonatedUser = winId.Impersonate();
+            }
         }
 
         private void StopImpersonation()
