@@ -44,6 +44,7 @@ namespace Agilent.CyvaVik.UI.Configuration.Commands
             catch (Exception ex)
             {
                 ErrorHandler.Handle(Errors.FailedToSwitchToFailoverMode, ex);
+                return;
             }
 
             if ((MessageBoxDialogResult.OK == ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.OkCancel,
