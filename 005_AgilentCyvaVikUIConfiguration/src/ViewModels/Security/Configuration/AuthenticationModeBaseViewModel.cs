@@ -117,7 +117,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
       // Extracts username withnout domain part from account mame 
       public string GetEffectiveUsername(string username)
       {
-         return string.IsNullOrEmpty(username) || username.LastIndexOf('\\') < 0 ? (username ?? string.Empty) : username.Substring(username.IndexOf('\\') + 1).Trim();
+         return string.IsNullOrEmpty(username) || username.LastIndexOf('\\') < 0 ? (username ?? string.Empty) : username.Substring(username.LastIndexOf('\\') + 1).Trim();
       }
 
       private string _error;
