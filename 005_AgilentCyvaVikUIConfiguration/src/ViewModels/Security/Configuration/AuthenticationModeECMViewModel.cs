@@ -116,9 +116,9 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
         {
             var auth = new AuthParams()
             {
-                Login = Username,
+                Login = GetEffectiveUsername(Username),
                 Password = Password,
-                Domain = EcmDomain
+                Domain = GetEffectiveDomain(EcmDomain, Username)
             };
 
             StorageParams storParams = new StorageParams();
