@@ -326,7 +326,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
             try
             {
                 bool storageActionRequired = this.SelectedStorageAction.Action != StorageActionType.KeepCurrent;
-                bool authProviderActionRequired = this.SelectedProviderAction.Action != AuthenticationActionType.KeepCurrent;
+                bool authProviderActionRequired = this.SelectedProviderAction.Action != AuthenticationActionType.KeepCurrent && this.CurrentAuthProvider != this._newProvider;
 
                 // apply action
                 if (authProviderActionRequired)
