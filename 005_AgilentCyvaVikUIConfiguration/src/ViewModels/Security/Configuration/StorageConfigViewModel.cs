@@ -48,12 +48,10 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
             set
             {
                 this._path = value;
-                if (string.IsNullOrEmpty(value))
-                {
-                    this.ShowPath = false;
-                }
+                this.ShowPath = !string.IsNullOrEmpty(value);
 
                 this.OnPropertyChanged("Path");
+                this.OnPropertyChanged("ShowPath");
             }
         }
 
