@@ -87,6 +87,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
         public void Initialize(PermissionGroup permissionGroup, Permission permission, bool isChecked)
         {
             _isChecked = isChecked;
+            Permission = permission;
             Id = permission.Key;
             Name = permission.Name;
             PermissionGroupName = permissionGroup.Name;
