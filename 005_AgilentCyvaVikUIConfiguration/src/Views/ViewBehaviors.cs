@@ -1,9 +1,8 @@
 /*
  * Attached properties that the module's data templates use where a plain binding does not do:
  * Password binds a PasswordBox's text (PasswordBox.Password is no dependency property); Click runs
- * a command when a button is clicked, asking CanExecute only then (the permissions editor's
- * inheritance command asks the user in CanExecute), and then reads the button's bound IsChecked
- * again, so a check box shows the state the command left.
+ * a command when a button is clicked and then reads the button's bound IsChecked again, so a check
+ * box shows the state the command left.
  */
 using System.Windows;
 using System.Windows.Controls;

@@ -236,13 +236,16 @@ public class SecurableObjectPermissionsEditorViewModel : BaseViewModel
         AddRoleCommand = new RelayCommand<Role>(ExecuteAddRoleCommand, CanAddRoleCommand);
         RemoveRoleCommand = new RelayCommand<Role>(ExecuteRemoveRoleCommand, CanRemoveRoleCommand);
 
-        InheritanceCheckedCommand = new RelayCommand<bool>(ExecuteInheritanceCheckedCommand, CanInheritanceCheckedCommand);
+        InheritanceCheckedCommand = new RelayCommand<bool>(ExecuteInheritanceCheckedCommand);
     }
 
     #region Inheritance
 
     private void ExecuteInheritanceCheckedCommand(bool arg)
     {
+        if (!CanInheritanceCheckedCommand(arg))
+            return;
+
         InheritanceMode = arg ? InheritanceModeEnum.InheritedPermissions : InheritanceModeEnum.BrokenInheritance;
     }
 
