@@ -22,7 +22,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
 
         public static void ClearFiltered(this RoleAssignmentCollection source, Subsystem[] subsystems)
         {
-            foreach (var roleAssignment in source.FilterBySubsystems(subsystems))
+            foreach (var roleAssignment in source.Where(assignment => assignment.Roles.Any(role => subsystems.Contains(role.Type))).ToList())
             {
                 source.Remove(roleAssignment);
             }
