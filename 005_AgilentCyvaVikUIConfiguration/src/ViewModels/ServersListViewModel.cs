@@ -70,7 +70,12 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels
          set { SetValue(ref _selectedItem, value, "SelectedItem"); }
       }
 
-      public string ConnectedServerName { get; private set; }
+      private string _connectedServerName;
+      public string ConnectedServerName
+      {
+         get { return _connectedServerName; }
+         private set { SetValue(ref _connectedServerName, value, "ConnectedServerName"); }
+      }
 
       private bool _enableSingleSignOn;
       public bool EnableSingleSignOn
