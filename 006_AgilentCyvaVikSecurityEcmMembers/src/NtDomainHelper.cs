@@ -70,7 +70,7 @@ namespace Agilent.CyvaVik.Security.EcmMembershipManager
 				throw new ProviderNotAvailableException(
 					 string.Format(Errors.ErrorDomainNotAvailable, domain));
 			}
-			return new PrincipalContext(ContextType.Domain, null, serverName);
+			return new PrincipalContext(ContextType.Domain, serverName);
 		}
 
 		public string[] GetDomainList()

@@ -82,15 +82,15 @@ namespace System.DirectoryServices.AccountManagement
     {
         [DataMember] public List<DirectoryStore> Stores = new List<DirectoryStore>();
 
-        /// <summary>The store of that kind and name; a domain with no name is the one a container names, else the first domain.</summary>
-        internal DirectoryStore Find(ContextType type, string name, string container)
+        /// <summary>The store of that kind and name; a domain with no name is the first domain.</summary>
+        internal DirectoryStore Find(ContextType type, string name)
         {
             if (type == ContextType.Machine)
                 return Stores.FirstOrDefault(s => s.Type == type && AccountDirectory.SameName(s.Name, name ?? Environment.MachineName));
             var domains = Stores.Where(s => s.Type == ContextType.Domain);
             if (name != null)
                 return domains.FirstOrDefault(s => AccountDirectory.SameName(s.Name, name));
-            return domains.FirstOrDefault(s => AccountDirectory.SameName(s.Name, container)) ?? domains.FirstOrDefault();
+            return domains.FirstOrDefault();
         }
     }
 

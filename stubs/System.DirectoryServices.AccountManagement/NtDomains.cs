@@ -3,7 +3,7 @@
  * gives through WMI (class Win32_NTDomain, System.Management) and Mono does not implement. The stand-in's own
  * entry, not part of the library: 008 calls it when built with the symbol ACCOUNT_DIRECTORY_STANDIN.
  * The domains are the domain stores of the directory file (see AccountDirectory.cs); a domain's controller is
- * named as the domain itself, which a domain context takes as its name or container.
+ * named as the domain itself, which a domain context takes as its name.
  */
 using System.Collections.Generic;
 using System.Linq;

@@ -16,35 +16,30 @@ namespace System.DirectoryServices.AccountManagement
     public class PrincipalContext : IDisposable
     {
         public PrincipalContext(ContextType contextType)
-            : this(contextType, null, null, null, null)
+            : this(contextType, null, null, null)
         {
         }
 
-        public PrincipalContext(ContextType contextType, string name, string container)
-            : this(contextType, name, container, null, null)
-        {
-        }
-
-        public PrincipalContext(ContextType contextType, string name, string userName, string password)
-            : this(contextType, name, null, userName, password)
+        public PrincipalContext(ContextType contextType, string name)
+            : this(contextType, name, null, null)
         {
         }
 
         /// <summary>
-        /// Binds to the named store (a machine with no name: this machine; a domain with no name: the one the container
-        /// names, else the first domain of the file). An unknown domain is down; an unknown machine has no accounts.
-        /// With a user name, its password is checked.
+        /// Binds to the named store (a machine with no name: this machine; a domain with no name: the first domain of
+        /// the file). An unknown domain is down; an unknown machine has no accounts. With a user name, its password is
+        /// checked.
         /// </summary>
-        public PrincipalContext(ContextType contextType, string name, string container, string userName, string password)
+        public PrincipalContext(ContextType contextType, string name, string userName, string password)
         {
             ContextType = contextType;
             Name = name;
 
-            Store = AccountDirectory.Load().Find(contextType, name, container);
+            Store = AccountDirectory.Load().Find(contextType, name);
             if (Store == null)
             {
                 if (contextType == ContextType.Domain)
-                    throw new PrincipalServerDownException("The server could not be contacted: " + (name ?? container));
+                    throw new PrincipalServerDownException("The server could not be contacted: " + name);
                 Store = DirectoryStore.Create(contextType, name ?? Environment.MachineName);
             }
             if (userName != null && !ValidateCredentials(userName, password))
