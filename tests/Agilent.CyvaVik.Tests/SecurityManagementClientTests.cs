@@ -5,6 +5,7 @@ using Agilent.CyvaVik.SharedServices;
 using Agilent.CyvaVik.SharedServices.Administration;
 using Agilent.CyvaVik.SharedServices.Security;
 using Xunit;
+using RoleAlreadyExistsException = Agilent.CyvaVik.Security.RoleAlreadyExistsException;
 
 namespace Agilent.CyvaVik.Tests
 {
@@ -76,6 +77,8 @@ namespace Agilent.CyvaVik.Tests
         public void RolesAndPermissionsAreCreatedEditedAndDeletedAndEverythingIsReadOnly()
         {
             Role viewer = CreateRole("Viewer", Subsystem.Instrument, "Instrument_View");
+            Assert.Throws<RoleAlreadyExistsException>(() => CreateRole("Viewer", Subsystem.Instrument, "Instrument_View"));
+            Assert.Equal(1, _admin.Reporting.ActivityLog.GetTotalEntriesCount(new ActivityLogSearchInfo { Description = "Role 'Viewer' was created." }));
             Assert.Throws<InvalidOperationException>(() => new Role { Name = "No view", Type = Subsystem.Instrument }.Create(_admin));
             Assert.Throws<InvalidOperationException>(() => viewer.Permissions.Add(_admin.Security.GetAllPermissions().Single(p => p.Key == "Project_View")));
 

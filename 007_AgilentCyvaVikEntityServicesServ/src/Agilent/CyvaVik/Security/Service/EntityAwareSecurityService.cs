@@ -261,8 +261,9 @@ namespace Agilent.CyvaVik.Security.Service
         public Role CreateRole(Role rolePrototype)
         {
             CheckSecurityManagmentPermission();
+            var createdRole = _realService.CreateRole(rolePrototype);
             LogCreateRole(rolePrototype);
-            return _realService.CreateRole(rolePrototype);
+            return createdRole;
         }
 
         public Role UpdateRole(Role role)
