@@ -966,7 +966,10 @@ namespace Agilent.CyvaVik.EntityServices.Service
 		[AllowAnonymousAttribute]
         public ServerInfo GetServerInfo() {
             var services = ConfigsRegistry.GetConfig<EntityService>();
-            TimeSpan uptime = DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime;
+            TimeSpan uptime;
+            using (Process currentProcess = Process.GetCurrentProcess()) {
+                uptime = DateTime.Now - currentProcess.StartTime;
+            }
             string hostName = Dns.GetHostName();
             Version assembly_version = typeof(IEntityService).Assembly.GetName().Version;
             InstallationInfo install = ServiceConfig.GetInstallationInfo();
