@@ -94,7 +94,8 @@ namespace Agilent.CyvaVik.EntityServices.Service
                 throw new InstrumentControllerNotFoundException();
 
             var pairs = SearchEntityByMetadata<Instruments.Instrument>("InstrumentController", controllerRef);
-            var dataObjectInfos = Services.DataObjectService.GetDataObjectByRefBatch(pairs);
+            var accessibleObjects = FilterAccessibleObjects(pairs, Permissions.Instrument_View).ToArray();
+            var dataObjectInfos = Services.DataObjectService.GetDataObjectByRefBatch(accessibleObjects);
             var instruments = dataObjectInfos.Select(o => DataObjectConverter.ConvertToEntityInfo<InstrumentInfo>(o)).ToArray();
             return instruments;
         }

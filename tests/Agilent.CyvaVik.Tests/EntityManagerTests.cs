@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Agilent.CyvaVik.Configuration;
 using Agilent.CyvaVik.DataObjects.Data;
+using Agilent.CyvaVik.EntityServices.Controllers;
 using Agilent.CyvaVik.EntityServices.Instruments;
 using Agilent.CyvaVik.EntityServices.Service;
 using Agilent.CyvaVik.Security;
@@ -39,6 +40,8 @@ namespace Agilent.CyvaVik.Tests
             var lab = admin.CreateLocation(new Location { Name = "Lab", ParentRef = admin.GetRootLocationRef() });
             var other = admin.CreateLocation(new Location { Name = "Other", ParentRef = admin.GetRootLocationRef() });
             var inner = admin.CreateLocation(new Location { Name = "Inner", ParentRef = lab });
+            var pc = admin.CreateInstrumentController(new InstrumentController { Name = "PC-1" });
+            admin.CreateInstrument(new Instrument { Name = "LC", ParentRef = other, InstrumentController = pc });
 
             var asBob = AsCaller(bob);
             Assert.Throws<AuthorizationException>(() => asBob.CreateInstrument(new Instrument { Name = "GC", ParentRef = inner }));
@@ -51,8 +54,9 @@ namespace Agilent.CyvaVik.Tests
             security.GrantPrincipalAccess(lab, bobUser.PrincipalReference, security.GetRoleEverythingRef());
 
             asBob = AsCaller(bob);
-            var gc = asBob.CreateInstrument(new Instrument { Name = "GC", ParentRef = inner });
+            var gc = asBob.CreateInstrument(new Instrument { Name = "GC", ParentRef = inner, InstrumentController = pc });
             Assert.Equal("GC", asBob.ReadInstrument(gc).Name);
+            Assert.Equal(new[] { "GC" }, asBob.FindInstrumentInfosByController(pc).Select(i => i.Name));
             Assert.Equal(new[] { "Inner", "Lab" }, asBob.GetAllAvailableLocations().Select(l => l.Name).OrderBy(n => n));
             Assert.Throws<AuthorizationException>(() => asBob.MoveInstrument(gc, other));
             Assert.Throws<AuthorizationException>(() => asBob.ReadLocation(other));
