@@ -139,7 +139,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
         public bool IsDuplicateInstrumentName(DataObjectRef locationRef, string instrumentName)
         {
-            return IsDuplicateChildName<Location, RootLocation, Instrument>(locationRef, instrumentName, RethrowInstrumentExceptions);
+            return IsDuplicateChildName<Location, RootLocation, Instrument>(locationRef, instrumentName, RethrowLocationExceptions);
         }
 
         public Instrument[] FindInstrumentsByApplication(DataObjectRef appRef)
