@@ -118,12 +118,13 @@ namespace Agilent.CyvaVik.Security.WindowsMembershipManager
                     user.SamAccountName = name;
                     using (PrincipalSearcher searcher  = new PrincipalSearcher(user))
                     {
-                        UserPrincipal found = searcher.FindOne() as UserPrincipal;
+                        using (UserPrincipal found = searcher.FindOne() as UserPrincipal)
+                        {
+                            if (found == null) throw new UserNotFoundException(
+                                string.Format("User {0} is not found in {1} domain.", name, domain));
 
-                        if (found == null) throw new UserNotFoundException(
-                            string.Format("User {0} is not found in {1} domain.", name, domain));
-
-                        return ConvertUser(found);
+                            return ConvertUser(found);
+                        }
                     }
                 }
             }
@@ -210,12 +211,13 @@ namespace Agilent.CyvaVik.Security.WindowsMembershipManager
                     group.SamAccountName = name;
                     using (PrincipalSearcher searcher = new PrincipalSearcher(group))
                     {
-                        GroupPrincipal found = searcher.FindOne() as GroupPrincipal;
+                        using (GroupPrincipal found = searcher.FindOne() as GroupPrincipal)
+                        {
+                            if (found == null) throw new GroupNotFoundException(
+                                string.Format("Group {0} is not found in {1} domain.", name, domain));
 
-                        if (found == null) throw new GroupNotFoundException(
-                            string.Format("Group {0} is not found in {1} domain.", name, domain));
-
-                        return ConvertGroup(found);
+                            return ConvertGroup(found);
+                        }
                     }
                 }
             }
@@ -321,6 +323,10 @@ namespace Agilent.CyvaVik.Security.WindowsMembershipManager
                  throw;
             }
             catch (DirectoryServicesCOMException)
+            {
+                throw;
+            }
+            catch (PrincipalException)
             {
                 throw;
             }
@@ -465,6 +471,9 @@ namespace Agilent.CyvaVik.Security.WindowsMembershipManager
 
             if (e is PrincipalOperationException)
                 return new GroupAlreadyExistsException(e.Message, e);
+
+            if (e is GroupNotFoundException)
+                return e;
 
             return new ProviderNotAvailableException(e.Message, e);
         }

@@ -69,6 +69,7 @@ namespace Agilent.CyvaVik.Tests
                 Assert.Equal("analysts", manager.GetGroupsOfUser(alice.NativeReference).Single().Name);
                 Assert.Equal("alice", manager.GetUsersFromGroup(analysts.NativeReference).Single().Name);
 
+                Assert.Throws<GroupNotFoundException>(() => manager.GetGroupByName("chemists", "LAB"));
                 Assert.Throws<ProviderNotAvailableException>(() => manager.SearchUsers("a", "NOWHERE"));
                 Assert.Throws<OperationNotAllowedByProvider>(() => manager.SetPassword(alice.NativeReference, "x"));
             }
