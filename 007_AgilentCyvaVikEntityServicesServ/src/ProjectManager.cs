@@ -149,7 +149,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
 		public bool IsDuplicateProjectName(DataObjectRef groupRef, string projectName)
 		{
-			return IsDuplicateChildName<ProjectGroup, RootProjectGroup, Project>(groupRef, projectName, RethrowProjectExceptions);
+			return IsDuplicateChildName<ProjectGroup, RootProjectGroup, Project>(groupRef, projectName, RethrowProjectGroupExceptions);
 		}
 
 		public bool CheckPathAvailability(UnifiedPath projectPath)
