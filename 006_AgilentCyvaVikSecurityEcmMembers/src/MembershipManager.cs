@@ -121,7 +121,7 @@ namespace Agilent.CyvaVik.Security.EcmMembershipManager
 
 		public User[] GetUsersByRefBatch(NativeUserRef[] userRefs)
 		{
-			var ntUsers = userRefs.Where(groupRef => NtDomainHelper.IsNTDomain(EcmNativeReference.ParseUserDomain(groupRef)));
+			var ntUsers = userRefs.Where(userRef => NtDomainHelper.IsNTDomain(EcmNativeReference.ParseUserDomain(userRef)));
 
 			List<User> users = new List<User>();
 
