@@ -93,7 +93,7 @@ namespace Agilent.CyvaVik.Storage.AgilentECM
             {
                 // 1 indicates that destination folder already exists
                 // This can happen when user tries to redo creation which has been already redone
-                if (ex.ECMCode == 1)
+                if (ex.ECMCode == WellKnownECMErrorCodes.ECMDirectoryExist)
                 {
                     return parentFolderInfo.GetFolderInfos().Cast<Agilent.ECMAPI.FolderInfo>().Single(folder => folder.Name == name);
                 }
