@@ -6,7 +6,7 @@ using Agilent.CyvaVik.SharedServices.Exceptions;
 
 namespace Agilent.CyvaVik.Storage.AgilentECM
 {
-	[PluggableStorage("ECM")]
+	[PluggableStorage(Id)]
 	public class EcmRepository : IRepository, IRepositoryBrowser, IRepositoryExecutive, IPathHelper, IStorageTicketFactory, IProjectRepository, IDisposable
 	{
 	    private const int ECMAccountDisabledCodeHack = -4004;
