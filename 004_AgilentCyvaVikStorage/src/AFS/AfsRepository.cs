@@ -117,8 +117,7 @@ namespace Agilent.CyvaVik.Storage.AFS
         public StorageDescription GetDescription()
         {
             // Returns a new Description each time, typed as StorageDescription.
-            var stortageDescription = new Description();
-            return (stortageDescription);
+            return new Description();
         }
 
         public FolderInfo GetRootFolder()

@@ -197,8 +197,7 @@ namespace Agilent.CyvaVik.Storage.AgilentECM
 
             try
             {
-                var folderpath = path.AbsolutePath;
-                var pathID = _repo.Ecm.GetObjectIDFromPath(folderpath);
+                var pathID = _repo.Ecm.GetObjectIDFromPath(path.AbsolutePath);
                 if ((pathID != null) && (!string.IsNullOrEmpty(pathID.StringValue)))
                 {
                     return new Agilent.ECMAPI.FolderInfo(_repo.Ecm) { ID = pathID };

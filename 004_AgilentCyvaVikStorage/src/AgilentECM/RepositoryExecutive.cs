@@ -28,8 +28,7 @@ namespace Agilent.CyvaVik.Storage.AgilentECM
                 
                 foreach (var part in remainingParts)
                 {
-                    var newFolder = CreateECMFolder(currentEcm, part);
-                    currentEcm = newFolder;
+                    currentEcm = CreateECMFolder(currentEcm, part);
                 }
 
                 return new Folder(currentEcm);
@@ -71,8 +70,7 @@ namespace Agilent.CyvaVik.Storage.AgilentECM
                 try
                 {
                     var pathID = _repo.Ecm.GetObjectIDFromPath(folderPath.AbsolutePath);
-                    var folder = new Agilent.ECMAPI.FolderInfo(_repo.Ecm) { ID = pathID };
-                    return folder;
+                    return new Agilent.ECMAPI.FolderInfo(_repo.Ecm) { ID = pathID };
                 }
                 catch (ECMException ex)
                 {
