@@ -70,7 +70,7 @@ namespace Agilent.CyvaVik.UI.Shell
                 // Dynamic AssemblyBuilder assemblies and assemblies without a file location are
                 // skipped, because the child domain can only reflection-load from a path.
                 var loadedAssemblies =
-                    AppDomain.CurrentDomain.GetAssemblies().Cast<Assembly>().
+                    AppDomain.CurrentDomain.GetAssemblies().
                         Where(
                             assembly => 
                                 !(assembly is System.Reflection.Emit.AssemblyBuilder) && !String.IsNullOrEmpty(assembly.Location)).Select(
