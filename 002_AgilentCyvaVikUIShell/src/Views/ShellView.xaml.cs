@@ -183,7 +183,7 @@ namespace Agilent.CyvaVik.UI.Shell.Views
                 var request =
                     new CancellableEventContainer<string>
                     {
-                        EventObject = ((Control)(_navigationRegionHost.SelectedGroup)).Name
+                        EventObject = _navigationRegionHost.SelectedGroup.Name
                     };
 
                 ServiceFactory.Events.GetEvent<ApplicationClosingEvent>().Publish(request);
