@@ -211,7 +211,7 @@ namespace Agilent.CyvaVik.UI.Shell.Views
 
             // Stored only in memory here; the following Save writes it together with the active
             // module name recorded by OnSelectedGroupChanging.
-            UsersConfiguration.Current.Set("ShellViewSettings", shellViewSettings);
+            UsersConfiguration.Current.Set(ShellViewSettings.Key, shellViewSettings);
             try
             {
                 UsersConfiguration.Current.Save();
@@ -264,7 +264,7 @@ namespace Agilent.CyvaVik.UI.Shell.Views
 
             // Geometry is applied only when settings were saved by an earlier close; otherwise the
             // window keeps its XAML defaults.
-            var shellViewSettings = UsersConfiguration.Current.GetWithDefault<ShellViewSettings>("ShellViewSettings", null);
+            var shellViewSettings = UsersConfiguration.Current.GetWithDefault<ShellViewSettings>(ShellViewSettings.Key, null);
             if (shellViewSettings != null)
             {
                 Width = shellViewSettings.Width;
