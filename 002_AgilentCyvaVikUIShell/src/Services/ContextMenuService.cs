@@ -93,7 +93,7 @@ namespace Agilent.CyvaVik.UI.Shell.Services
                 var menuItems = items
                                 .Where( item => CanAddCommand(item.Target, targetItem.GetType()))
                                 .Where(item => item.CanShowItem(targetItem))
-                                .Select(item => CreateMenuItem(item.CommandTarget, targetItem))
+                                .Select(item => CreateMenuItem(item.CommandType, targetItem))
                                 .Where(menuItem => menuItem != null).ToArray();
                 if (menuItems.Length > 0)
                 {

@@ -67,7 +67,7 @@ namespace Agilent.CyvaVik.UI.Shell.ViewModels
             this.Items.Add(new ContextMenuItemViewModel
             {
                 Name = contextMenuItem.Name,
-                CommandTarget = commandInfo,
+                CommandType = commandInfo,
                 Target = targetInfo,
                 CanShow = contextMenuItem.CanShow
             });

@@ -20,7 +20,7 @@ namespace Agilent.CyvaVik.UI.Shell.ViewModels
         /// <summary>
         /// Gets the command type.
         /// </summary>
-        public Type CommandTarget { get; set; }
+        public Type CommandType { get; set; }
 
         /// <summary>
         /// Gets the target or receiver type.
