@@ -84,7 +84,7 @@ namespace Agilent.CyvaVik.Security.EcmMembershipManager
 			{
 				throw new ArgumentNullException("domain");
 			}
-			return domain.ToLower() != "built-in".ToLower();
+			return domain.ToLower() != EcmOperation.ECMBuiltIn.ToLower();
 		}
 
 	
