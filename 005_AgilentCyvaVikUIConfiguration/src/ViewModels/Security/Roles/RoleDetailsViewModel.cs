@@ -275,7 +275,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             if (SelectedPrincipal == null) return;
 
             // confirm assignment deletion
-            if ((int)ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.YesNo, Messages.GenericDeleteConfirmation, SelectedPrincipal.Title) != 1) return;
+            if (ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.YesNo, Messages.GenericDeleteConfirmation, SelectedPrincipal.Title) != MessageBoxDialogResult.Yes) return;
 
             var permission = AssignedUsersAndGroups.Single(item => item.Principal.PrincipalId == SelectedPrincipal.Principal.PrincipalId);
             AssignedUsersAndGroups.Remove(permission);
