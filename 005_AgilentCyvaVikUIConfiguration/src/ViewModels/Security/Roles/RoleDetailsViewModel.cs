@@ -165,8 +165,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             {
                 foreach (var root in RolePermissions)
                 {
-                    var permission1 = permission;
-                    var child = root.Permissions.SingleOrDefault(item => item.Id == permission1.Key);
+                    var child = root.Permissions.SingleOrDefault(item => item.Id == permission.Key);
                     if (child != null) child.IsSelected = true;
                 }
             }
