@@ -182,8 +182,8 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
                     LoadAssignments(site.RoleAssignments);
                     break;
                 case Subsystem.Instrument:
-                    RootLocation rootLocLocationManager = conn.Instruments.ReadRoot();
-                    LoadAssignments(rootLocLocationManager.RoleAssignments);
+                    RootLocation rootLocation = conn.Instruments.ReadRoot();
+                    LoadAssignments(rootLocation.RoleAssignments);
                     break;
                 case Subsystem.Project:
                     RootProjectGroup projectGroup = conn.Projects.ReadRoot();
@@ -276,8 +276,8 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             // confirm assignment deletion
             if (ServiceFactory.StandardDialogs.ShowConfirmationDialog(MessageBoxMode.YesNo, Messages.GenericDeleteConfirmation, SelectedPrincipal.Title) != MessageBoxDialogResult.Yes) return;
 
-            var permission = AssignedUsersAndGroups.Single(item => item.Principal.PrincipalId == SelectedPrincipal.Principal.PrincipalId);
-            AssignedUsersAndGroups.Remove(permission);
+            var assigned = AssignedUsersAndGroups.Single(item => item.Principal.PrincipalId == SelectedPrincipal.Principal.PrincipalId);
+            AssignedUsersAndGroups.Remove(assigned);
         }
 
         private void OnSaveCommand(object arg)
@@ -376,8 +376,8 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
                     UpdateAssignment(site.RoleAssignments);
                     break;
                 case Subsystem.Instrument:
-                    RootLocation rootLocLocationManager = conn.Instruments.ReadRoot();
-                    UpdateAssignment(rootLocLocationManager.RoleAssignments);
+                    RootLocation rootLocation = conn.Instruments.ReadRoot();
+                    UpdateAssignment(rootLocation.RoleAssignments);
                     break;
                 case Subsystem.Project:
                     RootProjectGroup projectGroup = conn.Projects.ReadRoot();
