@@ -16,9 +16,9 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
         {
             this._subsystems = subsystems;
             this._realObject = realObject;
-            ((ISecurableObject)this._realObject).RoleAssignments.Refresh();
-            this._hasUniqueRoleAssignments = ((ISecurableObject)realObject).HasUniqueRoleAssignments;
-            this._roleAssignments = new ItemsWatchCollection<RoleAssignment>(((ISecurableObject)this._realObject).RoleAssignments.FilterBySubsystems(subsystems));
+            this._realObject.RoleAssignments.Refresh();
+            this._hasUniqueRoleAssignments = realObject.HasUniqueRoleAssignments;
+            this._roleAssignments = new ItemsWatchCollection<RoleAssignment>(this._realObject.RoleAssignments.FilterBySubsystems(subsystems));
             this._roleAssignments.ResetWatching();
         }
 
@@ -60,7 +60,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
             this._roleAssignments.Clear();
             if (this.HasParent)
             {
-                this._roleAssignments.AddRange(((ISecurableObject)this._realObject).FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this.Subsystems));
+                this._roleAssignments.AddRange(this._realObject.FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this.Subsystems));
             }
 
             this._roleAssignments.ResetWatching();
@@ -72,7 +72,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
             this._roleAssignments.Clear();
             if (isInherit && this.HasParent)
             {
-                this._roleAssignments.AddRange(((ISecurableObject)this._realObject).FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this._subsystems));
+                this._roleAssignments.AddRange(this._realObject.FirstUniqueAncestor.RoleAssignments.FilterBySubsystems(this._subsystems));
             }
 
             this._roleAssignments.ResetWatching();
@@ -84,15 +84,15 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
             {
                 if (this.HasParent)
                 {
-                    ((ISecurableObject)this._realObject).BreakRoleInheritance();
+                    this._realObject.BreakRoleInheritance();
                 }
 
-                ((ISecurableObject)this._realObject).RoleAssignments.ClearFiltered(this.Subsystems);
+                this._realObject.RoleAssignments.ClearFiltered(this.Subsystems);
 
-                ((ISecurableObject)this._realObject).RoleAssignments.AddRange(this._roleAssignments);
+                this._realObject.RoleAssignments.AddRange(this._roleAssignments);
 
                 var validationResult =
-                    ((ISecurableObject)this._realObject).RoleAssignments.Validate();
+                    this._realObject.RoleAssignments.Validate();
                 return validationResult.Type;
             }
 
@@ -103,11 +103,11 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
         {
             if (this._hasUniqueRoleAssignments)
             {
-                ((ISecurableObject)this._realObject).RoleAssignments.Save();
+                this._realObject.RoleAssignments.Save();
             }
             else
             {
-                ((ISecurableObject)this._realObject).ResetRoleInheritance();
+                this._realObject.ResetRoleInheritance();
             }
         }
 
@@ -129,7 +129,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
         {
             get
             {
-                return ((ISecurableObject)this._realObject).FirstUniqueAncestor != null;
+                return this._realObject.FirstUniqueAncestor != null;
             }
         }
 
