@@ -135,7 +135,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
 
         public Permission GetAccessControlPermissioin()
         {
-            var subsystem = this.Subsystems.Where(s => s != 0).Single();
+            var subsystem = this.Subsystems.Where(s => s != Subsystem.None).Single();
             var subsystems = subsystem;
             switch (subsystems)
             {
