@@ -136,8 +136,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
         public Permission GetAccessControlPermissioin()
         {
             var subsystem = this.Subsystems.Where(s => s != Subsystem.None).Single();
-            var subsystems = subsystem;
-            switch (subsystems)
+            switch (subsystem)
             {
                 case Subsystem.Administrative:
                     return WellKnownPermissions.Administration.ManageSecurity;
