@@ -24,9 +24,9 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.SearchStrategies
 
         public BasicSecurityActor[] SearchGroups(string pattern, string domain)
         {
-            var externalUsers = _connection.Security.SearchExternalGroups(pattern, domain);
+            var externalGroups = _connection.Security.SearchExternalGroups(pattern, domain);
 
-            return externalUsers.Select(group => new GroupSimpleViewModel(group)).ToArray();
+            return externalGroups.Select(group => new GroupSimpleViewModel(group)).ToArray();
         }
 
         public bool IsDomainAvailable
