@@ -360,10 +360,9 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
 
         public WindowsAuthParameters GetAuthParameters()
         {
-            string displayname = GetEffectiveDomain(Domain, Login);
             return new WindowsAuthParameters()
                 {
-                    Domain = displayname,
+                    Domain = GetEffectiveDomain(Domain, Login),
                     Password = Password,
                     UserName = GetEffectiveUsername(Login)
                 };
