@@ -8,13 +8,13 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
     /// </summary>
     public class StorageConfigBrowser
     {
-        private readonly StorageType _action;
+        private readonly StorageType _storageType;
         
         private readonly IRepository _currentRepository;
 
-        public StorageConfigBrowser(StorageType action, IRepository currentRepository)
+        public StorageConfigBrowser(StorageType storageType, IRepository currentRepository)
         {
-            this._action = action;
+            this._storageType = storageType;
             this._currentRepository = currentRepository;
         }
 
@@ -22,7 +22,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
 
         public void Show()
         {
-            var dialogVM = StorageDialogFactory.Get(this._action, this._currentRepository);
+            var dialogVM = StorageDialogFactory.Get(this._storageType, this._currentRepository);
             dialogVM.SaveAction<IStorageDialogViewModel>(OKBrowseCommand, CanExcuteOKBrowseCommand);
             dialogVM.Show();
         }
