@@ -120,7 +120,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             //Subscribe "PermissionsTreeItemCheckedEvent" to accept checked event for general permission
             var permissionsTreeItemChecked = ServiceFactory.Events.GetEvent<PermissionTreeItemCheckedEvent>();
             permissionsTreeItemChecked.Subscribe(
-                PermissionTreeItemCheckedEvent,
+                OnPermissionTreeItemChecked,
                 ThreadOption.PublisherThread,
                 false,
                 item => item != null
@@ -185,7 +185,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
         /// Observe checked event from child node
         /// </summary>
         /// <param name="item"> </param>
-        private void PermissionTreeItemCheckedEvent(PermissionTreeElement item)
+        private void OnPermissionTreeItemChecked(PermissionTreeElement item)
         {
             Invalidate();
         }
@@ -250,7 +250,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Roles
             if (Parent == null)
             {
                 PermissionTreeItemCheckedEvent permissionsTreeItemChecked = ServiceFactory.Events.GetEvent<PermissionTreeItemCheckedEvent>();
-                permissionsTreeItemChecked.Unsubscribe(PermissionTreeItemCheckedEvent);
+                permissionsTreeItemChecked.Unsubscribe(OnPermissionTreeItemChecked);
             }
             else
             {
