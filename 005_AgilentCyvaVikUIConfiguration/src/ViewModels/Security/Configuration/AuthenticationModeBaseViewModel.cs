@@ -18,13 +18,13 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
          }
       }
 
-      private string _administratorLoginName;
+      private string _administratorLoginDisplayName;
       public string AdministratorLoginDisplayName
       {
-         get { return _administratorLoginName; }
+         get { return _administratorLoginDisplayName; }
          protected set
          {
-            _administratorLoginName = value;
+            _administratorLoginDisplayName = value;
             OnPropertyChanged("AdministratorLoginDisplayName");
          }
       }
