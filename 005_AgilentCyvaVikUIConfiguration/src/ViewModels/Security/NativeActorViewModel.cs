@@ -2,7 +2,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
 {
   using System;
 
-  using SDP = Agilent.CyvaVik.SharedServices.Security;
+  using Agilent.CyvaVik.SharedServices.Security;
 
   public abstract class NativeActorViewModel : BasicSecurityActor
   {
@@ -10,7 +10,7 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security
     {
     }
 
-    public override SDP.IPrincipal Principal
+    public override IPrincipal Principal
     {
       get
       {
