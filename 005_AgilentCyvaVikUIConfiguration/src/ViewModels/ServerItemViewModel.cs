@@ -6,7 +6,7 @@ using Agilent.CyvaVik.UI.Infrastructure.ViewModels;
 
 namespace Agilent.CyvaVik.UI.Configuration.ViewModels
 {
-   // Item displayed in the list of available OL servers.
+   // Item displayed in the list of available servers.
    public class ServerItemViewModel : IViewPart
    {
       private readonly NotifyPropertyChangedHelper _propertyChangeHelper = new NotifyPropertyChangedHelper();
