@@ -129,28 +129,28 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
                     return new NoSecurityProviderDescription();
 
                 case AuthenticationProviderType.Internal:
-                    var model1 = (AuthenticationModeInternalViewModel)this.AuthProviderViewModel;
+                    var internalModel = (AuthenticationModeInternalViewModel)this.AuthProviderViewModel;
                     return new InternalProviderDescription(
-                        model1.AdministratorLogin, 
-                        model1.AdministratorPassword, 
-                        model1.AdministratorLoginDisplayName);
+                        internalModel.AdministratorLogin, 
+                        internalModel.AdministratorPassword, 
+                        internalModel.AdministratorLoginDisplayName);
 
                 case AuthenticationProviderType.WindowsLocal:
                     return new WindowsLocalProviderDescription(this.AuthProviderViewModel.AdministratorLogin);
 
                 case AuthenticationProviderType.WindowsDomain:
-                    var model2 = (AuthenticationModeWindowsDomainViewModel)this.AuthProviderViewModel;
+                    var windowsDomainModel = (AuthenticationModeWindowsDomainViewModel)this.AuthProviderViewModel;
                     return new WindowsDomainProviderDescription(
-                        model2.GetAuthParameters(), 
-                        model2.AdministratorLogin, 
-                        model2.AdministratorDomain);
+                        windowsDomainModel.GetAuthParameters(), 
+                        windowsDomainModel.AdministratorLogin, 
+                        windowsDomainModel.AdministratorDomain);
 
                 case AuthenticationProviderType.ECM:
-                    var model3 = (AuthenticationModeECMViewModel)this.AuthProviderViewModel;
+                    var ecmModel = (AuthenticationModeECMViewModel)this.AuthProviderViewModel;
                     return new AgilentECMProviderDescription(
-                        model3.GetAuthParameters(),
-                        model3.AdministratorLogin,
-                        model3.AdministratorDomain);
+                        ecmModel.GetAuthParameters(),
+                        ecmModel.AdministratorLogin,
+                        ecmModel.AdministratorDomain);
 
                 default:
                     throw new NotSupportedException("provider type is not supported");
