@@ -26,7 +26,7 @@ namespace Agilent.CyvaVik.SharedServices
         }
 
         public EntityServiceExceptionHandlingProxy(Uri connectionUri, Ticket ticket)
-            : base(new Uri(connectionUri, ServiceName), false, ticket)
+            : base(new Uri(connectionUri, ServiceName), isEncrypted, ticket)
         {
         }
         protected override IMethodReturnMessage InvokeMethod(IMethodCallMessage callMsg)
