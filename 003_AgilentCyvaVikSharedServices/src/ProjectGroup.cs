@@ -65,7 +65,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             // Besides being the base loading hook, AssignTo calls this directly to refresh the
             // group after a move.
-            return ((IProjectManager)Manager).ReadProjectGroup(objRef);
+            return Manager.ReadProjectGroup(objRef);
         }
         #endregion
 
@@ -136,7 +136,7 @@ namespace Agilent.CyvaVik.SharedServices
 
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
 
-            ((IProjectManager)this.Manager).MoveProjectGroup(this.Reference, new DataObjectRef(parent.Id));
+            this.Manager.MoveProjectGroup(this.Reference, new DataObjectRef(parent.Id));
 
             // Re-read so ParentRef and any other server-kept fields reflect the move.
             this.InnerData = (Agilent.CyvaVik.EntityServices.Projects.ProjectGroup)LoadInnerData(this.Reference);
@@ -167,7 +167,7 @@ namespace Agilent.CyvaVik.SharedServices
 
             // CreateProjectGroup returns a reference that is read back at once, replacing the
             // local data with the server copy.
-            this.InnerData = ((IProjectManager)this.Manager).ReadProjectGroup(((IProjectManager)this.Manager).CreateProjectGroup(this.InnerData));
+            this.InnerData = this.Manager.ReadProjectGroup(this.Manager.CreateProjectGroup(this.InnerData));
 
             this._parentGroup = parentGroup;
         }
@@ -178,10 +178,10 @@ namespace Agilent.CyvaVik.SharedServices
             // InnerData is sent to the server.
             this.State.Check(EntityState.Loaded);
 
-            ((IProjectManager)this.Manager).UpdateProjectGroup(this.InnerData);
+            this.Manager.UpdateProjectGroup(this.InnerData);
 
             // Read back so values set by the server during the update show up locally.
-            this.InnerData = ((IProjectManager)Manager).ReadProjectGroup(this.Reference);
+            this.InnerData = Manager.ReadProjectGroup(this.Reference);
         }
 
         public void Delete()
@@ -190,7 +190,7 @@ namespace Agilent.CyvaVik.SharedServices
             // the state is unchanged.
             this.State.Check(EntityState.NotLoaded | EntityState.Loaded);
 
-            ((IProjectManager)this.Manager).DeleteProjectGroup(this.Reference); this.State.Set(EntityState.Deleted);
+            this.Manager.DeleteProjectGroup(this.Reference); this.State.Set(EntityState.Deleted);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             if (_rootRef == null)
             {
-                _rootRef = ((IProjectManager)_connection.InnerConnection.EntityClient).GetRootProjectGroupRef();
+                _rootRef = _connection.InnerConnection.EntityClient.GetRootProjectGroupRef();
             }
 
             return new RootProjectGroup(_connection, _rootRef);

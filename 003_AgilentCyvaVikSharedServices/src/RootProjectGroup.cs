@@ -36,7 +36,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             // The as-cast gives null for an ordinary project group, so a reference to a non-root
             // group fails here.
-            var dataObject = ((IProjectManager)Manager).ReadProjectGroup(groupRef) as EntityServices.Projects.RootProjectGroup;
+            var dataObject = Manager.ReadProjectGroup(groupRef) as EntityServices.Projects.RootProjectGroup;
             if (dataObject == null)
             {
                 throw new ArgumentException("Does not matched with root project gropu", "objectId");
@@ -67,10 +67,10 @@ namespace Agilent.CyvaVik.SharedServices
             // Only fully loaded data can be written back.
             this.State.Check(EntityState.Loaded);
 
-            ((IProjectManager)this.Manager).UpdateProjectGroup(this.InnerData);
+            this.Manager.UpdateProjectGroup(this.InnerData);
 
             // Read back so values set by the server during the update show up locally.
-            this.InnerData = ((IProjectManager)Manager).ReadProjectGroup(this.Reference);
+            this.InnerData = Manager.ReadProjectGroup(this.Reference);
         }
         #endregion
     }
