@@ -1,6 +1,6 @@
 /*
  * Gives a location-tree node access to its child locations and instruments and to the printer that
- * applies to it. Every query casts the entity's Manager to the instrument manager, passes this
+ * applies to it. Every query goes to the entity's Manager as instrument manager, passes this
  * node's Reference, and wraps each result in a client object bound to the same Connection. Child
  * locations and instruments receive this node as their parent. The Printer getter uses the printer
  * assigned to this node if there is one; otherwise it asks the subclass, through GetParentPrinter,
@@ -52,7 +52,7 @@ namespace Agilent.CyvaVik.SharedServices
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
             // The server call runs at once, but Select is lazy: every enumeration of the result
             // builds new LocationInfo wrappers.
-            return ((EsInstruments.IInstrumentManager)Manager).GetChildLocationsInfo(Reference).Select(i => new LocationInfo(i));
+            return Manager.GetChildLocationsInfo(Reference).Select(i => new LocationInfo(i));
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Agilent.CyvaVik.SharedServices
         public IEnumerable<InstrumentInfo> GetInstrumentsInfo()
         {
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
-            return ((EsInstruments.IInstrumentManager)Manager).GetChildInstrumentsInfo(Reference).Select(i => new InstrumentInfo(i));
+            return Manager.GetChildInstrumentsInfo(Reference).Select(i => new InstrumentInfo(i));
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
             // Passes this node as the parent of each wrapped child location.
-            return ((EsInstruments.IInstrumentManager)Manager).GetChildLocations(Reference).Select(
+            return Manager.GetChildLocations(Reference).Select(
                 l => new Location(Connection, this, l));
         }
 
@@ -81,7 +81,7 @@ namespace Agilent.CyvaVik.SharedServices
         public IEnumerable<Instrument> GetInstruments()
         {
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
-            return ((EsInstruments.IInstrumentManager)Manager).GetChildInstruments(Reference).Select(
+            return Manager.GetChildInstruments(Reference).Select(
                 i => new Instrument(Connection, this, i));
         }
 
@@ -94,7 +94,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             // The check runs on the server within this node's Reference. Unlike the getters above,
             // it makes no entity-state check first.
-            return ((EsInstruments.IInstrumentManager)Manager).IsDuplicateLocationName(Reference, locationName);
+            return Manager.IsDuplicateLocationName(Reference, locationName);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Agilent.CyvaVik.SharedServices
         /// <returns>True if instrument name has duplication.</returns>
         public bool IsDuplicateInstrumentName(string instrumentName)
         {
-            return ((EsInstruments.IInstrumentManager)Manager).IsDuplicateInstrumentName(Reference, instrumentName);
+            return Manager.IsDuplicateInstrumentName(Reference, instrumentName);
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace Agilent.CyvaVik.SharedServices
         {
             // The as-cast yields null for any location that is not the root type, which the check
             // below turns into an exception.
-            var result = ((IInstrumentManager)this.Manager).ReadLocation(objRef) as EntityServices.Instruments.RootLocation;
+            var result = this.Manager.ReadLocation(objRef) as EntityServices.Instruments.RootLocation;
             if (result == null)
             {
                 throw new ArgumentException("Does not matched with root location", "objRef");
@@ -110,10 +110,10 @@ namespace Agilent.CyvaVik.SharedServices
         {
             this.State.Check(EntityState.Loaded);
 
-            ((IInstrumentManager)this.Manager).UpdateLocation(this.InnerData);
+            this.Manager.UpdateLocation(this.InnerData);
 
             // Read back so values set by the server during the update show up locally.
-            this.InnerData = ((IInstrumentManager)Manager).ReadLocation(this.Reference) as EntityServices.Instruments.RootLocation;
+            this.InnerData = Manager.ReadLocation(this.Reference) as EntityServices.Instruments.RootLocation;
         }
         #endregion
     }
