@@ -1,6 +1,6 @@
 /*
  * Wraps the single site record in an Entity whose inner data is the site service's Sites.Site,
- * reached through the Manager cast to ISiteManager. The base class drives loading through the
+ * reached through the Manager as site manager. The base class drives loading through the
  * overrides here. Update sends the current inner data and then replaces it with a fresh read, so
  * the wrapper always ends up holding the service's copy. It reports the Administrative security
  * area and the System activity log area.
@@ -62,10 +62,10 @@ namespace Agilent.CyvaVik.SharedServices
         {
             // Update is only allowed once the entity is Loaded.
             State.Check(EntityState.Loaded);
-            ((ISiteManager)Manager).UpdateSite(InnerData);
+            Manager.UpdateSite(InnerData);
             // Reading back after the write means local data mirrors what the service stored, not
             // what was sent.
-            this.InnerData = ((ISiteManager)Manager).ReadSite();
+            this.InnerData = Manager.ReadSite();
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Agilent.CyvaVik.SharedServices
         protected override BaseObject LoadInnerData(DataObjects.Data.DataObjectRef doRef)
         {
             // the id is not used as the service only returns one site at this time.
-            return ((ISiteManager)Manager).ReadSite();
+            return Manager.ReadSite();
         }
 
         protected override BaseObject LoadNewObject()
