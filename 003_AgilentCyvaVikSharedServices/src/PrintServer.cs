@@ -79,7 +79,7 @@ namespace Agilent.CyvaVik.SharedServices
 		/// </summary>
 		protected override BaseObject LoadInnerData(DataObjectRef objRef)
 		{
-			return ((InnerPrinterManager)Manager).ReadPrintServer(objRef);
+			return Manager.ReadPrintServer(objRef);
 		}
 
 

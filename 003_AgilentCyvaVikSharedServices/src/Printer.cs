@@ -150,7 +150,7 @@ namespace Agilent.CyvaVik.SharedServices
 		/// </summary>
 		protected override BaseObject LoadInnerData(DataObjectRef objRef)
 		{
-			return ((InnerPrinterManager)Manager).ReadPrinter(objRef);
+			return Manager.ReadPrinter(objRef);
 		}
 
 
@@ -194,7 +194,7 @@ namespace Agilent.CyvaVik.SharedServices
             // NotLoaded is accepted too, so a printer known only by reference can be deleted
             // without reading it first.
             State.Check(EntityState.NotLoaded | EntityState.Loaded);
-			((InnerPrinterManager)Manager).DeletePrinter(Reference);
+			Manager.DeletePrinter(Reference);
             State.Set(EntityState.Deleted);
 		}
 
