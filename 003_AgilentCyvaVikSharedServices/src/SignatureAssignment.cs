@@ -247,7 +247,7 @@ namespace Agilent.CyvaVik.SharedServices
             }
             var allPrincipalRefs = allPrincipals.Select(o => new PrincipalRef(o.Key)).ToArray();
 
-            var validRefs = ((Agilent.CyvaVik.Security.IAccessControlManager)_connection.InnerConnection.SecurityClient).FilterPrincipalsByPermissions(_project.Reference, allPrincipalRefs, permissionRefs);
+            var validRefs = _connection.InnerConnection.SecurityClient.FilterPrincipalsByPermissions(_project.Reference, allPrincipalRefs, permissionRefs);
 
             _allValidPrincipals = new Dictionary<int, IPrincipal>();
 
