@@ -9,7 +9,7 @@ namespace Agilent.CyvaVik.SharedServices
     internal class ChannelProxyWithLogging<T> : ChannelProxy<T> where T : class
     {
         public ChannelProxyWithLogging(Uri serviceUri, bool encrypted, Ticket ticket)
-            : base(serviceUri, encrypted, (Communication.TicketSecurity.Ticket)ticket)
+            : base(serviceUri, encrypted, ticket)
         {
         }
 

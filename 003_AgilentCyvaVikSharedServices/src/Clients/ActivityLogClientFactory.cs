@@ -12,7 +12,7 @@ namespace Agilent.CyvaVik.SharedServices.Clients
         public static ChannelHolder<IActivityLogService> GetClient(Ticket ticket, Uri connectionUri)
         {
             var serviceUri = new Uri(connectionUri, ServiceName);
-            ClientFactory<IActivityLogService> factory = new TokenSecurityClientFactory<IActivityLogService>(serviceUri, false, (Communication.TicketSecurity.Ticket)ticket);
+            ClientFactory<IActivityLogService> factory = new TokenSecurityClientFactory<IActivityLogService>(serviceUri, false, ticket);
             return factory.GetClient();
         }
     }

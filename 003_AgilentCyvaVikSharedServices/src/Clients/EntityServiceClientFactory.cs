@@ -15,7 +15,7 @@ namespace Agilent.CyvaVik.SharedServices.Clients
         public static ChannelHolder<IEntityService> GetClient(Ticket ticket, Uri connectionUri)            
         {
             var serviceUri = new Uri(connectionUri, ServiceName);
-            ClientFactory<IEntityService> factory = new TokenSecurityClientFactory<IEntityService>(serviceUri, false, (Communication.TicketSecurity.Ticket)ticket);
+            ClientFactory<IEntityService> factory = new TokenSecurityClientFactory<IEntityService>(serviceUri, false, ticket);
             return factory.GetClient();
         }
     }
