@@ -85,7 +85,7 @@ namespace Agilent.CyvaVik.SharedServices
         private IEnumerable<Instrument> LoadInstruments()
         {
             EntityServices.Instruments.Instrument[] response = Manager.FindInstrumentsByController(Reference);
-            return response.Select(i => new Instrument(Connection, (InstrumentLocationCollection)null, i));
+            return response.Select(i => new Instrument(Connection, null, i));
         }
         #endregion
 
