@@ -161,7 +161,7 @@ namespace Agilent.CyvaVik.SharedServices
             var pg = Manager.ReadProjectGroup(new DataObjectRef(groupId));
             if (pg.IsRoot)
             {
-                return new RootProjectGroup(_connection, (Agilent.CyvaVik.EntityServices.Projects.RootProjectGroup)(object)pg);
+                return new RootProjectGroup(_connection, (Agilent.CyvaVik.EntityServices.Projects.RootProjectGroup)pg);
             }
 
             return new ProjectGroup(_connection, null, pg);
