@@ -214,8 +214,7 @@ namespace Agilent.CyvaVik.SharedServices
             using (var proxy = new EntityServiceExceptionHandlingProxy(connectionUri, new AnonymousTicket()))
             {
                 var rawServerInfo = proxy.GetTransparentProxy().GetServerInfo();
-                var result = new ServerInfo(rawServerInfo);
-                return result;
+                return new ServerInfo(rawServerInfo);
             }
         }
 
@@ -224,8 +223,7 @@ namespace Agilent.CyvaVik.SharedServices
             // Uses the authenticated client, so after Close it throws ConnectionNotOpenException
             // through the InnerConnection getter.
             var rawServerInfo = InnerConnection.EntityClient.GetServerInfo();
-            var result = new ServerInfo(rawServerInfo);
-            return result;
+            return new ServerInfo(rawServerInfo);
         }
 
         #endregion

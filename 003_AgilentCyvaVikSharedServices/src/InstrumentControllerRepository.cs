@@ -23,8 +23,7 @@ namespace Agilent.CyvaVik.SharedServices
         public InstrumentController Get(int controllerId)
         {
             var innerInstrumentController = _manager.ReadInstrumentController(new DataObjectRef(controllerId));
-            var controller = new InstrumentController(_connection, innerInstrumentController);
-            return controller;
+            return new InstrumentController(_connection, innerInstrumentController);
         }
 
         public IEnumerable<InstrumentController> GetAllControllers()

@@ -20,8 +20,7 @@ namespace Agilent.CyvaVik.SharedServices
             get
             {
                 var innerInstrumentDriver = Manager.ReadInstrumentDriver(new DataObjectRef(driverId));
-                var driver = new InstrumentDriver(_connection, innerInstrumentDriver);
-                return driver;
+                return new InstrumentDriver(_connection, innerInstrumentDriver);
             }
         }
 
@@ -30,8 +29,7 @@ namespace Agilent.CyvaVik.SharedServices
             get
             {
                 var innerInstrumentDriver = Manager.FindInstrumentDriver(driverUniqueKey, null);
-                var driver = new InstrumentDriver(_connection, innerInstrumentDriver);
-                return driver;
+                return new InstrumentDriver(_connection, innerInstrumentDriver);
             }
         }
 
@@ -40,8 +38,7 @@ namespace Agilent.CyvaVik.SharedServices
             get
             {
                 var innerInstrumentDriver = Manager.FindInstrumentDriver(driverUniqueKey, application.Reference);
-                var driver = new InstrumentDriver(_connection, innerInstrumentDriver);
-                return driver;
+                return new InstrumentDriver(_connection, innerInstrumentDriver);
             }
         }
 
