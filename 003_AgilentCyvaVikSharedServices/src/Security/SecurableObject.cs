@@ -106,8 +106,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
         {
             get
             {
-                bool b = SecuityService.IsPermissionsInherited(_objectRef);
-                return !b;
+                return !SecuityService.IsPermissionsInherited(_objectRef);
             }
         }
 
