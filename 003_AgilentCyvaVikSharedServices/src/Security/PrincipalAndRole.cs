@@ -22,8 +22,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
 
         public override int GetHashCode()
         {
-            int hc = Principal.PrincipalId;
-            return hc.GetHashCode() ^ Role.Id.GetHashCode();
+            return Principal.PrincipalId.GetHashCode() ^ Role.Id.GetHashCode();
         }
 
         /// <summary>
