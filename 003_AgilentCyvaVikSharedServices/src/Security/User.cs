@@ -105,8 +105,7 @@ namespace Agilent.CyvaVik.SharedServices.Security
 
             Connection = connection;
 
-            var nuser = SecuityService.CreateUser(_innerUser, password);
-            var reference = nuser.NativeReference;
+            var reference = SecuityService.CreateUser(_innerUser, password).NativeReference;
 
             _innerUser = SecuityService.GetUserByRef(reference);
 
