@@ -715,8 +715,8 @@ namespace Agilent.CyvaVik.Security.Service
         {
             if (IsItSecurityAdmin(userRef))
             {
-                var adormmissions = GetAdditionalAdminPermissions(dataObjectRef);
-                permissions = permissions.Except(adormmissions).ToArray();
+                var adminPermissions = GetAdditionalAdminPermissions(dataObjectRef);
+                permissions = permissions.Except(adminPermissions).ToArray();
             }
             return _realService.DoesUserHavePermissions(dataObjectRef, userRef, permissions);
         }
@@ -730,8 +730,8 @@ namespace Agilent.CyvaVik.Security.Service
         {
             if (IsItSecurityAdmin(principals))
             {
-                var adormmissions = GetAdditionalAdminPermissions(dataObjectRef);
-                permissions = permissions.Except(adormmissions).ToArray();
+                var adminPermissions = GetAdditionalAdminPermissions(dataObjectRef);
+                permissions = permissions.Except(adminPermissions).ToArray();
             }
             return _realService.DoPrincipalsHavePermissions(dataObjectRef, principals, permissions);
         }
@@ -747,9 +747,9 @@ namespace Agilent.CyvaVik.Security.Service
 
             if (IsItSecurityAdmin(userRef))
             {
-                var adormmissions = GetAdditionalAdminPermissions(dataObjectRef);
+                var adminPermissions = GetAdditionalAdminPermissions(dataObjectRef);
                 dataObjectSecurityInfo.EffectivePermissions =
-                    dataObjectSecurityInfo.EffectivePermissions.Concat(adormmissions).ToArray();
+                    dataObjectSecurityInfo.EffectivePermissions.Concat(adminPermissions).ToArray();
             }
 
             return dataObjectSecurityInfo;
