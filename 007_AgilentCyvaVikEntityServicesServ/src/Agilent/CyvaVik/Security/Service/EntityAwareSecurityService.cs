@@ -307,7 +307,7 @@ namespace Agilent.CyvaVik.Security.Service
         {
             CheckSecurityManagmentPermission();
             _realService.RemovePermissionFromRole(roleRef, permissionRef);
-            LogPermissionPermissionFromRole(roleRef, permissionRef);
+            LogRemovePermissionFromRole(roleRef, permissionRef);
         }
 
         public Role[] GetAllRoles()
@@ -1092,7 +1092,7 @@ namespace Agilent.CyvaVik.Security.Service
             LogWriter.LogSecurityEvent(null, Subsystem.Role, message, message);
         }
 
-        private void LogPermissionPermissionFromRole(RoleRef roleRef, PermissionRef permissionRef)
+        private void LogRemovePermissionFromRole(RoleRef roleRef, PermissionRef permissionRef)
         {
             var role = _realService.GetRoleByRef(roleRef);
             var permission = _realService.GetPermissionByRef(permissionRef);
