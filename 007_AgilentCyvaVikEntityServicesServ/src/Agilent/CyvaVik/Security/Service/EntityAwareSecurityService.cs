@@ -943,8 +943,8 @@ namespace Agilent.CyvaVik.Security.Service
 
         private void LogDelete(NativeUserRef userRef)
         {
-            var @object = _realService.GetUserByRef(userRef);
-            var message = string.Format(ActivityLogMessagesRes.UserDelete, @object.Name);
+            var user = _realService.GetUserByRef(userRef);
+            var message = string.Format(ActivityLogMessagesRes.UserDelete, user.Name);
             LogWriter.LogSecurityEvent(null, Subsystem.User, message, message);
         }
 
