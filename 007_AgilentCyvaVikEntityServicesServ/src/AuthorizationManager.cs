@@ -98,9 +98,9 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
 		private DataObjectRef GetControllerOfInstrument(DataObjectRef instRef)
 		{
-			var instRefDO = _services.DataObjectService.GetDataObjectByRef(instRef);
-			var instElDo = _doConverter.ConvertFromDataObject<Instrument>(instRefDO);
-			var controllerIdentity = instElDo.InstrumentController;
+			var instrumentDO = _services.DataObjectService.GetDataObjectByRef(instRef);
+			var instrument = _doConverter.ConvertFromDataObject<Instrument>(instrumentDO);
+			var controllerIdentity = instrument.InstrumentController;
 			return controllerIdentity;
 		}
 
