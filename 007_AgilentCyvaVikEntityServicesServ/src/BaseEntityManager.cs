@@ -54,19 +54,19 @@ namespace Agilent.CyvaVik.EntityServices.Service
                  AuthManager.CheckPermissions(parentDo, new[] { viewPermission });
              }
 
-             DataObjectTypeRef siteDOType = DoConverter.TypeLookup.GetDOType<TChild>().Reference;
-             DataObjectRef[] allSiteRefs = Services.DataObjectService.GetDataObjectChildrenRefs(parentDo.Reference, siteDOType);
-             DataObject[] allSitesInLE = Services.DataObjectService.GetDataObjectByRefBatch(allSiteRefs.ToArray());
+             DataObjectTypeRef childDOType = DoConverter.TypeLookup.GetDOType<TChild>().Reference;
+             DataObjectRef[] childRefs = Services.DataObjectService.GetDataObjectChildrenRefs(parentDo.Reference, childDOType);
+             DataObject[] children = Services.DataObjectService.GetDataObjectByRefBatch(childRefs.ToArray());
 
-			 var dup = allSitesInLE.Any(o => o.Name == childName);
+			 var dup = children.Any(o => o.Name == childName);
 
 			 return dup;
          }
 
         protected DataObjectRef ReadRootRef<T>() where T : BaseObject, new()
         {
-            DataObjectTypeRef labInfoDOType = DoConverter.TypeLookup.GetDOType<T>().Reference;
-            return Services.DataObjectService.SearchDataObjectsByType(labInfoDOType).Single();
+            DataObjectTypeRef rootDOType = DoConverter.TypeLookup.GetDOType<T>().Reference;
+            return Services.DataObjectService.SearchDataObjectsByType(rootDOType).Single();
         }
 
         protected DataObject ReadRoot<T>() where T: BaseObject, new()
@@ -308,21 +308,21 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
 		protected TObj[] GetAllVisibleObjectsOfThisType<TObj>() where TObj : EntityInfo, new()
 		{
-			DataObjectTypeRef siteDOType = DoConverter.TypeLookup.GetDOType<TObj>().Reference;
+			DataObjectTypeRef objDOType = DoConverter.TypeLookup.GetDOType<TObj>().Reference;
 			Permission permission = DoConverter.TypeLookup.GetViewPermission<TObj>();
 
-			DataObjectRef[] allSiteRefs = Services.DataObjectService.SearchDataObjectsByType(siteDOType);
+			DataObjectRef[] allRefs = Services.DataObjectService.SearchDataObjectsByType(objDOType);
 
-			var visibles = FilterAccessibleObjects(allSiteRefs, permission).ToArray();
-			DataObjectInfo[] allSites = Services.DataObjectService.GetDataObjectInfoByRefBatch(visibles.ToArray());
+			var visibles = FilterAccessibleObjects(allRefs, permission).ToArray();
+			DataObjectInfo[] visibleInfos = Services.DataObjectService.GetDataObjectInfoByRefBatch(visibles.ToArray());
 
-			return allSites.Select(i => DataObjectConverter.ConvertToEntityInfo<TObj>(i)).ToArray();
+			return visibleInfos.Select(i => DataObjectConverter.ConvertToEntityInfo<TObj>(i)).ToArray();
 		}
 
         protected DataObjectRef[] SearchEntityByMetadata<T>(Metadata md) where T : BaseObject
         { 
-            DataObjectTypeRef labInfoDOType = DoConverter.TypeLookup.GetDOType<T>().Reference;
-            return Services.DataObjectService.SearchDataObjectByMetadataValue(md, labInfoDOType);
+            DataObjectTypeRef entityDOType = DoConverter.TypeLookup.GetDOType<T>().Reference;
+            return Services.DataObjectService.SearchDataObjectByMetadataValue(md, entityDOType);
         }
 
 		protected DataObjectRef[] SearchEntityByMetadata<T>(string name, DataObjectRef objRef) where T : BaseObject
