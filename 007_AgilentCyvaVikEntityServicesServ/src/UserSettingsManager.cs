@@ -160,7 +160,6 @@ namespace Agilent.CyvaVik.EntityServices.Service
             IEntityLogMessages msgs = DoConverter.TypeLookup.GetActivityLogMessages(doEntity.TypeAlternateId);
             string msg1 = string.Format(msgs.UpdateMsg, doEntity.Name);
             string msg2 = string.Format(messageFormat, name, owner);
-            var subsystem = msgs.LogSubsystem;
             LogWriter.LogEvent(doEntity.Reference, msgs.LogSubsystem, msg1, msg2);
         }
 
