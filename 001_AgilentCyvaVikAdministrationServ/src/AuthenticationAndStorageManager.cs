@@ -139,8 +139,7 @@ namespace Agilent.CyvaVik.Administration.Service
             using (IMembershipManager mm = new EcmMembershipManager.MembershipManager(authParams.EcmServerUrl,
                 authParams.UserName, authParams.Password, authParams.Account, authParams.Domain))
 		    {
-                string[] domains = mm.GetAllAvailableDomains();
-                return domains;
+                return mm.GetAllAvailableDomains();
 		    }
         }
 
@@ -149,8 +148,7 @@ namespace Agilent.CyvaVik.Administration.Service
             using (IMembershipManager mm = new EcmMembershipManager.MembershipManager(authParams.EcmServerUrl,
                 authParams.UserName, authParams.Password, authParams.Account, authParams.Domain))
             {
-                User[] users = mm.SearchUsers(nameBegining, domain);
-                return users;
+                return mm.SearchUsers(nameBegining, domain);
             }
 		}
 
@@ -207,8 +205,7 @@ namespace Agilent.CyvaVik.Administration.Service
 		    source.WriteSection(config);
             using (WindowsMembershipManager.MembershipManagerDomain mm = new WindowsMembershipManager.MembershipManagerDomain(source))
             {
-                string[] res = mm.GetAllAvailableDomains();
-                return res;
+                return mm.GetAllAvailableDomains();
             }
         }
 
@@ -224,8 +221,7 @@ namespace Agilent.CyvaVik.Administration.Service
             source.WriteSection(config);
             using (WindowsMembershipManager.MembershipManagerDomain mm = new WindowsMembershipManager.MembershipManagerDomain(source))
             {
-                User[] res = mm.SearchUsers(nameBegining, domain);
-                return res;
+                return mm.SearchUsers(nameBegining, domain);
             }
         }
 
@@ -249,8 +245,7 @@ namespace Agilent.CyvaVik.Administration.Service
 		{
             using (WindowsMembershipManager.MembershipManagerMachine mm = new WindowsMembershipManager.MembershipManagerMachine())
             {
-                User[] res = mm.SearchUsers(nameBegining, String.Empty);
-                return res;
+                return mm.SearchUsers(nameBegining, String.Empty);
             }
 		}
 
