@@ -72,8 +72,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
             DoConverter.AssertDOType<InstrumentController>(target);
             AuthManager.CheckPermissions(target, Permissions.Controller_Edit);
-            var technicalTicket = Services.SecurityService.ObtainTechnicalTicket(controllerRef);
-            return technicalTicket;
+            return Services.SecurityService.ObtainTechnicalTicket(controllerRef);
         }
 
         public Instruments.Instrument[] FindInstrumentsByController(DataObjectRef controllerRef)
@@ -84,8 +83,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
             var pairs = SearchEntityByMetadata<Instruments.Instrument>("InstrumentController", controllerRef);
             var accessibleObjects = FilterAccessibleObjects(pairs, Permissions.Instrument_View).ToArray();
             var dataObjects = Services.DataObjectService.GetDataObjectByRefBatch(accessibleObjects);
-            var instruments = dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instruments.Instrument>(o)).ToArray();
-            return instruments;
+            return dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instruments.Instrument>(o)).ToArray();
         }
 
         public InstrumentInfo[] FindInstrumentInfosByController(DataObjectRef controllerRef)
@@ -96,8 +94,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
             var pairs = SearchEntityByMetadata<Instruments.Instrument>("InstrumentController", controllerRef);
             var accessibleObjects = FilterAccessibleObjects(pairs, Permissions.Instrument_View).ToArray();
             var dataObjectInfos = Services.DataObjectService.GetDataObjectByRefBatch(accessibleObjects);
-            var instruments = dataObjectInfos.Select(o => DataObjectConverter.ConvertToEntityInfo<InstrumentInfo>(o)).ToArray();
-            return instruments;
+            return dataObjectInfos.Select(o => DataObjectConverter.ConvertToEntityInfo<InstrumentInfo>(o)).ToArray();
         }
 
         public void UpdateBootPConfiguration(DataObjectRef controllerRef, BootPConfiguration[] bootp)
