@@ -150,8 +150,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
             var pairs = SearchEntityByMetadata<Instrument>("Application", appRef);
             var accessibleObjects = FilterAccessibleObjects(pairs, Permissions.Instrument_View).ToArray();
             var dataObjects = Services.DataObjectService.GetDataObjectByRefBatch(accessibleObjects);
-            var instruments = dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instrument>(o)).ToArray();
-            return instruments;
+            return dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instrument>(o)).ToArray();
         }
 
         public Instrument[] FindInstrumentsByDriver(DataObjectRef driverRef)
@@ -162,8 +161,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
             var pairs = SearchEntityByMetadata<Instrument>("Driver", driverRef);
             var accessibleObjects = FilterAccessibleObjects(pairs, Permissions.Instrument_View).ToArray();
             var dataObjects = Services.DataObjectService.GetDataObjectByRefBatch(accessibleObjects);
-            var instruments = dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instrument>(o)).ToArray();
-            return instruments;
+            return dataObjects.Select(o => DoConverter.ConvertFromDataObject<Instrument>(o)).ToArray();
         }
 
         public InstrumentInfo[] GetAllAvailableInstruments()
