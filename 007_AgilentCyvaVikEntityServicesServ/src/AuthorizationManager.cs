@@ -40,8 +40,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 
 		private PermissionRef[] GetTechnicalPermissions()
 		{
-			var result = new[] {_permission.Instrument_View.Reference};
-			return result;
+			return new[] {_permission.Instrument_View.Reference};
 		}
 
 		/// <summary>
@@ -100,8 +99,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 		{
 			var instrumentDO = _services.DataObjectService.GetDataObjectByRef(instRef);
 			var instrument = _doConverter.ConvertFromDataObject<Instrument>(instrumentDO);
-			var controllerIdentity = instrument.InstrumentController;
-			return controllerIdentity;
+			return instrument.InstrumentController;
 		}
 
 
