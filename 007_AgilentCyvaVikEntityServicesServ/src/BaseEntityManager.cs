@@ -58,9 +58,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
              DataObjectRef[] childRefs = Services.DataObjectService.GetDataObjectChildrenRefs(parentDo.Reference, childDOType);
              DataObject[] children = Services.DataObjectService.GetDataObjectByRefBatch(childRefs.ToArray());
 
-			 var dup = children.Any(o => o.Name == childName);
-
-			 return dup;
+			 return children.Any(o => o.Name == childName);
          }
 
         protected DataObjectRef ReadRootRef<T>() where T : BaseObject, new()
@@ -158,8 +156,7 @@ namespace Agilent.CyvaVik.EntityServices.Service
 			{
 				return objects; 
 			}
-			var result = objects.Where(o => Services.BareSecurityService.DoPrincipalsHavePermissions(o, principals, permissions));
-			return result;
+			return objects.Where(o => Services.BareSecurityService.DoPrincipalsHavePermissions(o, principals, permissions));
 		}
 
 		protected DataObjectRef GenericCreate<TObj, TParent1, TParent2>(TObj prototype, ExceptionsHandler parentHandler, ExceptionsHandler createHandler)
