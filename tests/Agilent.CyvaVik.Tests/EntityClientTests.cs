@@ -84,7 +84,7 @@ namespace Agilent.CyvaVik.Tests
             Assert.Equal("P1 renamed", read.Name);
             Assert.Equal(root.Id, read.Parent.Id);
             Assert.True(read.Applications.Contains("Chromatography"));
-            Assert.Equal(bio.Id, ((ProjectGroup)_connection.Projects.GetProjectGroup(chem.Id)).Parent.Id);
+            Assert.Equal(bio.Id, _connection.Projects.GetProjectGroup(chem.Id).Parent.Id);
             Assert.Equal(new[] { "Bio" }, root.GetProjectGroups().Select(g => g.Name));
             Assert.Equal(root.Name, Assert.IsType<RootProjectGroup>(_connection.Projects.GetCollection(root.Id)).Name);
             Assert.Throws<InvalidProjectGroupMovementException>(() => bio.AssignTo(chem));
