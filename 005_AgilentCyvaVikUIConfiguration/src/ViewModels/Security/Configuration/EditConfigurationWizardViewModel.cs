@@ -337,21 +337,18 @@ namespace Agilent.CyvaVik.UI.Configuration.ViewModels.Security.Configuration
                         throw new NullNotAllowedException("AuthProviderViewModel");
                     }
 
-                    if (this.CurrentAuthProvider != this._newProvider)
-                    {
-                        var newProviderDesc = this.BuildNewProviderDescription();
+                    var newProviderDesc = this.BuildNewProviderDescription();
 
-                        if (storageActionRequired)
-                        {
-                            // change auth-provider and storage
-                            UnifiedPath newPath = this.GetNewStorageRoot();
-                            config.ChangeConfiguration(newProviderDesc, newPath);
-                        }
-                        else
-                        {
-                            // change auth-provider only
-                            config.ChangeAuthenticationProvider(newProviderDesc, false);
-                        }
+                    if (storageActionRequired)
+                    {
+                        // change auth-provider and storage
+                        UnifiedPath newPath = this.GetNewStorageRoot();
+                        config.ChangeConfiguration(newProviderDesc, newPath);
+                    }
+                    else
+                    {
+                        // change auth-provider only
+                        config.ChangeAuthenticationProvider(newProviderDesc, false);
                     }
                 }
                 else if (storageActionRequired)
