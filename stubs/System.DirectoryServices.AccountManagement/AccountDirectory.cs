@@ -20,8 +20,6 @@ namespace System.DirectoryServices.AccountManagement
     {
         internal const string FileSetting = "AccountDirectoryStubFile";
 
-        private static readonly object Sync = new object();
-
         private static string FilePath
         {
             get
@@ -37,22 +35,19 @@ namespace System.DirectoryServices.AccountManagement
 
         internal static DirectoryData Load()
         {
-            lock (Sync)
+            DirectoryData data = null;
+            if (File.Exists(FilePath))
+                using (var stream = File.OpenRead(FilePath))
+                    data = (DirectoryData)new DataContractSerializer(typeof(DirectoryData)).ReadObject(stream);
+            data = data ?? new DirectoryData();
+            data.Stores = data.Stores ?? new List<DirectoryStore>();
+            foreach (var store in data.Stores)
             {
-                DirectoryData data = null;
-                if (File.Exists(FilePath))
-                    using (var stream = File.OpenRead(FilePath))
-                        data = (DirectoryData)new DataContractSerializer(typeof(DirectoryData)).ReadObject(stream);
-                data = data ?? new DirectoryData();
-                data.Stores = data.Stores ?? new List<DirectoryStore>();
-                foreach (var store in data.Stores)
-                {
-                    store.Accounts = store.Accounts ?? new List<DirectoryAccount>();
-                    foreach (var account in store.Accounts)
-                        account.MemberOf = account.MemberOf ?? new List<string>();
-                }
-                return data;
+                store.Accounts = store.Accounts ?? new List<DirectoryAccount>();
+                foreach (var account in store.Accounts)
+                    account.MemberOf = account.MemberOf ?? new List<string>();
             }
+            return data;
         }
 
         internal static string Hash(string password)
