@@ -162,9 +162,10 @@ namespace Agilent.CyvaVik.SharedServices
 
         /// <summary>
         /// Compares the client assembly version with the version the server reports. A client major
-        /// or minor part above the server's throws; for example, client 2.3 against server 2.2
-        /// fails. Any difference in major, minor or build that gets past that check is only logged;
-        /// for example, client 2.2 build 10 against server 2.2 build 12. The revision part is never
+        /// part above the server's, or a higher minor part within the same major, throws; for
+        /// example, client 2.3 against server 2.2 fails, while client 1.5 against server 2.2 passes.
+        /// Any difference in major, minor or build that gets past that check is only logged; for
+        /// example, client 2.2 build 10 against server 2.2 build 12. The revision part is never
         /// compared.
         /// </summary>
         private static void CheckServerVersion(Uri connectionUri)
@@ -172,7 +173,7 @@ namespace Agilent.CyvaVik.SharedServices
                 Version v = typeof(Connection).Assembly.GetName().Version;
                 var serverInfo = GetServerInfo(connectionUri); 
                 if ((v.Major > serverInfo.MajorVersion) ||
-                    (v.Minor > serverInfo.MinorVersion))
+                    (v.Major == serverInfo.MajorVersion && v.Minor > serverInfo.MinorVersion))
                 {
                     Log.ServerVersionIncompatibility(serverInfo.Version, v.ToString());
                     throw new ServerVersionIncompatibilityException(serverInfo.Version, v.ToString());
