@@ -64,6 +64,7 @@ namespace Agilent.CyvaVik.Tests
             bio.Create(_connection, root);
             Assert.True(root.IsDuplicateProjectGroupName("Chem"));
             Assert.Throws<ProjectGroupAlreadyExistsException>(() => new ProjectGroup { Name = "Chem" }.Create(_connection, root));
+            Assert.Throws<ProjectGroupNullNotAllowedException>(() => new ProjectGroup().Create(_connection, root));
 
             var path = Local(@"C:\lab\p1");
             var project = new Project { Name = "P1", RootPath = path };
